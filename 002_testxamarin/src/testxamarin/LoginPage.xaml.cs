@@ -1,0 +1,78 @@
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace testxamarin
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class LoginPage : ContentPage
+    {
+        String FileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "cahepass");
+        public LoginPage()
+        {
+            InitializeComponent();
+            Password.Text = "my-super-secret-password";
+            if (File.Exists(FileName))
+            {
+                try
+                {
+                   
+                    List<String> arrr = JsonConvert.DeserializeObject<List<String>>(File.ReadAllText(FileName));
+                    Login(arrr[0], arrr[1]);
+                }
+                catch (Exception ex)
+                {
+
+                }
+            }
+        }
+
+        async void Login(String email,String passs)
+        {
+            btlogin.IsEnabled = false;
+            Email.Text = email;
+            Password.Text = passs;
+            String data = await WpfApplication1.GetDataApi.GetDataApiService.GetTokenLogin(email, passs);
+            if (data != null && data.Length > 0)
+            {
+                List<String> arr = new List<string>();
+                arr.Add(email);
+                arr.Add(passs);
+                try
+                {
+
+                    String text = JsonConvert.SerializeObject(arr);
+                    File.WriteAllText(FileName, text);
+                }
+                catch
+                {
+                }
+                if (email != "demouser")
+                {
+                    MyView sanLuongPage = new MyView(email, passs);
+                    await Navigation.PushAsync(sanLuongPage);
+                }
+                else
+                {
+                    DangNhap sanLuongPage = new DangNhap();
+                    await Navigation.PushAsync(sanLuongPage);
+                }
+            }
+            else
+            {
+                Email.Text = "";
+                Password.Text = "";
+            }
+            btlogin.IsEnabled = true;
+        }
+
+        
+        private void Button_Clicked(object sender, EventArgs e)
+        {
+            Login(Email.Text, Password.Text);
+        }
+    }
+}
