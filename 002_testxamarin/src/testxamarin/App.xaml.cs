@@ -6,7 +6,6 @@
 using System.Collections.Generic;
 
 using Xamarin.Forms;
-using testxamarin.Views;
 using PushDemo.Services;
 using PushDemo.Models;
 

@@ -218,12 +218,12 @@ namespace testxamarin
                         }
                         else
                         {
-                            // Same rebuild as above, but matched on serial number instead of
+                            // Same rebuild as above, but matched on the device within the
                             // project.
                             listBangLoiHienTai = new List<BangMaLoi>();
                             for (int i = 0; i < lstInfoNow.Count; i++)
                             {
-                                if(lstInfoNow[i].SN == SN)
+                                if(lstInfoNow[i].IdProjectString == IdProject && lstInfoNow[i].IdDevice == IdDevice)
                                 {
                                     if (lstInfoNow[i].Fault_Code > 0)
                                     {
@@ -238,6 +238,8 @@ namespace testxamarin
                                 }
                             }
                         }
+                        // Rebuilt entries carry their project, which the tap and the filter read.
+                        listBangLoiHienTai.ForEach(p => p.project = Lissanluong.Find(x => x.IdProjectString == IdProject));
                         listview.ItemsSource = listBangLoiHienTai;
                     }
                 }

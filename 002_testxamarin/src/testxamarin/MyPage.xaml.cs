@@ -129,7 +129,7 @@ namespace testxamarin
 							}
 						}
 
-						GetDataApiService.PostLichCatGiam(project.IdProjectString, dtTu.Value, dtDen.Value, maxp.Value, (int)project.CongXuatInverter.Value * 1000);
+						GetDataApiService.PostLichCatGiam(project.IdProjectString, dtTu.Value, dtDen.Value, maxp.Value, (int)project.CongXuatInverter.Value * 1000, null);
 						LoadLich();
 					}
 					else
@@ -168,7 +168,7 @@ namespace testxamarin
 						{
 							congxuatoff *= (100 - phantram.Value) / 100;
 						}
-						GetDataApiService.PostLichCatGiam(project.IdProjectString, dtDen.Value, dtTu.Value, (int)congxuatoff, (int)project.CongXuatInverter.Value * 1000);
+						GetDataApiService.PostLichCatGiam(project.IdProjectString, dtDen.Value, dtTu.Value, (int)congxuatoff, (int)project.CongXuatInverter.Value * 1000, null);
 						LoadLich();
 					}
 				}
@@ -247,7 +247,7 @@ namespace testxamarin
 				DateTime? dtTu = new DateTime(dpNgay.Date.Year, dpNgay.Date.Month, dpNgay.Date.Day, tpTu.Time.Hours, tpTu.Time.Minutes, 0);
 				DateTime? dtDen = new DateTime(dpNgay.Date.Year, dpNgay.Date.Month, dpNgay.Date.Day, tpDen.Time.Hours, tpDen.Time.Minutes, 0);
 				int? maxp = int.Parse(eMaxp.Text);
-				GetDataApiService.PostLichCatGiam(project.IdProjectString, dtTu.Value, dtDen.Value, maxp.Value, (int)project.CongXuatInverter.Value * 1000);
+				GetDataApiService.PostLichCatGiam(project.IdProjectString, dtTu.Value, dtDen.Value, maxp.Value, (int)project.CongXuatInverter.Value * 1000, null);
 				LoadLich();
 			}
 		}

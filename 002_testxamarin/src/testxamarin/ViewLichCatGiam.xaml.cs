@@ -9,9 +9,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using WpfApplication1.ApiData;
-using WpfApplication1.Model;
-using WpfApplication1.ViewModel;
 using Xamarin.Forms;
 using ZXing.Net.Mobile.Forms;
 using WpfApplication1.GetDataApi;

@@ -17,6 +17,7 @@ namespace PushDemo.Services
         {
             var pushDemoAction = new PushDemoAction();
             pushDemoAction.idproject = action;
+            ActionTriggered.Invoke(this, pushDemoAction);
         }
     }
 }

@@ -8,7 +8,6 @@
  */
 using Microcharts;
 using Microcharts.Forms;
-using TALVERIO.Services.GetData.Entity.Dev;
 using SkiaSharp;
 using System;
 using System.Collections.Generic;

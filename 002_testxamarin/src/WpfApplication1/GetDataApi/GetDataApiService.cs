@@ -14,7 +14,6 @@ using SkiaSharp;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 using testxamarin.Entities;
-using testxamarin.DBs;
 using System.Net.Http.Headers;
 
 namespace WpfApplication1.GetDataApi
@@ -23,6 +22,10 @@ namespace WpfApplication1.GetDataApi
     {
         //Tìm mã lỗi
         public static List<BangMaLoi> listMaloi;
+        // Base addresses of the plant API, the weather service and the solar atlas; the environment can point them elsewhere.
+        static readonly string ApiBase = Environment.GetEnvironmentVariable("SOLAREYE_API_BASE") ?? "http://203.0.113.10";
+        static readonly string WeatherBase = Environment.GetEnvironmentVariable("SOLAREYE_WEATHER_BASE") ?? "http://203.0.113.20";
+        static readonly string AtlasBase = Environment.GetEnvironmentVariable("SOLAREYE_ATLAS_BASE") ?? "https://api.globalsolaratlas.info";
         private static User userlogin = null; //login protectect api
         public static User GetUser() { return userlogin; }
         public static BangMaLoi GetStatus(int Status)
@@ -128,7 +131,7 @@ namespace WpfApplication1.GetDataApi
         public static async Task<List<DeviceLog>> GetLogProjectByDateNew(DateTime date, string idproject)
         {
             if (userlogin == null || userlogin.token.Length == 0||idproject.Length ==0) return null;
-            var url = " http://203.0.113.10/api/devicelog/GetAllByIdprojectByDateNew/" +date.ToString("yyyy-MM-ddTHH:mm:sss")+"/"+idproject;
+            var url = ApiBase + "/api/devicelog/GetAllByIdprojectByDateNew/" +date.ToString("yyyy-MM-ddTHH:mm:sss")+"/"+idproject;
             try
             {
                 JsonSerializer _serializer = new JsonSerializer();
@@ -150,7 +153,7 @@ namespace WpfApplication1.GetDataApi
         public static async Task<List<DeviceLog>> GetLogHieuXuat(DateTime date, int type)
         {
             if (userlogin == null || userlogin.token.Length == 0) return null;
-            var url = " http://203.0.113.10/api/devicelog/GetDeviceLogHieuXuatByDateType/" + userlogin.Id.ToString() + "/" + date.ToString("yyyy-MM-ddTHH:mm:sss")+"/"+type.ToString();
+            var url = ApiBase + "/api/devicelog/GetDeviceLogHieuXuatByDateType/" + userlogin.Id.ToString() + "/" + date.ToString("yyyy-MM-ddTHH:mm:sss")+"/"+type.ToString();
             try
             {
                 JsonSerializer _serializer = new JsonSerializer();
@@ -173,7 +176,7 @@ namespace WpfApplication1.GetDataApi
         public static async Task<List<DeviceLog>> GetDataHienHanh(string idproject, long num, List<int> listSn,DateTime dt,int typedevice)
         {
             if (userlogin == null || userlogin.token.Length == 0 || idproject.Length == 0) return null;
-            var url = "http://203.0.113.10/api/datahienhanh/getdatahienhanhbyidproject/" + idproject;
+            var url = ApiBase + "/api/datahienhanh/getdatahienhanhbyidproject/" + idproject;
           
             try
             {
@@ -230,7 +233,7 @@ namespace WpfApplication1.GetDataApi
         public static async Task<List<BangMaLoi>> GetBangMaLoi()
         {
             if (userlogin == null || userlogin.token.Length == 0) return null;
-            var url = " http://203.0.113.10/api/Bangmaloi/GetAll";
+            var url = ApiBase + "/api/Bangmaloi/GetAll";
             string authInfo = "Bearer " + userlogin.token;
             try
             {
@@ -251,7 +254,7 @@ namespace WpfApplication1.GetDataApi
         }
         public static async Task<string> GetTokenLogin(string user, string pass)
         {
-            string url = "http://203.0.113.10/api/Users/authenticate/authenticate";
+            string url = ApiBase + "/api/Users/authenticate/authenticate";
             string requestBody = JsonConvert.SerializeObject(new { username = user, password = pass });
 
             try
@@ -293,7 +296,7 @@ namespace WpfApplication1.GetDataApi
             if (userlogin == null || userlogin.token.Length == 0) return null;
             if (listsn == null) listsn = new List<string>();
             if (date > new DateTime(2021, 6, 30) && page > 1) return new List<DeviceLog>();
-            var request = (HttpWebRequest)WebRequest.Create(" http://203.0.113.10/api/devicelog/GetAllByIdprojectByDate/" + date.ToString("yyyy-MM-dd") + "/" + idproject + "/" + page.ToString() + "/" + numblock.ToString());
+            var request = (HttpWebRequest)WebRequest.Create(ApiBase + "/api/devicelog/GetAllByIdprojectByDate/" + date.ToString("yyyy-MM-dd") + "/" + idproject + "/" + page.ToString() + "/" + numblock.ToString());
             var json = JsonConvert.SerializeObject(listsn);
             var data = System.Text.Encoding.ASCII.GetBytes(json);
             string authInfo = "Bearer " + userlogin.token;
@@ -326,7 +329,7 @@ namespace WpfApplication1.GetDataApi
         //Thêm Pin
         public static async Task<PinLuu> AddPin(PinLuu pin)
         {
-            string url = " http://203.0.113.10/api/project/addpin";
+            string url = ApiBase + "/api/project/addpin";
             string authInfo = "Bearer " + userlogin.token;
             string requestBody = Newtonsoft.Json.JsonConvert.SerializeObject(pin);
             try
@@ -366,7 +369,7 @@ namespace WpfApplication1.GetDataApi
         //Update Project
         public static async void UpdateProject(Project project)
         {
-            string url = " http://203.0.113.10/api/project/UpdateProject";
+            string url = ApiBase + "/api/project/UpdateProject";
             string authInfo = "Bearer " + userlogin.token;
             string requestBody = Newtonsoft.Json.JsonConvert.SerializeObject(project);
             try
@@ -389,7 +392,7 @@ namespace WpfApplication1.GetDataApi
         public static async void UpdateCongSuatInverter(string idproject,double congsuat)
         {
             
-            string url = "http://203.0.113.10/api/project/UpdateCongSuatInverter/"+idproject+"/"+congsuat.ToString("N0");
+            string url = ApiBase + "/api/project/UpdateCongSuatInverter/"+idproject+"/"+congsuat.ToString("N0");
             try
             {
                 JsonSerializer _serializer = new JsonSerializer();
@@ -407,7 +410,7 @@ namespace WpfApplication1.GetDataApi
         }
         public static async Task<List<DeviceLog>> GetDeviceLogBySNNonPage(DateTime date, string idproject, int idDevice)
         {
-            string url = " http://203.0.113.10/api/devicelog/GetAllByIdprojectByDatefullrowiddevice/" + date.ToString("yyyy-MM-dd") + "/" + idproject + "/" + idDevice.ToString();
+            string url = ApiBase + "/api/devicelog/GetAllByIdprojectByDatefullrowiddevice/" + date.ToString("yyyy-MM-dd") + "/" + idproject + "/" + idDevice.ToString();
             try
             {
                 JsonSerializer _serializer = new JsonSerializer();
@@ -433,7 +436,7 @@ namespace WpfApplication1.GetDataApi
         public static async Task<List<DeviceLog>> GetDeviceLogBySN(DateTime date, string idproject, int page, int numblock, List<int> listsn)
         {
             if (listsn == null) listsn = new List<int>();
-            string url = " http://203.0.113.10/api/devicelog/GetAllByIdprojectByDatepageIddevice/" + date.ToString("yyyy-MM-dd") + "/" + idproject + "/" + page.ToString() + "/" + numblock.ToString();
+            string url = ApiBase + "/api/devicelog/GetAllByIdprojectByDatepageIddevice/" + date.ToString("yyyy-MM-dd") + "/" + idproject + "/" + page.ToString() + "/" + numblock.ToString();
             string authInfo = "Bearer " + userlogin.token;
             string requestBody = Newtonsoft.Json.JsonConvert.SerializeObject(listsn);
             try
@@ -832,7 +835,7 @@ namespace WpfApplication1.GetDataApi
         {
             var time = DateTime.Now;
             if (listsn == null) listsn = new List<int>();
-            string url = " http://203.0.113.10/api/devicelog/GetAllByIdprojectByDatepageIddevicebyteNew/" + date.ToString("yyyy-MM-dd") + "/" + idproject + "/" + page.ToString() + "/" + numblock.ToString();
+            string url = ApiBase + "/api/devicelog/GetAllByIdprojectByDatepageIddevicebyteNew/" + date.ToString("yyyy-MM-dd") + "/" + idproject + "/" + page.ToString() + "/" + numblock.ToString();
             string authInfo = "Bearer " + userlogin.token;
             string requestBody = Newtonsoft.Json.JsonConvert.SerializeObject(listsn);
             try
@@ -870,7 +873,7 @@ namespace WpfApplication1.GetDataApi
         //Lấy data sn cả time
         public static async Task<List<DeviceLog>> GetDeviceLogBySNNew(DateTime date, string idproject, List<string> listsn)
         {
-            string url = " http://203.0.113.10/api/devicelog/getallbyidprojectnewplus/" + date.ToString("yyyy-MM-ddTHH:mm:sss") + "/" + idproject;
+            string url = ApiBase + "/api/devicelog/getallbyidprojectnewplus/" + date.ToString("yyyy-MM-ddTHH:mm:sss") + "/" + idproject;
             string authInfo = "Bearer " + userlogin.token;
             if (listsn == null) listsn = new List<string>();
             string requestBody = Newtonsoft.Json.JsonConvert.SerializeObject(listsn);
@@ -905,7 +908,7 @@ namespace WpfApplication1.GetDataApi
         public static async Task<List<User>> GetListUser()
         {
             if (userlogin == null || userlogin.token.Length == 0) return null;
-            var url = " http://203.0.113.10/api/users/GetAll";
+            var url = ApiBase + "/api/users/GetAll";
             try
             {
                 JsonSerializer _serializer = new JsonSerializer();
@@ -926,7 +929,7 @@ namespace WpfApplication1.GetDataApi
         public static string PostLichCatGiam(string idProject, DateTime tungay,DateTime dengnay,int pmax,int phantram, int? inverter)
         {
             if (userlogin == null || userlogin.token.Length == 0||idProject.Length ==0) return null;
-            var request = (HttpWebRequest)WebRequest.Create("http://203.0.113.10/api/lichcatgiam/UploadLich");
+            var request = (HttpWebRequest)WebRequest.Create(ApiBase + "/api/lichcatgiam/UploadLich");
             var json = new LichCatGiamInputModel(idProject, tungay, dengnay, pmax, phantram, inverter);
             string requestbody = JsonConvert.SerializeObject(json);
             var data = Encoding.ASCII.GetBytes(requestbody);
@@ -952,7 +955,7 @@ namespace WpfApplication1.GetDataApi
         public static string LuuCauHinh(List<ThongSoDauNoiInverter> list)
         {
             if (userlogin == null || userlogin.token.Length == 0||list==null||list.Count==0) return "that bai";
-            var request = (HttpWebRequest)WebRequest.Create("http://203.0.113.10/api/thongtindaunoiinverter/uploaddatadaunoi");
+            var request = (HttpWebRequest)WebRequest.Create(ApiBase + "/api/thongtindaunoiinverter/uploaddatadaunoi");
             var json = list;
             string requestbody = JsonConvert.SerializeObject(json);
             var data = Encoding.ASCII.GetBytes(requestbody);
@@ -979,7 +982,7 @@ namespace WpfApplication1.GetDataApi
         public static string DeleteLichById(long id)
         {
             if (userlogin == null || userlogin.token.Length == 0 || id==0) return null;
-            var request = (HttpWebRequest)WebRequest.Create("http://203.0.113.10/api/lichcatgiam/Delete/"+id.ToString());
+            var request = (HttpWebRequest)WebRequest.Create(ApiBase + "/api/lichcatgiam/Delete/"+id.ToString());
             string authInfo = "Bearer " + userlogin.token;
             request.Method = "GET";
             request.Headers.Add("cache-control", "no-cache");
@@ -999,7 +1002,7 @@ namespace WpfApplication1.GetDataApi
         public static List<DeviceLog> GetLogProjectByDate(DateTime date, string idproject)
         {
             if (userlogin == null || userlogin.token.Length == 0||idproject.Length ==0) return null;
-            var request = (HttpWebRequest)WebRequest.Create(" http://203.0.113.10/api/devicelog/GetAllByIdprojectByDate/" + date.ToString("yyyy-MM-dd") + "/" + idproject);
+            var request = (HttpWebRequest)WebRequest.Create(ApiBase + "/api/devicelog/GetAllByIdprojectByDate/" + date.ToString("yyyy-MM-dd") + "/" + idproject);
             string authInfo = "Bearer " + userlogin.token;
             request.Method = "GET";
             request.Headers.Add("cache-control", "no-cache");
@@ -1033,7 +1036,7 @@ namespace WpfApplication1.GetDataApi
         {
             System.Net.ServicePointManager.Expect100Continue = false;
             if (userlogin == null || userlogin.token.Length == 0|| idproject.Length == 0) return null;
-            var request = (HttpWebRequest)WebRequest.Create(" http://203.0.113.10/api/devicelog/GetAllByIdprojectByDatePage/" + date.ToString("yyyy-MM-dd") + "/" + idproject+"/"+ page.ToString());
+            var request = (HttpWebRequest)WebRequest.Create(ApiBase + "/api/devicelog/GetAllByIdprojectByDatePage/" + date.ToString("yyyy-MM-dd") + "/" + idproject+"/"+ page.ToString());
             request.ServicePoint.Expect100Continue = false;
             request.ServicePoint.UseNagleAlgorithm = false;
             string authInfo = "Bearer " + userlogin.token;
@@ -1056,7 +1059,7 @@ namespace WpfApplication1.GetDataApi
        public static async Task<List<DeviceLog>> GetLogProjectByPageAsynAsync(DateTime date, string idproject, int page)
         {
             if (userlogin == null || userlogin.token.Length == 0 || idproject.Length == 0) return null;
-            var url = " http://203.0.113.10/api/devicelog/GetAllByIdprojectByDatePage/" + date.ToString("yyyy-MM-dd") + "/" + idproject + "/" + page.ToString();
+            var url = ApiBase + "/api/devicelog/GetAllByIdprojectByDatePage/" + date.ToString("yyyy-MM-dd") + "/" + idproject + "/" + page.ToString();
             string authInfo = "Bearer " + userlogin.token;
             try
             {
@@ -1077,7 +1080,7 @@ namespace WpfApplication1.GetDataApi
 
         public static async Task<List<string>> GetSNByIdProject(int id,List<int> listIddeviceOut)
         {
-            var url = " http://203.0.113.10/api/devicelog/getsnbyidproject/" + id.ToString();
+            var url = ApiBase + "/api/devicelog/getsnbyidproject/" + id.ToString();
             string authInfo = "Bearer " + userlogin.token;
             try
             {
@@ -1086,7 +1089,7 @@ namespace WpfApplication1.GetDataApi
                 using (StreamReader Reader = new StreamReader(await httpClient.GetStreamAsync(url)))
                 using (JsonTextReader reader = new JsonTextReader(Reader))
                 {
-                    var kq = _serializer.Deserialize<List<Device>>(reader);
+                    var kq = _serializer.Deserialize<List<WebApi.Entities.Device>>(reader);
                     var  kq1 = new List<string>();
                     if (kq != null)
                     {
@@ -1109,7 +1112,7 @@ namespace WpfApplication1.GetDataApi
         public static HttpWebRequest GetLogProjectByDateASynch(DateTime date, string idproject, AsyncCallback hamgoi, object doituong)
         {
             if (userlogin == null || userlogin.token.Length == 0 || idproject.Length == 0) return null;
-            var request = (HttpWebRequest)WebRequest.Create(" http://203.0.113.10/api/devicelog/GetAllByIdprojectByDate/" + date.ToString("yyyy-MM-dd") + "/" + idproject);
+            var request = (HttpWebRequest)WebRequest.Create(ApiBase + "/api/devicelog/GetAllByIdprojectByDate/" + date.ToString("yyyy-MM-dd") + "/" + idproject);
 
 
             string authInfo = "Bearer " + userlogin.token;
@@ -1128,7 +1131,7 @@ namespace WpfApplication1.GetDataApi
         {
             if (userlogin == null || userlogin.token.Length == 0) return null;
             if (idproject == null || idproject.Length == 0) idproject = "*";
-            var url = "http://203.0.113.10/api/devicelog/getloibydateiddevice/" + userlogin.Id.ToString() + "/" + datest.ToString("yyyy-MM-dd") + "/" + dateen.ToString("yyyy-MM-ddTHH:mm") + "/" + idproject+"/"+sn.ToString();
+            var url = ApiBase + "/api/devicelog/getloibydateiddevice/" + userlogin.Id.ToString() + "/" + datest.ToString("yyyy-MM-dd") + "/" + dateen.ToString("yyyy-MM-ddTHH:mm") + "/" + idproject+"/"+sn.ToString();
             string authInfo = "Bearer " + userlogin.token;
             try
             {
@@ -1150,7 +1153,7 @@ namespace WpfApplication1.GetDataApi
         public static async Task<List<PinLuu>> GetListPin(int idproject)
         {
             if (userlogin == null || userlogin.token.Length == 0) return null;
-            var url = "http://203.0.113.10/api/project/GetPin/" + idproject.ToString();
+            var url = ApiBase + "/api/project/GetPin/" + idproject.ToString();
             string authInfo = "Bearer " + userlogin.token;
             try
             {
@@ -1172,7 +1175,7 @@ namespace WpfApplication1.GetDataApi
             {
                 return -1;
             }
-            string url = "http://203.0.113.10/api/project/DeletePin/" + id.ToString();
+            string url = ApiBase + "/api/project/DeletePin/" + id.ToString();
             string authInfo = "Bearer " + userlogin.token;
             try
             {
@@ -1195,7 +1198,7 @@ namespace WpfApplication1.GetDataApi
             {
                 return null;
             }
-            string url = "http://203.0.113.10/api/LuuThongKe/GetLuuThongKeByIdUserPlus/" + userlogin.Id.ToString() + "/" + date.ToString("yyyy-MM-dd");
+            string url = ApiBase + "/api/LuuThongKe/GetLuuThongKeByIdUserPlus/" + userlogin.Id.ToString() + "/" + date.ToString("yyyy-MM-dd");
             string authInfo = "Bearer " + userlogin.token;
             try
             {
@@ -1220,7 +1223,7 @@ namespace WpfApplication1.GetDataApi
             {
                 return null;
             }
-            var url = "http://203.0.113.10/api/lichcatgiam/GetLichByIdUser/" + userlogin.Id.ToString()+"/"+date.ToString("yyyy-MM-dd");
+            var url = ApiBase + "/api/lichcatgiam/GetLichByIdUser/" + userlogin.Id.ToString()+"/"+date.ToString("yyyy-MM-dd");
             string authInfo = "Bearer " + userlogin.token;
             try
             {
@@ -1245,7 +1248,7 @@ namespace WpfApplication1.GetDataApi
             {
                 return null;
             }
-            string url = "http://203.0.113.10/api/lichcatgiam/GetLichByIdUserByDate/" + userlogin.Id.ToString() + "/" + datest.ToString("yyyy-MM-dd") + "/" + dateen.ToString("yyyy-MM-dd");
+            string url = ApiBase + "/api/lichcatgiam/GetLichByIdUserByDate/" + userlogin.Id.ToString() + "/" + datest.ToString("yyyy-MM-dd") + "/" + dateen.ToString("yyyy-MM-dd");
             string authInfo = "Bearer " + userlogin.token;
             try
             {
@@ -1270,7 +1273,7 @@ namespace WpfApplication1.GetDataApi
             {
                 return null;
             }
-            var url = "http://203.0.113.10/api/LuuThongKe/GetLuuThongKeByIdUserPlusChiTiet/" + userlogin.Id.ToString() + "/" + date.ToString("yyyy-MM-dd");
+            var url = ApiBase + "/api/LuuThongKe/GetLuuThongKeByIdUserPlusChiTiet/" + userlogin.Id.ToString() + "/" + date.ToString("yyyy-MM-dd");
             string authInfo = "Bearer " + userlogin.token;
             try
             {
@@ -1295,7 +1298,7 @@ namespace WpfApplication1.GetDataApi
             {
                 return null;
             }
-            var url = "http://203.0.113.10/api/LuuThongKe/GetLuuThongKeByIdUser/" + userlogin.Id.ToString() + "/" + date.ToString("yyyy-MM-dd");
+            var url = ApiBase + "/api/LuuThongKe/GetLuuThongKeByIdUser/" + userlogin.Id.ToString() + "/" + date.ToString("yyyy-MM-dd");
             string authInfo = "Bearer " + userlogin.token;
             try
             {
@@ -1319,7 +1322,7 @@ namespace WpfApplication1.GetDataApi
             {
                 return null;
             }
-            var url = "http://203.0.113.10/api/datahienhanh/getdatahienhanhbyiduser/" + userlogin.Id.ToString();
+            var url = ApiBase + "/api/datahienhanh/getdatahienhanhbyiduser/" + userlogin.Id.ToString();
             var request = (HttpWebRequest)WebRequest.Create(url);
             try
             {
@@ -1345,7 +1348,7 @@ namespace WpfApplication1.GetDataApi
             }
             var dt = new DateTime(date.Year, date.Month, date.Day);
             var lastdt = dt.AddMonths(1).AddDays(-1);
-            var request = (HttpWebRequest)WebRequest.Create("http://203.0.113.10/api/LuuThongKe/GetLuuThongKeNgayByIdProject/" + idproject + '/' + dt.ToString("yyyy-MM-dd") + '/' + lastdt.ToString("yyyy-MM-dd"));
+            var request = (HttpWebRequest)WebRequest.Create(ApiBase + "/api/LuuThongKe/GetLuuThongKeNgayByIdProject/" + idproject + '/' + dt.ToString("yyyy-MM-dd") + '/' + lastdt.ToString("yyyy-MM-dd"));
             string authInfo = "Bearer " + userlogin.token;
             request.Method = "GET";
             request.Headers.Add("cache-control", "no-cache");
@@ -1370,7 +1373,7 @@ namespace WpfApplication1.GetDataApi
         {
             var dt = new DateTime(date.Year, date.Month, date.Day);
             var lastdt = dt.AddMonths(1).AddDays(-1);
-            var url = "http://203.0.113.10/api/LuuThongKe/GetLuuThongKeNgayByIdProject/" + idproject + '/' + dt.ToString("yyyy-MM-dd") + '/' + lastdt.ToString("yyyy-MM-dd");
+            var url = ApiBase + "/api/LuuThongKe/GetLuuThongKeNgayByIdProject/" + idproject + '/' + dt.ToString("yyyy-MM-dd") + '/' + lastdt.ToString("yyyy-MM-dd");
             string authInfo = "Bearer " + userlogin.token;
             try
             {
@@ -1420,7 +1423,7 @@ namespace WpfApplication1.GetDataApi
             }
             var dt = new DateTime(date.Year, date.Month, date.Day);
             var lastdt = dt.AddMonths(1).AddDays(-1);
-            var url = "http://203.0.113.10/api/LuuThongKe/GetLuuThongKethangByIduser/" + userlogin.Id.ToString() + '/' + dt.ToString("yyyy-MM-dd") + '/' + lastdt.ToString("yyyy-MM-dd");
+            var url = ApiBase + "/api/LuuThongKe/GetLuuThongKethangByIduser/" + userlogin.Id.ToString() + '/' + dt.ToString("yyyy-MM-dd") + '/' + lastdt.ToString("yyyy-MM-dd");
             string authInfo = "Bearer " + userlogin.token;
             try
             {
@@ -1443,7 +1446,7 @@ namespace WpfApplication1.GetDataApi
         {
             var dt = new DateTime(date.Year, 1, 1);
             var lastDateYear = dt.AddYears(1).AddDays(-1);
-            var url = "http://203.0.113.10/api/LuuThongKe/GetLuuThongKeNgayByIdProject/" + idproject + '/' + dt.ToString("yyyy-MM-dd") + '/' + lastDateYear.ToString("yyyy-MM-dd");
+            var url = ApiBase + "/api/LuuThongKe/GetLuuThongKeNgayByIdProject/" + idproject + '/' + dt.ToString("yyyy-MM-dd") + '/' + lastDateYear.ToString("yyyy-MM-dd");
             string authInfo = "Bearer " + userlogin.token;
             try
             {
@@ -1490,7 +1493,7 @@ namespace WpfApplication1.GetDataApi
             if (toado.Length < 10) return null;
             var ar = toado.Split(new char[] { ',' });
             var timestamp =  ((DateTimeOffset)dt.AddHours(DateTime.Now.TimeOfDay.TotalHours -0.1)).ToUnixTimeSeconds();
-            var request = (HttpWebRequest)WebRequest.Create("http://203.0.113.20/data/2.5/onecall/timemachine?lat=" + ar[0] + "&lon=" + ar[1] + "&dt=" + timestamp.ToString() + "&appid=YOUR_OPENWEATHERMAP_APP_ID&units=metric");
+            var request = (HttpWebRequest)WebRequest.Create(WeatherBase + "/data/2.5/onecall/timemachine?lat=" + ar[0] + "&lon=" + ar[1] + "&dt=" + timestamp.ToString() + "&appid=YOUR_OPENWEATHERMAP_APP_ID&units=metric");
             request.Method = "GET";
             request.Headers.Add("cache-control", "no-cache");
             try
@@ -1572,7 +1575,7 @@ namespace WpfApplication1.GetDataApi
             var filePath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), toado);
             if (!File.Exists(filePath))
             {
-                var request = (HttpWebRequest)WebRequest.Create("https://api.globalsolaratlas.info/data/pvcalc?loc=" + toado);
+                var request = (HttpWebRequest)WebRequest.Create(AtlasBase + "/data/pvcalc?loc=" + toado);
                 var json1 = "{\"type\":\"rooftopSmall\",\"systemSize\":{\"type\":\"capacity\",\"value\":1},\"orientation\":{\"azimuth\":180,\"tilt\":10}}";
                 var data = Encoding.ASCII.GetBytes(json1);
                 request.Method = "POST";
@@ -1619,7 +1622,7 @@ namespace WpfApplication1.GetDataApi
             var filePath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), toado);
             if (!File.Exists(filePath))
             {
-                var request = (HttpWebRequest)WebRequest.Create("https://api.globalsolaratlas.info/data/pvcalc?loc=" + toado);
+                var request = (HttpWebRequest)WebRequest.Create(AtlasBase + "/data/pvcalc?loc=" + toado);
                 var json1 = "{\"type\":\"rooftopSmall\",\"systemSize\":{\"type\":\"capacity\",\"value\":1},\"orientation\":{\"azimuth\":180,\"tilt\":10}}";
                 var data = Encoding.ASCII.GetBytes(json1);
                 request.Method = "POST";
@@ -1664,7 +1667,7 @@ namespace WpfApplication1.GetDataApi
         public static ObservableCollection<LichCatGiam> GetListLichByIdProject(string idproject)
         {
             if (userlogin == null || userlogin.token.Length == 0 || idproject.Length == 0) return null;
-            var request = (HttpWebRequest)WebRequest.Create(" http://203.0.113.10/api/lichcatgiam/GetLich/" + idproject);
+            var request = (HttpWebRequest)WebRequest.Create(ApiBase + "/api/lichcatgiam/GetLich/" + idproject);
             string authInfo = "Bearer " + userlogin.token;
             request.Method = "GET";
             request.Headers.Add("cache-control", "no-cache");
@@ -1760,7 +1763,7 @@ namespace WpfApplication1.GetDataApi
         public static List<LichCatGiam> GetListLichByIdProjectInverter(string idproject)
         {
             if (userlogin == null || userlogin.token.Length == 0 || idproject.Length == 0) return null;
-            var request = (HttpWebRequest)WebRequest.Create(" http://203.0.113.10/api/lichcatgiam/GetLichinverter/" +  idproject);
+            var request = (HttpWebRequest)WebRequest.Create(ApiBase + "/api/lichcatgiam/GetLichinverter/" +  idproject);
             string authInfo = "Bearer " + userlogin.token;
             request.Method = "GET";
             request.Headers.Add("cache-control", "no-cache");
@@ -1863,7 +1866,7 @@ namespace WpfApplication1.GetDataApi
         public static List<Project> GetListProject(int iduser)
         {
             if (userlogin == null || userlogin.token.Length == 0) return null;
-            var request = (HttpWebRequest)WebRequest.Create("http://203.0.113.10/api/Project/GetProjectByIdUser/" + iduser.ToString());
+            var request = (HttpWebRequest)WebRequest.Create(ApiBase + "/api/Project/GetProjectByIdUser/" + iduser.ToString());
             string authInfo = "Bearer " + userlogin.token;
             request.Method = "GET";
             request.Headers.Add("cache-control", "no-cache");

@@ -15,7 +15,7 @@ using Xamarin.Forms;
 
 namespace WpfApplication1.GetDataApi
 {
-    class LichCatGiam
+    public class LichCatGiam
     {
         public long Id { get; set; }
         public string IdProject { get; set; }
@@ -173,7 +173,7 @@ namespace WpfApplication1.GetDataApi
         
 
     }
-    class LichCatGiamInputModel
+    public class LichCatGiamInputModel
     {
         public string IdProject { get; set; }
         public DateTime? ThoiGianBatDau { get; set; }
@@ -198,7 +198,7 @@ namespace WpfApplication1.GetDataApi
         {
         }
     }
-    class Project
+    public class Project
     {
         public int Id { get; set; }
         public int? IdUsers { get; set; }

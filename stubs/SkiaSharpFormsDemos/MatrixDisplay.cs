@@ -1,0 +1,7 @@
+// Stand-in for the SkiaSharpFormsDemos sample classes (not served): only what this app's code names.
+namespace SkiaSharpFormsDemos
+{
+    public class MatrixDisplay
+    {
+    }
+}

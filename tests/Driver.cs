@@ -1,0 +1,59 @@
+/*
+ * Starts the replacement server in-process once, points the client at it, keeps the app's files in
+ * a fresh folder, and starts the app the way the start program does.
+ */
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using HeadlessHost;
+using Xamarin.Forms;
+using Xunit;
+
+namespace SolarEye.Tests
+{
+    [CollectionDefinition("app")]
+    public class AppCollection : ICollectionFixture<Driver> { }
+
+    public class Driver
+    {
+        public static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "solareye-tests-" + Environment.ProcessId);
+
+        public Driver()
+        {
+            var server = ApiServer.Program.Build(new[] { "--urls", "http://127.0.0.1:0" });
+            server.StartAsync().GetAwaiter().GetResult();
+            var address = server.Urls.First();
+            Environment.SetEnvironmentVariable("SOLAREYE_API_BASE", address);
+            Environment.SetEnvironmentVariable("SOLAREYE_WEATHER_BASE", address);
+            Environment.SetEnvironmentVariable("SOLAREYE_ATLAS_BASE", address);
+            Environment.SetEnvironmentVariable("SOLAREYE_PUSH_BACKEND", address + "/");
+            Directory.CreateDirectory(DataFolder);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
+        }
+
+        public static string SavedLogin => Path.Combine(DataFolder, "cahepass");
+
+        public static testxamarin.App Start() => testxamarin.Droid.MainActivity.Launch();
+
+        public static T OnMain<T>(Func<T> f)
+        {
+            T r = default;
+            Host.Invoke(() => { r = f(); });
+            return r;
+        }
+
+        /// Waits until the condition, checked on the main thread, holds.
+        public static void Until(Func<bool> condition, int seconds = 20)
+        {
+            var end = DateTime.Now.AddSeconds(seconds);
+            while (!OnMain(condition))
+            {
+                Assert.True(DateTime.Now < end, "timed out");
+                Thread.Sleep(50);
+            }
+        }
+
+        public static Page Top(Application app) => ((NavigationPage)app.MainPage).CurrentPage;
+    }
+}

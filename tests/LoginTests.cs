@@ -1,0 +1,66 @@
+using System.IO;
+using System.Collections;
+using System.Linq;
+using testxamarin;
+using Xamarin.Forms;
+using Xunit;
+
+namespace SolarEye.Tests
+{
+    [Collection("app")]
+    public class LoginTests
+    {
+        static App LoginAs(string user, string pass)
+        {
+            File.Delete(Driver.SavedLogin);
+            var app = Driver.Start();
+            Driver.OnMain(() =>
+            {
+                var page = Driver.Top(app);
+                page.FindByName<Entry>("Email").Text = user;
+                page.FindByName<Entry>("Password").Text = pass;
+                ((IButtonController)page.FindByName<Button>("btlogin")).SendClicked();
+                return true;
+            });
+            return app;
+        }
+
+        [Fact]
+        public void NormalUserOpensDashboardAndIsRememberedForNextStart()
+        {
+            var app = LoginAs("nguyenvana", "solar2024");
+            Driver.Until(() => Driver.Top(app) is MyView);
+            Assert.Contains("nguyenvana", File.ReadAllText(Driver.SavedLogin));
+
+            var next = Driver.Start();
+            Driver.Until(() => Driver.Top(next) is MyView);
+        }
+
+        [Fact]
+        public void DemoUserOpensUserListAndTappingOneOpensTheirDashboard()
+        {
+            var app = LoginAs("demouser", "demo123");
+            Driver.Until(() => Driver.Top(app) is DangNhap);
+            var list = Driver.OnMain(() => Driver.Top(app).FindByName<ListView>("listview"));
+            Driver.Until(() => list.ItemsSource != null);
+            var users = Driver.OnMain(() => list.ItemsSource.Cast<WpfApplication1.GetDataApi.User>().ToList());
+            Assert.Contains(users, u => u.username == "tranthib");
+
+            Driver.OnMain(() => { list.NotifyRowTapped(0, cell: null); return true; });
+            Driver.Until(() => Driver.Top(app) is MyView);
+        }
+
+        [Theory]
+        [InlineData("nguyenvana", "wrong")]
+        [InlineData("nguyenvana", "")]
+        public void RejectedLoginClearsFieldsAndReenablesButton(string user, string pass)
+        {
+            var app = LoginAs(user, pass);
+            var page = Driver.Top(app);
+            Driver.Until(() => page.FindByName<Button>("btlogin").IsEnabled && page.FindByName<Entry>("Email").Text == "");
+            Assert.Equal("", Driver.OnMain(() => page.FindByName<Entry>("Password").Text));
+            Assert.IsType<LoginPage>(Driver.Top(app));
+            Assert.False(File.Exists(Driver.SavedLogin));
+        }
+    }
+}
