@@ -53,6 +53,7 @@ public static class Program
         EndpointsPlant.Map(app, store);
         EndpointsLogs.Map(app, store);
         EndpointsServices.Map(app, store);
+        EndpointsSchedules.Map(app, store);
         return app;
     }
 

@@ -1,0 +1,127 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using HeadlessHost;
+using testxamarin;
+using WpfApplication1.GetDataApi;
+using Xamarin.Forms;
+using Xunit;
+
+namespace SolarEye.Tests
+{
+    [Collection("app")]
+    public class SchedulesTests
+    {
+        /// Logs in as nguyenvana (project DA001), waits for the dashboard and taps its button with the given text.
+        internal static App FromDashboard(string buttonText)
+        {
+            File.WriteAllText(Driver.SavedLogin, "[\"nguyenvana\",\"solar2024\"]");
+            var app = Driver.Start();
+            Driver.Until(() => Driver.Top(app) is MyView);
+            // the plants' totals are shown once their list is loaded, which the buttons hand on
+            var total = Driver.OnMain(() => Driver.Top(app).FindByName<Label>("lbSoDuAn"));
+            Driver.Until(() => !string.IsNullOrEmpty(total.Text));
+            Driver.OnMain(() => { ((IButtonController)All(Driver.Top(app)).OfType<Button>().First(b => b.Text == buttonText)).SendClicked(); return true; });
+            return app;
+        }
+
+        /// The app's own text for a resource name, as its pages show it.
+        internal static string R(string name) =>
+            new System.Resources.ResourceManager("testxamarin.Resx.AppResources", typeof(App).Assembly).GetString(name);
+
+        internal static IEnumerable<Element> All(Element e) =>
+            new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(All));
+
+        /// Answers the next dialog, whose text must contain the given words.
+        internal static void Answer(string contains, string answer)
+        {
+            Dialog d = null;
+            Driver.Until(() => Host.Dialogs.TryDequeue(out d));
+            Assert.Contains(contains, d.Text);
+            d.Answer(answer);
+        }
+
+        /// The list's rows; read on the main thread.
+        static List<LichCatGiam> Rows(ListView list) => ((IEnumerable)list.ItemsSource)?.Cast<LichCatGiam>().ToList() ?? new List<LichCatGiam>();
+
+        static (App app, MyPage page, ListView list) OpenMyPage()
+        {
+            var app = FromDashboard(R("lichcatgiam"));
+            Driver.Until(() => Driver.Top(app) is ViewLichCatGiam);
+            var list = Driver.OnMain(() => Driver.Top(app).FindByName<ListView>("listview"));
+            Driver.Until(() => Rows(list).Count > 0);
+            Driver.OnMain(() => { list.NotifyRowTapped(0, cell: null); return true; });
+            Driver.Until(() => Driver.Top(app) is MyPage);
+            var page = (MyPage)Driver.OnMain(() => Driver.Top(app));
+            return (app, page, Driver.OnMain(() => page.FindByName<ListView>("listview")));
+        }
+
+        [Fact]
+        public void OverviewShowsTodaysSchedulesAndTheHistoryWithItsLoss()
+        {
+            var app = FromDashboard(R("lichcatgiam"));
+            Driver.Until(() => Driver.Top(app) is ViewLichCatGiam);
+            var page = Driver.OnMain(() => Driver.Top(app));
+            var list = Driver.OnMain(() => page.FindByName<ListView>("listview"));
+            Driver.Until(() => Rows(list).Any(l => l.Id == 2));
+            Assert.All(Driver.OnMain(() => Rows(list)), l => Assert.Equal(DateTime.Today, l.ThoiGianBatDau.Value.Date));
+
+            Driver.OnMain(() => { ((IButtonController)page.FindByName<Button>("bt2")).SendClicked(); return true; });
+            Driver.Until(() => Rows(list).Any(l => l.Id == 1));
+            // yesterday 2 h at 50 of 100 kW, today 1 h at 80 of 100 kW
+            Driver.Until(() => page.FindByName<Label>("lbThatThoat").Text == ": 120.0 kWh");
+        }
+
+        [Fact]
+        public void MyPagePostsAndDeletesAScheduleButNotAnEmptyOneOrAnInverterOneWithoutInverter()
+        {
+            var (app, page, list) = OpenMyPage();
+            Assert.Contains(Driver.OnMain(() => Rows(list)), l => l.Id == 3 && l.status == 2);
+            int before = Driver.OnMain(() => Rows(list).Count);
+            void Post(string maxp) => Driver.OnMain(() =>
+            {
+                page.FindByName<DatePicker>("dpNgay").Date = DateTime.Today.AddDays(1);
+                page.FindByName<TimePicker>("tpTu").Time = new TimeSpan(20, 0, 0);
+                page.FindByName<TimePicker>("tpDen").Time = new TimeSpan(21, 0, 0);
+                page.FindByName<Entry>("eMaxp").Text = maxp;
+                ((IButtonController)All((Element)list.Header).OfType<Button>().First(b => b.Text == R("lenlich"))).SendClicked();
+                return true;
+            });
+
+            Post("");
+            Answer(R("banmuonthemlichcatgiam"), "yes");
+
+            Driver.OnMain(() => page.FindByName<Picker>("pickchonloai").SelectedIndex = 1);
+            Post("40000");
+            Answer(R("banmuonthemlichcatgiam"), "yes");
+            Answer(R("vuilongchonin"), "yes");
+
+            Driver.OnMain(() => page.FindByName<Picker>("pickchonloai").SelectedIndex = 0);
+            Post("40000");
+            Answer(R("banmuonthemlichcatgiam"), "yes");
+            // the empty one posted nothing: only this one is new
+            Driver.Until(() => Rows(list).Count == before + 1);
+            var added = Driver.OnMain(() => Rows(list)).Single(l => l.MaxP == 40000);
+            Assert.Equal(DateTime.Today.AddDays(1).AddHours(20), added.ThoiGianBatDau);
+
+            Driver.OnMain(() =>
+            {
+                var cell = (ViewCell)list.ItemTemplate.CreateContent();
+                cell.BindingContext = added;
+                ((IMenuItemController)cell.ContextActions[0]).Activate();
+                return true;
+            });
+            Driver.Until(() => Rows(list).Count == before && Rows(list).All(l => l.Id != added.Id));
+        }
+
+        [Fact]
+        public void MyPageToolbarOpensSettingPf()
+        {
+            var (app, page, _) = OpenMyPage();
+            Driver.OnMain(() => { ((IMenuItemController)page.ToolbarItems[0]).Activate(); return true; });
+            Driver.Until(() => Driver.Top(app) is SettingPf);
+        }
+    }
+}
