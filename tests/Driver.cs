@@ -23,6 +23,7 @@ namespace SolarEye.Tests
         {
             var server = ApiServer.Program.Build(new[] { "--urls", "http://127.0.0.1:0" });
             server.StartAsync().GetAwaiter().GetResult();
+            Store = (ApiServer.Store)server.Services.GetService(typeof(ApiServer.Store));
             var address = server.Urls.First();
             Environment.SetEnvironmentVariable("SOLAREYE_API_BASE", address);
             Environment.SetEnvironmentVariable("SOLAREYE_WEATHER_BASE", address);
@@ -31,6 +32,8 @@ namespace SolarEye.Tests
             Directory.CreateDirectory(DataFolder);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
         }
+
+        public static ApiServer.Store Store;
 
         public static string SavedLogin => Path.Combine(DataFolder, "cahepass");
 

@@ -35,6 +35,8 @@ namespace HeadlessHost
         static readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
         static Thread mainThread;
         static HttpClient http = new HttpClient();
+        /// <summary>Subscriber of the dialog messages, held here since MessagingCenter keeps it only weakly.</summary>
+        static readonly object sender = new object();
 
         /// <summary>Every line the host reports (pages shown, dialogs, addresses opened).</summary>
         public static event Action<string> Output = delegate { };
@@ -85,7 +87,6 @@ namespace HeadlessHost
                 Device.PlatformServices = new PlatformServices();
                 Device.Info = new Info();
                 DependencyService.Register<ISystemResourcesProvider, SystemResources>();
-                var sender = new object();
                 MessagingCenter.Subscribe<Page, AlertArguments>(sender, Page.AlertSignalName, (p, a) =>
                     Ask("alert: " + a.Title + " | " + a.Message + " [" + a.Accept + (a.Cancel != null ? "/" + a.Cancel : "") + "]",
                         line => a.SetResult(a.Cancel == null || line == "y" || line == "yes" || line == a.Accept)));
@@ -111,6 +112,7 @@ namespace HeadlessHost
             void Show(Page page)
             {
                 Report("page: " + page.GetType().FullName + (string.IsNullOrEmpty(page.Title) ? "" : " \"" + page.Title + "\""));
+                page.IsPlatformEnabled = true;
                 page.SendAppearing();
             }
             app.ModalPushed += (s, e) => Show(e.Modal);

@@ -1,0 +1,112 @@
+using System;
+using System.Collections;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using HeadlessHost;
+using PushDemo.Services;
+using testxamarin;
+using WpfApplication1.GetDataApi;
+using Xamarin.Forms;
+using Xunit;
+
+namespace SolarEye.Tests
+{
+    [Collection("app")]
+    public class MyViewTests
+    {
+        /// Logs in as nguyenvana (project DA001) and waits for the day dashboard's rows.
+        internal static (App app, MyView page, ListView list) Dashboard()
+        {
+            File.WriteAllText(Driver.SavedLogin, "[\"nguyenvana\",\"solar2024\"]");
+            var app = Driver.Start();
+            Driver.Until(() => Driver.Top(app) is MyView);
+            var page = (MyView)Driver.OnMain(() => Driver.Top(app));
+            var list = Driver.OnMain(() => page.FindByName<ListView>("listview"));
+            Driver.Until(() => list.ItemsSource is IEnumerable rows && rows.Cast<object>().Any());
+            return (app, page, list);
+        }
+
+        static void Click(Page page, string name) =>
+            Driver.OnMain(() => { ((IButtonController)page.FindByName<Button>(name)).SendClicked(); return true; });
+
+        [Fact]
+        public void DayDashboardMergesYieldLiveValuesAndFaults()
+        {
+            var (app, page, list) = Dashboard();
+            var row = Driver.OnMain(() => list.ItemsSource.Cast<ProjectSanLuongModel>().Single());
+            Assert.Equal("DA001", row.IdProjectString);
+            Driver.Until(() => row["TextF2"] is string text && text.Contains("Grid over voltage"));
+            Assert.Equal(Driver.Store.Projects[0].CongXuatPin.Value.ToString("N0"), Driver.OnMain(() => page.FindByName<Label>("lbSoDuAn").Text));
+        }
+
+        [Fact]
+        public void MonthViewAndDatePickerReloadFiguresForTheChosenDate()
+        {
+            var (app, page, list) = Dashboard();
+            var row = Driver.OnMain(() => list.ItemsSource.Cast<ProjectSanLuongModel>().Single());
+            var today = row.SanLuong;
+            var picker = Driver.OnMain(() => page.FindByName<DatePicker>("datepicker"));
+            Driver.OnMain(() => picker.Date = DateTime.Today.AddDays(-2));
+            Driver.Until(() => list.ItemsSource.Cast<ProjectSanLuongModel>().Single().SanLuong != today);
+
+            Click(page, "bt2");
+            var chart = Driver.OnMain(() => page.FindByName<Microcharts.Forms.ChartView>("chartView"));
+            var days = DateTime.DaysInMonth(DateTime.Today.Year, DateTime.Today.Month);
+            Driver.Until(() => chart.Chart.Entries.Count() == days && page.FindByName<Label>("lbP").Text?.Contains("kWh") == true);
+            var month = Driver.OnMain(() => page.FindByName<Label>("lbP").Text);
+            Assert.True(Driver.OnMain(() => chart.Chart.Entries.Count(e => e.Value > 0.01)) > 0);
+
+            Driver.OnMain(() =>
+            {
+                picker.Date = new DateTime(2026, 2, 1);
+                picker.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+                picker.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+                return true;
+            });
+            Driver.Until(() => chart.Chart.Entries.Count() == 28 && page.FindByName<Label>("lbP").Text != month);
+        }
+
+        [Fact]
+        public void InverterButtonsShowEachGroupsEfficiencyFigures()
+        {
+            var (app, page, list) = Dashboard();
+            Click(page, "bt3");
+            Driver.Until(() => list.ItemsSource is System.Collections.Generic.List<WebApi.Entities.DataHienHanh> rows && rows.Count > 0);
+            foreach (var i in new[] { 2, 5, 1 })
+            {
+                Click(page, "btIn" + i);
+                Driver.Until(() => page.FindByName<Button>("btIn" + i).BackgroundColor == Color.LightBlue
+                    && list.ItemsSource is System.Collections.Generic.List<WebApi.Entities.DataHienHanh> rows && rows.Count > 0);
+            }
+        }
+
+        [Fact]
+        public void PushRegistersUserTagAndActionReachesTheDashboard()
+        {
+            var config = Path.Combine(Driver.DataFolder, "config");
+            File.Delete(config);
+            var (app, page, list) = Dashboard();
+            Driver.Until(() => File.Exists(config) && File.ReadAllText(config) == "111111");
+            lock (Driver.Store.Lock)
+                Assert.Contains(Driver.Store.Installations.Values, o => o["tags"]?.ToJsonString().Contains("\"2\"") == true);
+
+            var shown = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            Host.Output += shown.Enqueue;
+            try
+            {
+                Driver.OnMain(() => { ServiceContainer.Resolve<IPushDemoNotificationActionService>().TriggerAction("DA001"); return true; });
+                Driver.Until(() => shown.Any(l => l.StartsWith("alert: Solar | DA001")));
+            }
+            finally { Host.Output -= shown.Enqueue; }
+        }
+
+        [Fact]
+        public void TappingAProjectRowOpensItsPlantPage()
+        {
+            var (app, page, list) = Dashboard();
+            Driver.OnMain(() => { list.NotifyRowTapped(0, cell: null); return true; });
+            Driver.Until(() => Driver.Top(app) is MainPage);
+        }
+    }
+}
