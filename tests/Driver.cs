@@ -41,6 +41,7 @@ namespace SolarEye.Tests
 
         public static T OnMain<T>(Func<T> f)
         {
+            if (Host.IsMainThread) return f();
             T r = default;
             Host.Invoke(() => { r = f(); });
             return r;

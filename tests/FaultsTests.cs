@@ -1,0 +1,42 @@
+using System.Collections;
+using System.Linq;
+using testxamarin;
+using WebApi.Entities;
+using Xamarin.Forms;
+using Xunit;
+
+namespace SolarEye.Tests
+{
+    [Collection("app")]
+    public class FaultsTests
+    {
+        static IList Rows(Page p) => Driver.OnMain(() => p.FindByName<ListView>("listview").ItemsSource?.Cast<object>().ToList() ?? new());
+
+        [Fact]
+        public void FaultsListCurrentAndHistoryFilterByProjectAndOpenTheDevicePage()
+        {
+            var (app, view, _) = MyViewTests.Dashboard();
+            Driver.Until(() => view.FindByName<BoxView>("bvLoi").BackgroundColor == Color.Red);
+            Driver.OnMain(() => { ((IButtonController)view.FindByName<Button>("btLoi")).SendClicked(); return true; });
+            Driver.Until(() => Driver.Top(app) is LoiPage);
+            var page = Driver.OnMain(() => Driver.Top(app));
+            Assert.Contains(Rows(page).Cast<BangMaLoi>(), r => r.TenLoiTT == "Grid over voltage");
+
+            Driver.OnMain(() => { ((IButtonController)page.FindByName<Button>("bt2")).SendClicked(); return true; });
+            Driver.Until(() => Rows(page).Cast<BangMaLoi>().Any(r => r.TenLoiTT == "Isolation fault"));
+
+            var picker = Driver.OnMain(() => page.FindByName<Picker>("pickerBieudo"));
+            Driver.OnMain(() =>
+            {
+                picker.SelectedIndex = 1;
+                picker.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+                picker.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+                return true;
+            });
+            Assert.All(Rows(page).Cast<BangMaLoi>(), r => Assert.Equal("DA001", r.project.IdProjectString));
+
+            Driver.OnMain(() => { page.FindByName<ListView>("listview").NotifyRowTapped(0, cell: null); return true; });
+            Driver.Until(() => Driver.Top(app) is Bikr.RidePage);
+        }
+    }
+}
