@@ -153,6 +153,7 @@ using System.Windows.Input;
 using OxyPlot.Annotations;
 using System.Collections.ObjectModel;
 using System.Security.Cryptography;
+using Device = Xamarin.Forms.Device;
 
 namespace testxamarin
 {
@@ -1215,16 +1216,16 @@ namespace testxamarin
         /// </summary>
         PlotModel GetBieuDo(DeviceLog dv)
         {
-            var plan = new ColumnSeries();
-            plan.Items.Add(new ColumnItem((double)(dv.Pdc1 / dv.Vdc1), -1));
-            plan.Items.Add(new ColumnItem((double)(dv.Pdc2 / dv.Vdc2), -1));
-            plan.Items.Add(new ColumnItem((double)(dv.Pdc3 / dv.Vdc3), -1));
-            plan.Items.Add(new ColumnItem((double)(dv.Pdc4 / dv.Vdc4), -1));
-            plan.Items.Add(new ColumnItem((double)(dv.Pdc5 / dv.Vdc5), -1));
-            plan.Items.Add(new ColumnItem((double)(dv.Pdc6 / dv.Vdc6), -1));
-            plan.Items.Add(new ColumnItem((double)(dv.Pdc7 / dv.Vdc7), -1));
-            plan.Items.Add(new ColumnItem((double)(dv.Pdc8 / dv.Vdc8), -1));
-            plan.Items.Add(new ColumnItem((double)(dv.Pdc9 / dv.Vdc9), -1));
+            var plan = new BarSeries();
+            plan.Items.Add(new BarItem((double)(dv.Pdc1 / dv.Vdc1), -1));
+            plan.Items.Add(new BarItem((double)(dv.Pdc2 / dv.Vdc2), -1));
+            plan.Items.Add(new BarItem((double)(dv.Pdc3 / dv.Vdc3), -1));
+            plan.Items.Add(new BarItem((double)(dv.Pdc4 / dv.Vdc4), -1));
+            plan.Items.Add(new BarItem((double)(dv.Pdc5 / dv.Vdc5), -1));
+            plan.Items.Add(new BarItem((double)(dv.Pdc6 / dv.Vdc6), -1));
+            plan.Items.Add(new BarItem((double)(dv.Pdc7 / dv.Vdc7), -1));
+            plan.Items.Add(new BarItem((double)(dv.Pdc8 / dv.Vdc8), -1));
+            plan.Items.Add(new BarItem((double)(dv.Pdc9 / dv.Vdc9), -1));
             var model = new PlotModel();
             model.Series.Add(plan);
             return model;
@@ -3446,8 +3447,7 @@ namespace testxamarin
                     MajorGridlineColor = OxyColor.FromArgb(50, 0, 0, 0),
                     Key = "p"
                 });
-                plotDoThiTong.LegendTextColor = OxyColor.FromArgb(180, 0, 0, 0);
-                plotDoThiTong.LegendTitleColor = OxyColor.FromArgb(180, 0, 0, 0);
+                plotDoThiTong.Legends.Add(new OxyPlot.Legends.Legend { LegendTextColor = OxyColor.FromArgb(180, 0, 0, 0), LegendTitleColor = OxyColor.FromArgb(180, 0, 0, 0) });
                 plotDoThiTong.PlotAreaBorderColor = OxyColor.FromArgb(180, 0, 0, 0);
                 plotDoThiTong.SubtitleColor = OxyColor.FromArgb(180, 0, 0, 0);
                 plotDoThiTong.TextColor = OxyColor.FromArgb(180, 0, 0, 0);
@@ -3637,8 +3637,7 @@ namespace testxamarin
                     MajorGridlineColor = OxyColor.FromArgb(50, 0, 0, 0),
                     Key = "p"
                 });
-                plotDoThiInverter.LegendTextColor = OxyColor.FromArgb(180, 0, 0, 0);
-                plotDoThiInverter.LegendTitleColor = OxyColor.FromArgb(180, 0, 0, 0);
+                plotDoThiInverter.Legends.Add(new OxyPlot.Legends.Legend { LegendTextColor = OxyColor.FromArgb(180, 0, 0, 0), LegendTitleColor = OxyColor.FromArgb(180, 0, 0, 0) });
                 plotDoThiInverter.PlotAreaBorderColor = OxyColor.FromArgb(180, 0, 0, 0);
                 plotDoThiInverter.SubtitleColor = OxyColor.FromArgb(180, 0, 0, 0);
                 plotDoThiInverter.TextColor = OxyColor.FromArgb(180, 0, 0, 0);
@@ -3894,7 +3893,7 @@ namespace testxamarin
             pm.PlotAreaBorderColor = OxyColors.Transparent;
             
             pm.TextColor = OxyColors.DarkGray;
-            pm.LegendTitleColor = OxyColors.DarkGray;
+            pm.Legends.Add(new OxyPlot.Legends.Legend { LegendTitleColor = OxyColors.DarkGray });
             
             // The categories are device ids; this axis shows them on the left, so the bars run
             // horizontally.
@@ -4473,7 +4472,7 @@ namespace testxamarin
                 // status entries and the device timestamp. The list selection is cleared once the
                 // push completes, so the row loses its highlight.
                 await Navigation.PushAsync(new Bikr.RidePage(device.TypeDevice.Value / 100000000, device.IdDevice.Value, device.GetMaLoi(), device.GetStatus(), project.TenDuAn, project.IdProjectString, device.SN, device.Datetime.Value,
-                    project: project));
+                    fault_code: null, projectmodel: project));
                 ((ListView)sender).SelectedItem = null;
             }
         }
