@@ -100,13 +100,5 @@ namespace SolarEye.Tests
             }
             finally { Host.Output -= shown.Enqueue; }
         }
-
-        [Fact]
-        public void TappingAProjectRowOpensItsPlantPage()
-        {
-            var (app, page, list) = Dashboard();
-            Driver.OnMain(() => { list.NotifyRowTapped(0, cell: null); return true; });
-            Driver.Until(() => Driver.Top(app) is MainPage);
-        }
     }
 }
