@@ -28,6 +28,7 @@ namespace SolarEye.Tests
             Environment.SetEnvironmentVariable("SOLAREYE_API_BASE", address);
             Environment.SetEnvironmentVariable("SOLAREYE_WEATHER_BASE", address);
             Environment.SetEnvironmentVariable("SOLAREYE_ATLAS_BASE", address);
+            Environment.SetEnvironmentVariable("SOLAREYE_IMAGE_BASE", address);
             Environment.SetEnvironmentVariable("SOLAREYE_PUSH_BACKEND", address + "/");
             Directory.CreateDirectory(DataFolder);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);

@@ -38,5 +38,25 @@ namespace SolarEye.Tests
             Driver.OnMain(() => { page.FindByName<ListView>("listview").NotifyRowTapped(0, cell: null); return true; });
             Driver.Until(() => Driver.Top(app) is Bikr.RidePage);
         }
+
+        [Fact]
+        public void DevicePagePlotsTheDayAndDrawsMonthAndYearBars()
+        {
+            var (app, view, _) = MyViewTests.Dashboard();
+            Driver.Until(() => view.FindByName<BoxView>("bvLoi").BackgroundColor == Color.Red);
+            Driver.OnMain(() => { ((IButtonController)view.FindByName<Button>("btLoi")).SendClicked(); return true; });
+            Driver.Until(() => Driver.Top(app) is LoiPage);
+            Driver.OnMain(() => { Driver.Top(app).FindByName<ListView>("listview").NotifyRowTapped(0, cell: null); return true; });
+            Driver.Until(() => Driver.Top(app) is Bikr.RidePage);
+            var page = Driver.OnMain(() => Driver.Top(app));
+            var plot = Driver.OnMain(() => page.FindByName<OxyPlot.Xamarin.Forms.PlotView>("oxyplot"));
+            Driver.Until(() => plot.Model?.Series.OfType<OxyPlot.Series.LineSeries>().Any(l => l.Points.Count > 0) == true);
+
+            var chart = Driver.OnMain(() => page.FindByName<Microcharts.Forms.ChartView>("chartView"));
+            Driver.OnMain(() => { ((IButtonController)page.FindByName<Button>("bt3")).SendClicked(); return true; });
+            Driver.Until(() => chart.Chart?.Entries.Count() >= 28);
+            Driver.OnMain(() => { ((IButtonController)page.FindByName<Button>("bt4")).SendClicked(); return true; });
+            Driver.Until(() => chart.Chart?.Entries.Count() == 12);
+        }
     }
 }
