@@ -21,6 +21,8 @@ namespace SolarEye.Tests
 
         public Driver()
         {
+            // The client's blocking web calls and the in-process server share the thread pool.
+            ThreadPool.SetMinThreads(64, 64);
             var server = ApiServer.Program.Build(new[] { "--urls", "http://127.0.0.1:0" });
             server.StartAsync().GetAwaiter().GetResult();
             Store = (ApiServer.Store)server.Services.GetService(typeof(ApiServer.Store));
@@ -31,14 +33,23 @@ namespace SolarEye.Tests
             Environment.SetEnvironmentVariable("SOLAREYE_IMAGE_BASE", address);
             Environment.SetEnvironmentVariable("SOLAREYE_PUSH_BACKEND", address + "/");
             Directory.CreateDirectory(DataFolder);
+            Host.Output += line => { Recent.Enqueue(line); while (Recent.Count > 8) Recent.TryDequeue(out _); };
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
         }
 
         public static ApiServer.Store Store;
+        static readonly System.Collections.Concurrent.ConcurrentQueue<string> Recent = new();
 
         public static string SavedLogin => Path.Combine(DataFolder, "cahepass");
 
-        public static testxamarin.App Start() => testxamarin.Droid.MainActivity.Launch();
+        static testxamarin.App last;
+
+        /// Starts the app as the start program does; the last test's app goes to the background first, as it would on a device.
+        public static testxamarin.App Start()
+        {
+            if (last != null) OnMain(() => { Top(last).SendDisappearing(); last.SendSleep(); return true; });
+            return last = testxamarin.Droid.MainActivity.Launch();
+        }
 
         public static T OnMain<T>(Func<T> f)
         {
@@ -54,7 +65,7 @@ namespace SolarEye.Tests
             var end = DateTime.Now.AddSeconds(seconds);
             while (!OnMain(condition))
             {
-                Assert.True(DateTime.Now < end, "timed out");
+                Assert.True(DateTime.Now < end, "timed out; last output:\n" + string.Join("\n", Recent));
                 Thread.Sleep(50);
             }
         }

@@ -1,5 +1,8 @@
+using System.Collections.Concurrent;
 using System.Linq;
+using HeadlessHost;
 using testxamarin;
+using WebApi.Entities;
 using WpfApplication1.GetDataApi;
 using Xamarin.Forms;
 using Xunit;
@@ -9,15 +12,63 @@ namespace SolarEye.Tests
     [Collection("app")]
     public class MainPageTests
     {
-        [Fact]
-        public void TappingAProjectRowOpensItsPlantPage()
+        static (App app, Page page, ProjectSanLuongModel project) OpenPlant(int daysAgo = 0)
         {
             var (app, view, list) = MyViewTests.Dashboard();
+            Driver.OnMain(() => view.FindByName<DatePicker>("datepicker").Date = System.DateTime.Today.AddDays(-daysAgo));
             var project = Driver.OnMain(() => list.ItemsSource.Cast<ProjectSanLuongModel>().First());
-
             Driver.OnMain(() => { list.NotifyRowTapped(0, cell: null); return true; });
             Driver.Until(() => Driver.Top(app) is MainPage);
-            Assert.Equal(project.TenDuAn, Driver.OnMain(() => Driver.Top(app).FindByName<Button>("lbTenDuAn").Text));
+            return (app, Driver.OnMain(() => Driver.Top(app)), project);
+        }
+
+        [Fact]
+        public void PlantPageOpensWithTheDaysDeviceLogsAndWeather()
+        {
+            var (app, page, project) = OpenPlant();
+            Assert.Equal(project.TenDuAn, Driver.OnMain(() => page.FindByName<Button>("lbTenDuAn").Text));
+            Driver.Until(() => page.FindByName<ListView>("listview").ItemsSource is System.Collections.Generic.List<DeviceLog> rows && rows.Count > 0);
+            Driver.Until(() => page.FindByName<Label>("lbTemp").Text?.EndsWith("°C") == true);
+        }
+
+        [Fact]
+        public void SavingStringConfigurationPostsTheListedDevices()
+        {
+            // A past day ends on a morning block at the plant, when the strings carry current.
+            var (app, page, project) = OpenPlant(daysAgo: 1);
+            Driver.Until(() => page.FindByName<ListView>("listview").ItemsSource is System.Collections.Generic.List<DeviceLog> rows && rows.Count > 0);
+            var shown = new ConcurrentQueue<string>();
+            Host.Output += shown.Enqueue;
+            try
+            {
+                lock (Driver.Store.Lock) Driver.Store.Seed.thongsodaunoi.Clear();
+                Driver.OnMain(() => { ((IMenuItemController)page.ToolbarItems[0]).Activate(); return true; });
+                Driver.OnMain(() => { ((IMenuItemController)page.ToolbarItems[1]).Activate(); return true; });
+                Driver.Until(() => shown.Any(l => l.StartsWith("prompt:")));
+                while (Host.Dialogs.TryDequeue(out var d)) if (d.Text.StartsWith("prompt:")) d.Answer("YOUR_PIN");
+                Driver.Until(() => shown.Any(l => l.StartsWith("alert: system Message")));
+                lock (Driver.Store.Lock) Assert.NotEmpty(Driver.Store.Seed.thongsodaunoi);
+            }
+            finally { Host.Output -= shown.Enqueue; }
+        }
+
+        [Fact]
+        public void SavingWithAnotherChartTypeOnlyAsksForTheStringChart()
+        {
+            var (app, page, project) = OpenPlant();
+            var shown = new ConcurrentQueue<string>();
+            Host.Output += shown.Enqueue;
+            try
+            {
+                lock (Driver.Store.Lock) Driver.Store.Seed.thongsodaunoi.Clear();
+                Driver.OnMain(() => { page.FindByName<Picker>("pickerBieudo").SelectedIndex = 1; return true; });
+                Driver.OnMain(() => { ((IMenuItemController)page.ToolbarItems[0]).Activate(); return true; });
+                Driver.OnMain(() => { ((IMenuItemController)page.ToolbarItems[1]).Activate(); return true; });
+                Driver.Until(() => shown.Any(l => l.StartsWith("alert: system Message")));
+                Assert.DoesNotContain(shown, l => l.StartsWith("prompt:"));
+                lock (Driver.Store.Lock) Assert.Empty(Driver.Store.Seed.thongsodaunoi);
+            }
+            finally { Host.Output -= shown.Enqueue; }
         }
     }
 }
