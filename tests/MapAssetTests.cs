@@ -1,0 +1,87 @@
+using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Linq;
+using HeadlessHost;
+using testxamarin;
+using WpfApplication1.GetDataApi;
+using Xamarin.Forms;
+using Xamarin.Forms.Maps;
+using Xunit;
+
+namespace SolarEye.Tests
+{
+    [Collection("app")]
+    public class MapAssetTests
+    {
+        static void Click(Button b) =>
+            Driver.OnMain(() => { ((IButtonController)b).SendClicked(); return true; });
+
+        /// The dashboard button showing the given resource text.
+        static Button DashboardButton(Page page, string resource) =>
+            Driver.OnMain(() => SchedulesTests.All(page).OfType<Button>().First(b => b.Text == SchedulesTests.R(resource)));
+
+        [Fact]
+        public void PlantsMapShowsOnePinPerProject()
+        {
+            var (app, page, list) = MyViewTests.Dashboard();
+            Click(DashboardButton(page, "bando"));
+            Driver.Until(() => Driver.Top(app) is MapPage);
+            var map = Driver.OnMain(() => Driver.Top(app).FindByName<Map>("map"));
+            var pin = Driver.OnMain(() => map.Pins.Single());
+            Assert.Equal("Nha may DM Long An", pin.Label);
+            Assert.Equal(106.41, pin.Position.Longitude, 3);
+        }
+
+        [Fact]
+        public void AssetListShowsDevicesAndFilterToggles()
+        {
+            var (app, page, list) = MyViewTests.Dashboard();
+            // The device button's own text resource reads as null here, so it is found beside the map button.
+            Click(Driver.OnMain(() => (Button)((StackLayout)DashboardButton(page, "bando").Parent).Children[2]));
+            Driver.Until(() => Driver.Top(app) is AssetManagerment);
+            var assets = Driver.OnMain(() => Driver.Top(app));
+            Assert.Equal(8, Driver.OnMain(() => ((IEnumerable)assets.FindByName<ListView>("listview").ItemsSource).Cast<object>().Count()));
+            var frame = Driver.OnMain(() => assets.FindByName<Frame>("fAdvance"));
+            var toggle = Driver.OnMain(() => assets.FindByName<Button>("bAdvance"));
+            Click(toggle);
+            Assert.False(Driver.OnMain(() => frame.IsVisible));
+            Click(toggle);
+            Assert.True(Driver.OnMain(() => frame.IsVisible));
+            Assert.Equal("▲", Driver.OnMain(() => toggle.Text));
+        }
+
+        [Fact]
+        public void OnePlantsPinsAddRefuseEmptyAndDelete()
+        {
+            var (app, page, list) = MyViewTests.Dashboard();
+            var project = Driver.OnMain(() => list.ItemsSource.Cast<ProjectSanLuongModel>().Single());
+            var mapPage = Driver.OnMain(() => new MapPage(project));
+            Driver.OnMain(() => page.Navigation.PushAsync(mapPage));
+            var map = Driver.OnMain(() => mapPage.FindByName<Map>("map"));
+            Driver.Until(() => map.Pins.Count == 2);
+            int saved;
+            lock (Driver.Store.Lock) saved = Driver.Store.Pins.Count;
+
+            Driver.OnMain(() => { map.SendMapClicked(new Position(10.7, 106.42)); return true; });
+            var add = Driver.OnMain(() => mapPage.FindByName<Button>("btAdd"));
+            Click(add);
+            SchedulesTests.Answer("prompt", "");
+            Click(add);
+            SchedulesTests.Answer("prompt", "Inverter room");
+            Driver.Until(() => map.Pins.Count == 3 && map.Pins[2].Label == "Inverter room" && !add.IsVisible);
+            lock (Driver.Store.Lock)
+            {
+                Assert.Equal(saved + 1, Driver.Store.Pins.Count);
+                Assert.Equal("Inverter room", Driver.Store.Pins.Last().Label);
+            }
+
+            Driver.OnMain(() => map.Pins[2].SendMarkerClick());
+            var del = Driver.OnMain(() => mapPage.FindByName<Button>("btXoa"));
+            Assert.True(Driver.OnMain(() => del.IsVisible));
+            Click(del);
+            Driver.Until(() => map.Pins.Count == 2);
+            lock (Driver.Store.Lock) Assert.Equal(saved, Driver.Store.Pins.Count);
+        }
+    }
+}
