@@ -83,5 +83,25 @@ namespace SolarEye.Tests
             Driver.Until(() => map.Pins.Count == 2);
             lock (Driver.Store.Lock) Assert.Equal(saved, Driver.Store.Pins.Count);
         }
+
+        [Fact]
+        public void TappedPinOpensItsSolarAtlasAndDirections()
+        {
+            var (app, page, list) = MyViewTests.Dashboard();
+            Click(DashboardButton(page, "bando"));
+            Driver.Until(() => Driver.Top(app) is MapPage);
+            var mapPage = Driver.OnMain(() => Driver.Top(app));
+            var shown = new ConcurrentQueue<string>();
+            Host.Output += shown.Enqueue;
+            try
+            {
+                Driver.OnMain(() => mapPage.FindByName<Map>("map").Pins[0].SendMarkerClick());
+                Click(Driver.OnMain(() => mapPage.FindByName<Button>("btOpenAtlas")));
+                Click(Driver.OnMain(() => mapPage.FindByName<Button>("btOpenMap")));
+                Driver.Until(() => shown.Any(l => l == "open: https://globalsolaratlas.info/detail?s=10.695,106.41&m=site&c=10.695,106.41&pv=small,180,10,1"));
+                Driver.Until(() => shown.Any(l => l.StartsWith("open: https://www.google.com/maps/place/+10.695,106.41/@10.695,106.41")));
+            }
+            finally { Host.Output -= shown.Enqueue; }
+        }
     }
 }
