@@ -103,5 +103,25 @@ namespace SolarEye.Tests
             }
             finally { Host.Output -= shown.Enqueue; }
         }
+
+        [Fact]
+        public void ScanPageReportsTheCodeInAPicture()
+        {
+            var (app, page, list) = MyViewTests.Dashboard();
+            Click(Driver.OnMain(() => (Button)((StackLayout)DashboardButton(page, "bando").Parent).Children[2]));
+            Driver.Until(() => Driver.Top(app) is AssetManagerment);
+            Driver.OnMain(() => { ((IMenuItemController)Driver.Top(app).ToolbarItems[0]).Activate(); return true; });
+            Driver.Until(() => Driver.Top(app) is Sample.Forms.CustomContinuousScanPage);
+            var scanner = Driver.OnMain(() => SchedulesTests.All(Driver.Top(app)).OfType<ZXing.Net.Mobile.Forms.ZXingScannerView>().Single());
+            Driver.Until(() => scanner.IsScanning);
+
+            var bits = new ZXing.QrCode.QRCodeWriter().encode("INV1A0001", ZXing.BarcodeFormat.QR_CODE, 120, 120);
+            var picture = new SkiaSharp.SKBitmap(bits.Width, bits.Height);
+            for (int y = 0; y < bits.Height; y++)
+                for (int x = 0; x < bits.Width; x++)
+                    picture.SetPixel(x, y, bits[x, y] ? SkiaSharp.SKColors.Black : SkiaSharp.SKColors.White);
+            Assert.Equal("INV1A0001", Driver.OnMain(() => scanner.Scan(picture))?.Text);
+            SchedulesTests.Answer("alert: Scanned Barcode | INV1A0001", "OK");
+        }
     }
 }
