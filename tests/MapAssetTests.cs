@@ -17,6 +17,13 @@ namespace SolarEye.Tests
         static void Click(Button b) =>
             Driver.OnMain(() => { ((IButtonController)b).SendClicked(); return true; });
 
+        /// The dashboard, with no dialog left over from earlier tests.
+        static (App app, MyView page, ListView list) Dashboard()
+        {
+            Host.Dialogs.Clear();
+            return MyViewTests.Dashboard();
+        }
+
         /// The dashboard button showing the given resource text.
         static Button DashboardButton(Page page, string resource) =>
             Driver.OnMain(() => SchedulesTests.All(page).OfType<Button>().First(b => b.Text == SchedulesTests.R(resource)));
@@ -24,7 +31,7 @@ namespace SolarEye.Tests
         [Fact]
         public void PlantsMapShowsOnePinPerProject()
         {
-            var (app, page, list) = MyViewTests.Dashboard();
+            var (app, page, list) = Dashboard();
             Click(DashboardButton(page, "bando"));
             Driver.Until(() => Driver.Top(app) is MapPage);
             var map = Driver.OnMain(() => Driver.Top(app).FindByName<Map>("map"));
@@ -36,7 +43,7 @@ namespace SolarEye.Tests
         [Fact]
         public void AssetListShowsDevicesAndFilterToggles()
         {
-            var (app, page, list) = MyViewTests.Dashboard();
+            var (app, page, list) = Dashboard();
             // The device button's own text resource reads as null here, so it is found beside the map button.
             Click(Driver.OnMain(() => (Button)((StackLayout)DashboardButton(page, "bando").Parent).Children[2]));
             Driver.Until(() => Driver.Top(app) is AssetManagerment);
@@ -54,7 +61,7 @@ namespace SolarEye.Tests
         [Fact]
         public void OnePlantsPinsAddRefuseEmptyAndDelete()
         {
-            var (app, page, list) = MyViewTests.Dashboard();
+            var (app, page, list) = Dashboard();
             var project = Driver.OnMain(() => list.ItemsSource.Cast<ProjectSanLuongModel>().Single());
             var mapPage = Driver.OnMain(() => new MapPage(project));
             Driver.OnMain(() => page.Navigation.PushAsync(mapPage));
@@ -87,7 +94,7 @@ namespace SolarEye.Tests
         [Fact]
         public void TappedPinOpensItsSolarAtlasAndDirections()
         {
-            var (app, page, list) = MyViewTests.Dashboard();
+            var (app, page, list) = Dashboard();
             Click(DashboardButton(page, "bando"));
             Driver.Until(() => Driver.Top(app) is MapPage);
             var mapPage = Driver.OnMain(() => Driver.Top(app));
@@ -107,7 +114,7 @@ namespace SolarEye.Tests
         [Fact]
         public void ScanPageReportsTheCodeInAPicture()
         {
-            var (app, page, list) = MyViewTests.Dashboard();
+            var (app, page, list) = Dashboard();
             Click(Driver.OnMain(() => (Button)((StackLayout)DashboardButton(page, "bando").Parent).Children[2]));
             Driver.Until(() => Driver.Top(app) is AssetManagerment);
             Driver.OnMain(() => { ((IMenuItemController)Driver.Top(app).ToolbarItems[0]).Activate(); return true; });
