@@ -57,6 +57,18 @@ namespace SolarEye.Tests
             Driver.Until(() => chart.Chart?.Entries.Count() >= 28);
             Driver.OnMain(() => { ((IButtonController)page.FindByName<Button>("bt4")).SendClicked(); return true; });
             Driver.Until(() => chart.Chart?.Entries.Count() == 12);
+
+            // A property's switch, in the page's own row template, adds its line to the plot.
+            var property = Driver.OnMain(() => ((System.Collections.Generic.List<testxamarin.Entities.ThuocTinh>)page.FindByName<ListView>("listView").ItemsSource)
+                .First(t => !t.IsChecked && t.donvi?.Length > 0));
+            Driver.OnMain(() =>
+            {
+                var cell = (ViewCell)page.FindByName<ListView>("listView").ItemTemplate.CreateContent();
+                cell.BindingContext = property;
+                ((Grid)cell.View).Children.OfType<Switch>().Single().IsToggled = true;
+                return true;
+            });
+            Driver.Until(() => plot.Model.Series.Any(l => l.Title == property.NamePro));
         }
     }
 }
