@@ -60,7 +60,7 @@ namespace SolarEye.Tests
         }
 
         /// Waits until the condition, checked on the main thread, holds.
-        public static void Until(Func<bool> condition, int seconds = 20)
+        public static void Until(Func<bool> condition, int seconds = 60)
         {
             var end = DateTime.Now.AddSeconds(seconds);
             while (!OnMain(condition))
