@@ -29,6 +29,12 @@ namespace SolarEye.Tests
             Assert.Equal(project.TenDuAn, Driver.OnMain(() => page.FindByName<Button>("lbTenDuAn").Text));
             Driver.Until(() => page.FindByName<ListView>("listview").ItemsSource is System.Collections.Generic.List<DeviceLog> rows && rows.Count > 0);
             Driver.Until(() => page.FindByName<Label>("lbTemp").Text?.EndsWith("°C") == true);
+
+            var chart = Driver.OnMain(() => page.FindByName<Microcharts.Forms.ChartView>("chartView"));
+            Driver.OnMain(() => { ((IButtonController)page.FindByName<Button>("bt3")).SendClicked(); return true; });
+            Driver.Until(() => chart.Chart?.Entries.Count() >= 28);
+            Driver.OnMain(() => { ((IButtonController)page.FindByName<Button>("bt4")).SendClicked(); return true; });
+            Driver.Until(() => chart.Chart?.Entries.Count() == 12);
         }
 
         [Fact]
