@@ -44,10 +44,11 @@ namespace SolarEye.Tests
 
         static testxamarin.App last;
 
-        /// Starts the app as the start program does; the last test's app goes to the background first, as it would on a device.
+        /// Starts the app as the start program does; the last test's app goes to the background first, as it would on a device, and its unanswered dialogs go with it.
         public static testxamarin.App Start()
         {
             if (last != null) OnMain(() => { Top(last).SendDisappearing(); last.SendSleep(); return true; });
+            Host.Dialogs.Clear();
             return last = testxamarin.Droid.MainActivity.Launch();
         }
 

@@ -17,13 +17,6 @@ namespace SolarEye.Tests
         static void Click(Button b) =>
             Driver.OnMain(() => { ((IButtonController)b).SendClicked(); return true; });
 
-        /// The dashboard, with no dialog left over from earlier tests.
-        static (App app, MyView page, ListView list) Dashboard()
-        {
-            Host.Dialogs.Clear();
-            return MyViewTests.Dashboard();
-        }
-
         /// The dashboard button showing the given resource text.
         static Button DashboardButton(Page page, string resource) =>
             Driver.OnMain(() => SchedulesTests.All(page).OfType<Button>().First(b => b.Text == SchedulesTests.R(resource)));
@@ -31,7 +24,7 @@ namespace SolarEye.Tests
         [Fact]
         public void PlantsMapShowsOnePinPerProject()
         {
-            var (app, page, list) = Dashboard();
+            var (app, page, list) = MyViewTests.Dashboard();
             Click(DashboardButton(page, "bando"));
             Driver.Until(() => Driver.Top(app) is MapPage);
             var map = Driver.OnMain(() => Driver.Top(app).FindByName<Map>("map"));
@@ -43,7 +36,7 @@ namespace SolarEye.Tests
         [Fact]
         public void AssetListShowsDevicesAndFilterToggles()
         {
-            var (app, page, list) = Dashboard();
+            var (app, page, list) = MyViewTests.Dashboard();
             // The device button's own text resource reads as null here, so it is found beside the map button.
             Click(Driver.OnMain(() => (Button)((StackLayout)DashboardButton(page, "bando").Parent).Children[2]));
             Driver.Until(() => Driver.Top(app) is AssetManagerment);
@@ -61,7 +54,7 @@ namespace SolarEye.Tests
         [Fact]
         public void OnePlantsPinsAddRefuseEmptyAndDelete()
         {
-            var (app, page, list) = Dashboard();
+            var (app, page, list) = MyViewTests.Dashboard();
             var project = Driver.OnMain(() => list.ItemsSource.Cast<ProjectSanLuongModel>().Single());
             var mapPage = Driver.OnMain(() => new MapPage(project));
             Driver.OnMain(() => page.Navigation.PushAsync(mapPage));
@@ -94,7 +87,7 @@ namespace SolarEye.Tests
         [Fact]
         public void TappedPinOpensItsSolarAtlasAndDirections()
         {
-            var (app, page, list) = Dashboard();
+            var (app, page, list) = MyViewTests.Dashboard();
             Click(DashboardButton(page, "bando"));
             Driver.Until(() => Driver.Top(app) is MapPage);
             var mapPage = Driver.OnMain(() => Driver.Top(app));
@@ -114,7 +107,7 @@ namespace SolarEye.Tests
         [Fact]
         public void ScanPageReportsTheCodeInAPicture()
         {
-            var (app, page, list) = Dashboard();
+            var (app, page, list) = MyViewTests.Dashboard();
             Click(Driver.OnMain(() => (Button)((StackLayout)DashboardButton(page, "bando").Parent).Children[2]));
             Driver.Until(() => Driver.Top(app) is AssetManagerment);
             Driver.OnMain(() => { ((IMenuItemController)Driver.Top(app).ToolbarItems[0]).Activate(); return true; });

@@ -17,12 +17,7 @@ namespace SolarEye.Tests
         /// Logs in as nguyenvana (project DA001), waits for the dashboard and taps its button with the given text.
         internal static App FromDashboard(string buttonText)
         {
-            File.WriteAllText(Driver.SavedLogin, "[\"nguyenvana\",\"solar2024\"]");
-            var app = Driver.Start();
-            Driver.Until(() => Driver.Top(app) is MyView);
-            // the plants' totals are shown once their list is loaded, which the buttons hand on
-            var total = Driver.OnMain(() => Driver.Top(app).FindByName<Label>("lbSoDuAn"));
-            Driver.Until(() => !string.IsNullOrEmpty(total.Text));
+            var (app, _, _) = MyViewTests.Dashboard();
             Driver.OnMain(() => { ((IButtonController)All(Driver.Top(app)).OfType<Button>().First(b => b.Text == buttonText)).SendClicked(); return true; });
             return app;
         }
