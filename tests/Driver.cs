@@ -71,6 +71,14 @@ namespace SolarEye.Tests
             }
         }
 
+        /// What the platform reports when the user opens a picker and closes it again.
+        public static void OpenAndClose(VisualElement picker) => OnMain(() =>
+        {
+            picker.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+            picker.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+            return true;
+        });
+
         public static Page Top(Application app) => ((NavigationPage)app.MainPage).CurrentPage;
     }
 }

@@ -26,13 +26,8 @@ namespace SolarEye.Tests
             Driver.Until(() => Rows(page).Cast<BangMaLoi>().Any(r => r.TenLoiTT == "Isolation fault"));
 
             var picker = Driver.OnMain(() => page.FindByName<Picker>("pickerBieudo"));
-            Driver.OnMain(() =>
-            {
-                picker.SelectedIndex = 1;
-                picker.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
-                picker.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
-                return true;
-            });
+            Driver.OnMain(() => picker.SelectedIndex = 1);
+            Driver.OpenAndClose(picker);
             Assert.All(Rows(page).Cast<BangMaLoi>(), r => Assert.Equal("DA001", r.project.IdProjectString));
 
             Driver.OnMain(() => { page.FindByName<ListView>("listview").NotifyRowTapped(0, cell: null); return true; });
@@ -51,6 +46,12 @@ namespace SolarEye.Tests
             var page = Driver.OnMain(() => Driver.Top(app));
             var plot = Driver.OnMain(() => page.FindByName<OxyPlot.Xamarin.Forms.PlotView>("oxyplot"));
             Driver.Until(() => plot.Model?.Series.OfType<OxyPlot.Series.LineSeries>().Any(l => l.Points.Count > 0) == true);
+
+            // The inverter's picture, fetched through GetImageStream, is what its canvas paints.
+            var canvas = Driver.OnMain(() => page.FindByName<SkiaSharp.Views.Forms.SKCanvasView>("canvasView"));
+            byte alpha = 0;
+            canvas.PaintSurface += (s, e) => { using var shot = e.Surface.Snapshot(); using var pixels = SkiaSharp.SKBitmap.FromImage(shot); alpha = pixels.GetPixel(10, 10).Alpha; };
+            Driver.Until(() => { canvas.InvalidateSurface(); return alpha == 255; });
 
             var chart = Driver.OnMain(() => page.FindByName<Microcharts.Forms.ChartView>("chartView"));
             Driver.OnMain(() => { ((IButtonController)page.FindByName<Button>("bt3")).SendClicked(); return true; });

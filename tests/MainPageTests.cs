@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using HeadlessHost;
 using testxamarin;
@@ -75,6 +76,55 @@ namespace SolarEye.Tests
                 lock (Driver.Store.Lock) Assert.Empty(Driver.Store.Seed.thongsodaunoi);
             }
             finally { Host.Output -= shown.Enqueue; }
+        }
+
+        [Fact]
+        public void ChartPickerSwitchesTheQuantityAndTappingThePlotMarksATime()
+        {
+            var (app, page, project) = OpenPlant(daysAgo: 1);
+            var list = Driver.OnMain(() => page.FindByName<ListView>("listview"));
+            Driver.Until(() => list.ItemsSource is List<DeviceLog> rows && rows.Count > 0);
+            var picker = Driver.OnMain(() => page.FindByName<Picker>("pickerBieudo"));
+            Driver.OnMain(() => picker.SelectedIndex = 2);
+            Driver.OpenAndClose(picker);
+            Assert.All(Driver.OnMain(() => (List<DeviceLog>)list.ItemsSource), r => Assert.Same(r.BieuDoVdc, r.BieuDoChart));
+
+            var plot = Driver.OnMain(() => page.FindByName<OxyPlot.Xamarin.Forms.PlotView>("oxyplot"));
+            var touch = Driver.OnMain(() => ((Grid)plot.Parent).Effects.OfType<TouchTracking.TouchEffect>().Single());
+            Driver.OnMain(() =>
+            {
+                var x = plot.Model.Axes[0].Transform(10);
+                touch.OnTouchAction(plot.Parent, new TouchTracking.TouchActionEventArgs(TouchTracking.TouchActionType.Released, new Point(x, 50)));
+                return true;
+            });
+            Assert.StartsWith("H=10:", Driver.OnMain(() => page.FindByName<Label>("lbH").Text));
+            Assert.All(Driver.OnMain(() => (List<DeviceLog>)list.ItemsSource), r => Assert.Equal(10, r.Datetime.Value.Hour));
+            Assert.Contains(Driver.OnMain(() => plot.Model.Series.ToList()), s => (string)s.Tag == "linexoa");
+        }
+
+        [Fact]
+        public void PlantPageButtonsOpenTheOtherPages()
+        {
+            var (app, page, project) = OpenPlant();
+            var list = Driver.OnMain(() => page.FindByName<ListView>("listview"));
+            Driver.Until(() => list.ItemsSource is List<DeviceLog> rows && rows.Count > 0);
+            void Opens<T>(System.Action open)
+            {
+                Driver.OnMain(() => { open(); return true; });
+                Driver.Until(() => Driver.Top(app) is T);
+                Driver.OnMain(() => page.Navigation.PopAsync());
+                Driver.Until(() => Driver.Top(app) == page);
+            }
+            Button ByText(string resource) => SchedulesTests.All(page).OfType<Button>().First(b => b.Text == SchedulesTests.R(resource));
+            Opens<LoiPage>(() => ((IButtonController)ByText("loi")).SendClicked());
+            Opens<ViewLichCatGiam>(() => ((IButtonController)ByText("lichcatgiam")).SendClicked());
+            Opens<MapPage>(() => ((IButtonController)ByText("bando")).SendClicked());
+            Opens<MyPage>(() =>
+            {
+                ((IMenuItemController)page.ToolbarItems[0]).Activate();
+                ((IMenuItemController)page.ToolbarItems[2]).Activate();
+            });
+            Opens<Bikr.RidePage>(() => list.NotifyRowTapped(0, cell: null));
         }
     }
 }

@@ -34,14 +34,27 @@ namespace SolarEye.Tests
         }
 
         [Fact]
-        public void AssetListShowsDevicesAndFilterToggles()
+        public void AssetListShowsDevicesDeletesNoScheduleAndFilterToggles()
         {
             var (app, page, list) = MyViewTests.Dashboard();
-            // The device button's own text resource reads as null here, so it is found beside the map button.
-            Click(Driver.OnMain(() => (Button)((StackLayout)DashboardButton(page, "bando").Parent).Children[2]));
+            Click(DashboardButton(page, "qlthietbi"));
             Driver.Until(() => Driver.Top(app) is AssetManagerment);
             var assets = Driver.OnMain(() => Driver.Top(app));
-            Assert.Equal(8, Driver.OnMain(() => ((IEnumerable)assets.FindByName<ListView>("listview").ItemsSource).Cast<object>().Count()));
+            var listview = Driver.OnMain(() => assets.FindByName<ListView>("listview"));
+            var rows = Driver.OnMain(() => ((IEnumerable)listview.ItemsSource).Cast<object>().ToList());
+            Assert.Equal(8, rows.Count);
+
+            // Delete, as the code has it, removes only schedule rows: an asset row's delete removes no schedule.
+            int schedules;
+            lock (Driver.Store.Lock) schedules = Driver.Store.Seed.lichcatgiam.Count;
+            Driver.OnMain(() =>
+            {
+                var cell = (ViewCell)listview.ItemTemplate.CreateContent();
+                cell.BindingContext = rows[0];
+                ((IMenuItemController)cell.ContextActions.Single()).Activate();
+                return true;
+            });
+            lock (Driver.Store.Lock) Assert.Equal(schedules, Driver.Store.Seed.lichcatgiam.Count);
             var frame = Driver.OnMain(() => assets.FindByName<Frame>("fAdvance"));
             var toggle = Driver.OnMain(() => assets.FindByName<Button>("bAdvance"));
             Click(toggle);
@@ -108,7 +121,7 @@ namespace SolarEye.Tests
         public void ScanPageReportsTheCodeInAPicture()
         {
             var (app, page, list) = MyViewTests.Dashboard();
-            Click(Driver.OnMain(() => (Button)((StackLayout)DashboardButton(page, "bando").Parent).Children[2]));
+            Click(DashboardButton(page, "qlthietbi"));
             Driver.Until(() => Driver.Top(app) is AssetManagerment);
             Driver.OnMain(() => { ((IMenuItemController)Driver.Top(app).ToolbarItems[0]).Activate(); return true; });
             Driver.Until(() => Driver.Top(app) is Sample.Forms.CustomContinuousScanPage);

@@ -38,6 +38,9 @@ namespace SolarEye.Tests
             Assert.Equal("DA001", row.IdProjectString);
             Driver.Until(() => row["TextF2"] is string text && text.Contains("Grid over voltage"));
             Assert.Equal(Driver.Store.Projects[0].CongXuatPin.Value.ToString("N0"), Driver.OnMain(() => page.FindByName<Label>("lbSoDuAn").Text));
+            // The solar atlas gives the month's total; the row keeps its daily mean, a few kWh per kWp in the south.
+            Driver.Until(() => row.BucXaH != 4);
+            Assert.InRange(row.BucXaH, 3, 6);
         }
 
         [Fact]
@@ -57,13 +60,8 @@ namespace SolarEye.Tests
             var month = Driver.OnMain(() => page.FindByName<Label>("lbP").Text);
             Assert.True(Driver.OnMain(() => chart.Chart.Entries.Count(e => e.Value > 0.01)) > 0);
 
-            Driver.OnMain(() =>
-            {
-                picker.Date = new DateTime(2026, 2, 1);
-                picker.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
-                picker.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
-                return true;
-            });
+            Driver.OnMain(() => picker.Date = new DateTime(2026, 2, 1));
+            Driver.OpenAndClose(picker);
             Driver.Until(() => chart.Chart.Entries.Count() == 28 && page.FindByName<Label>("lbP").Text != month);
         }
 

@@ -57,7 +57,7 @@ public static class EndpointsServices
             return Results.Json(new { lat, lon, timezone = "Etc/GMT" + (zone >= 0 ? "-" : "+") + Math.Abs(zone), timezone_offset = zone * 3600, current = Hour(t), hourly });
         });
 
-        // ---- solar atlas: per month the mean daily kWh/kWp and its 24 hourly Wh/kWp at loc=lat,lon ----
+        // ---- solar atlas: per month the total kWh/kWp and its mean day's 24 hourly Wh/kWp at loc=lat,lon ----
         app.MapMethods("/data/pvcalc", new[] { "GET", "POST" }, (string loc) =>
         {
             var a = loc.Split(',');
@@ -75,7 +75,7 @@ public static class EndpointsServices
                         h[t.Hour] += Solar.Irr(lat, lon, t) * 1000 * 0.82 * 0.975 / 12 / n;
                     }
                 hourly.Add(h.Select(x => Math.Round(x, 1)).ToArray());
-                monthly.Add(Math.Round(h.Sum() / 1000, 2));
+                monthly.Add(Math.Round(h.Sum() * n / 1000, 2));
             }
             return Results.Json(new Dictionary<string, object>
             {
