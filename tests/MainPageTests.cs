@@ -24,12 +24,22 @@ namespace SolarEye.Tests
         }
 
         [Fact]
-        public void PlantPageOpensWithTheDaysDeviceLogsAndWeather()
+        public void PlantPageOpensWithTheDaysLogsMeterAndWeatherAndItsViewsReload()
         {
             var (app, page, project) = OpenPlant();
             Assert.Equal(project.TenDuAn, Driver.OnMain(() => page.FindByName<Button>("lbTenDuAn").Text));
-            Driver.Until(() => page.FindByName<ListView>("listview").ItemsSource is System.Collections.Generic.List<DeviceLog> rows && rows.Count > 0);
+            Driver.Until(() => page.FindByName<ListView>("listview").ItemsSource is List<DeviceLog> rows && rows.Count > 0);
             Driver.Until(() => page.FindByName<Label>("lbTemp").Text?.EndsWith("°C") == true);
+            // The meter's readings become the grid power curve.
+            Driver.Until(() => page.FindByName<OxyPlot.Xamarin.Forms.PlotView>("oxyplot").Model?.Series.OfType<OxyPlot.Series.AreaSeries>()
+                .Any(s => s.Title == SchedulesTests.R("congsuatluoi") && s.Points.Count > 0) == true);
+
+            // Day view: another date reloads that day's logs.
+            var datepicker = Driver.OnMain(() => page.FindByName<DatePicker>("datepicker"));
+            var day = System.DateTime.Today.AddDays(-2);
+            Driver.OnMain(() => datepicker.Date = day);
+            Driver.OpenAndClose(datepicker);
+            Driver.Until(() => page.FindByName<ListView>("listview").ItemsSource is List<DeviceLog> rows && rows.Count > 0 && rows.All(r => r.Datetime.Value.Date == day));
 
             var chart = Driver.OnMain(() => page.FindByName<Microcharts.Forms.ChartView>("chartView"));
             Driver.OnMain(() => { ((IButtonController)page.FindByName<Button>("bt3")).SendClicked(); return true; });
@@ -43,7 +53,7 @@ namespace SolarEye.Tests
         {
             // A past day ends on a morning block at the plant, when the strings carry current.
             var (app, page, project) = OpenPlant(daysAgo: 1);
-            Driver.Until(() => page.FindByName<ListView>("listview").ItemsSource is System.Collections.Generic.List<DeviceLog> rows && rows.Count > 0);
+            Driver.Until(() => page.FindByName<ListView>("listview").ItemsSource is List<DeviceLog> rows && rows.Count > 0);
             var shown = new ConcurrentQueue<string>();
             Host.Output += shown.Enqueue;
             try

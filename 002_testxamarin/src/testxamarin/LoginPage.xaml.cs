@@ -21,7 +21,9 @@ namespace testxamarin
                 {
                    
                     List<String> arrr = JsonConvert.DeserializeObject<List<String>>(File.ReadAllText(FileName));
-                    Login(arrr[0], arrr[1]);
+                    // Runs once the app has shown this page, so a fast answer cannot push before the page is in its NavigationPage.
+                    String email = arrr[0], passs = arrr[1];
+                    Device.BeginInvokeOnMainThread(() => Login(email, passs));
                 }
                 catch (Exception ex)
                 {
