@@ -71,6 +71,10 @@ namespace SolarEye.Tests
             }
         }
 
+        public static void Click(Button button) => OnMain(() => { ((IButtonController)button).SendClicked(); return true; });
+
+        public static void Click(Page page, string name) => Click(OnMain(() => page.FindByName<Button>(name)));
+
         /// What the platform reports when the user opens a picker and closes it again.
         public static void OpenAndClose(VisualElement picker) => OnMain(() =>
         {

@@ -10,19 +10,25 @@ namespace SolarEye.Tests
     [Collection("app")]
     public class FaultsTests
     {
+        /// Opens the faults page from the dashboard once the plant's ongoing fault shows.
+        static (App app, Page page) OpenFaults()
+        {
+            var (app, view, _) = MyViewTests.Dashboard();
+            Driver.Until(() => view.FindByName<BoxView>("bvLoi").BackgroundColor == Color.Red);
+            Driver.Click(view, "btLoi");
+            Driver.Until(() => Driver.Top(app) is LoiPage);
+            return (app, Driver.OnMain(() => Driver.Top(app)));
+        }
+
         static IList Rows(Page p) => Driver.OnMain(() => p.FindByName<ListView>("listview").ItemsSource?.Cast<object>().ToList() ?? new());
 
         [Fact]
         public void FaultsListCurrentAndHistoryFilterByProjectAndOpenTheDevicePage()
         {
-            var (app, view, _) = MyViewTests.Dashboard();
-            Driver.Until(() => view.FindByName<BoxView>("bvLoi").BackgroundColor == Color.Red);
-            Driver.OnMain(() => { ((IButtonController)view.FindByName<Button>("btLoi")).SendClicked(); return true; });
-            Driver.Until(() => Driver.Top(app) is LoiPage);
-            var page = Driver.OnMain(() => Driver.Top(app));
+            var (app, page) = OpenFaults();
             Assert.Contains(Rows(page).Cast<BangMaLoi>(), r => r.TenLoiTT == "Grid over voltage");
 
-            Driver.OnMain(() => { ((IButtonController)page.FindByName<Button>("bt2")).SendClicked(); return true; });
+            Driver.Click(page, "bt2");
             Driver.Until(() => Rows(page).Cast<BangMaLoi>().Any(r => r.TenLoiTT == "Isolation fault"));
 
             var picker = Driver.OnMain(() => page.FindByName<Picker>("pickerBieudo"));
@@ -37,11 +43,8 @@ namespace SolarEye.Tests
         [Fact]
         public void DevicePagePlotsTheDayAndDrawsMonthAndYearBars()
         {
-            var (app, view, _) = MyViewTests.Dashboard();
-            Driver.Until(() => view.FindByName<BoxView>("bvLoi").BackgroundColor == Color.Red);
-            Driver.OnMain(() => { ((IButtonController)view.FindByName<Button>("btLoi")).SendClicked(); return true; });
-            Driver.Until(() => Driver.Top(app) is LoiPage);
-            Driver.OnMain(() => { Driver.Top(app).FindByName<ListView>("listview").NotifyRowTapped(0, cell: null); return true; });
+            var (app, faults) = OpenFaults();
+            Driver.OnMain(() => { faults.FindByName<ListView>("listview").NotifyRowTapped(0, cell: null); return true; });
             Driver.Until(() => Driver.Top(app) is Bikr.RidePage);
             var page = Driver.OnMain(() => Driver.Top(app));
             var plot = Driver.OnMain(() => page.FindByName<OxyPlot.Xamarin.Forms.PlotView>("oxyplot"));
@@ -54,9 +57,9 @@ namespace SolarEye.Tests
             Driver.Until(() => { canvas.InvalidateSurface(); return alpha == 255; });
 
             var chart = Driver.OnMain(() => page.FindByName<Microcharts.Forms.ChartView>("chartView"));
-            Driver.OnMain(() => { ((IButtonController)page.FindByName<Button>("bt3")).SendClicked(); return true; });
+            Driver.Click(page, "bt3");
             Driver.Until(() => chart.Chart?.Entries.Count() >= 28);
-            Driver.OnMain(() => { ((IButtonController)page.FindByName<Button>("bt4")).SendClicked(); return true; });
+            Driver.Click(page, "bt4");
             Driver.Until(() => chart.Chart?.Entries.Count() == 12);
 
             // A property's switch, in the page's own row template, adds its line to the plot.

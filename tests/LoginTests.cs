@@ -19,7 +19,7 @@ namespace SolarEye.Tests
                 var page = Driver.Top(app);
                 page.FindByName<Entry>("Email").Text = user;
                 page.FindByName<Entry>("Password").Text = pass;
-                ((IButtonController)page.FindByName<Button>("btlogin")).SendClicked();
+                Driver.Click(page, "btlogin");
                 return true;
             });
             return app;

@@ -42,9 +42,9 @@ namespace SolarEye.Tests
             Driver.Until(() => page.FindByName<ListView>("listview").ItemsSource is List<DeviceLog> rows && rows.Count > 0 && rows.All(r => r.Datetime.Value.Date == day));
 
             var chart = Driver.OnMain(() => page.FindByName<Microcharts.Forms.ChartView>("chartView"));
-            Driver.OnMain(() => { ((IButtonController)page.FindByName<Button>("bt3")).SendClicked(); return true; });
+            Driver.Click(page, "bt3");
             Driver.Until(() => chart.Chart?.Entries.Count() >= 28);
-            Driver.OnMain(() => { ((IButtonController)page.FindByName<Button>("bt4")).SendClicked(); return true; });
+            Driver.Click(page, "bt4");
             Driver.Until(() => chart.Chart?.Entries.Count() == 12);
         }
 
@@ -125,10 +125,10 @@ namespace SolarEye.Tests
                 Driver.OnMain(() => page.Navigation.PopAsync());
                 Driver.Until(() => Driver.Top(app) == page);
             }
-            Button ByText(string resource) => SchedulesTests.All(page).OfType<Button>().First(b => b.Text == SchedulesTests.R(resource));
-            Opens<LoiPage>(() => ((IButtonController)ByText("loi")).SendClicked());
-            Opens<ViewLichCatGiam>(() => ((IButtonController)ByText("lichcatgiam")).SendClicked());
-            Opens<MapPage>(() => ((IButtonController)ByText("bando")).SendClicked());
+            void Tap(string resource) => Driver.Click(SchedulesTests.ButtonShowing(page, SchedulesTests.R(resource)));
+            Opens<LoiPage>(() => Tap("loi"));
+            Opens<ViewLichCatGiam>(() => Tap("lichcatgiam"));
+            Opens<MapPage>(() => Tap("bando"));
             Opens<MyPage>(() =>
             {
                 ((IMenuItemController)page.ToolbarItems[0]).Activate();

@@ -14,18 +14,15 @@ namespace SolarEye.Tests
     [Collection("app")]
     public class MapAssetTests
     {
-        static void Click(Button b) =>
-            Driver.OnMain(() => { ((IButtonController)b).SendClicked(); return true; });
-
         /// The dashboard button showing the given resource text.
         static Button DashboardButton(Page page, string resource) =>
-            Driver.OnMain(() => SchedulesTests.All(page).OfType<Button>().First(b => b.Text == SchedulesTests.R(resource)));
+            Driver.OnMain(() => SchedulesTests.ButtonShowing(page, SchedulesTests.R(resource)));
 
         [Fact]
         public void PlantsMapShowsOnePinPerProject()
         {
             var (app, page, list) = MyViewTests.Dashboard();
-            Click(DashboardButton(page, "bando"));
+            Driver.Click(DashboardButton(page, "bando"));
             Driver.Until(() => Driver.Top(app) is MapPage);
             var map = Driver.OnMain(() => Driver.Top(app).FindByName<Map>("map"));
             var pin = Driver.OnMain(() => map.Pins.Single());
@@ -37,7 +34,7 @@ namespace SolarEye.Tests
         public void AssetListShowsDevicesDeletesNoScheduleAndFilterToggles()
         {
             var (app, page, list) = MyViewTests.Dashboard();
-            Click(DashboardButton(page, "qlthietbi"));
+            Driver.Click(DashboardButton(page, "qlthietbi"));
             Driver.Until(() => Driver.Top(app) is AssetManagerment);
             var assets = Driver.OnMain(() => Driver.Top(app));
             var listview = Driver.OnMain(() => assets.FindByName<ListView>("listview"));
@@ -57,9 +54,9 @@ namespace SolarEye.Tests
             lock (Driver.Store.Lock) Assert.Equal(schedules, Driver.Store.Seed.lichcatgiam.Count);
             var frame = Driver.OnMain(() => assets.FindByName<Frame>("fAdvance"));
             var toggle = Driver.OnMain(() => assets.FindByName<Button>("bAdvance"));
-            Click(toggle);
+            Driver.Click(toggle);
             Assert.False(Driver.OnMain(() => frame.IsVisible));
-            Click(toggle);
+            Driver.Click(toggle);
             Assert.True(Driver.OnMain(() => frame.IsVisible));
             Assert.Equal("▲", Driver.OnMain(() => toggle.Text));
         }
@@ -78,9 +75,9 @@ namespace SolarEye.Tests
 
             Driver.OnMain(() => { map.SendMapClicked(new Position(10.7, 106.42)); return true; });
             var add = Driver.OnMain(() => mapPage.FindByName<Button>("btAdd"));
-            Click(add);
+            Driver.Click(add);
             SchedulesTests.Answer("prompt", "");
-            Click(add);
+            Driver.Click(add);
             SchedulesTests.Answer("prompt", "Inverter room");
             Driver.Until(() => map.Pins.Count == 3 && map.Pins[2].Label == "Inverter room" && !add.IsVisible);
             lock (Driver.Store.Lock)
@@ -92,7 +89,7 @@ namespace SolarEye.Tests
             Driver.OnMain(() => map.Pins[2].SendMarkerClick());
             var del = Driver.OnMain(() => mapPage.FindByName<Button>("btXoa"));
             Assert.True(Driver.OnMain(() => del.IsVisible));
-            Click(del);
+            Driver.Click(del);
             Driver.Until(() => map.Pins.Count == 2);
             lock (Driver.Store.Lock) Assert.Equal(saved, Driver.Store.Pins.Count);
         }
@@ -101,7 +98,7 @@ namespace SolarEye.Tests
         public void TappedPinOpensItsSolarAtlasAndDirections()
         {
             var (app, page, list) = MyViewTests.Dashboard();
-            Click(DashboardButton(page, "bando"));
+            Driver.Click(DashboardButton(page, "bando"));
             Driver.Until(() => Driver.Top(app) is MapPage);
             var mapPage = Driver.OnMain(() => Driver.Top(app));
             var shown = new ConcurrentQueue<string>();
@@ -109,8 +106,8 @@ namespace SolarEye.Tests
             try
             {
                 Driver.OnMain(() => mapPage.FindByName<Map>("map").Pins[0].SendMarkerClick());
-                Click(Driver.OnMain(() => mapPage.FindByName<Button>("btOpenAtlas")));
-                Click(Driver.OnMain(() => mapPage.FindByName<Button>("btOpenMap")));
+                Driver.Click(mapPage, "btOpenAtlas");
+                Driver.Click(mapPage, "btOpenMap");
                 Driver.Until(() => shown.Any(l => l == "open: https://globalsolaratlas.info/detail?s=10.695,106.41&m=site&c=10.695,106.41&pv=small,180,10,1"));
                 Driver.Until(() => shown.Any(l => l.StartsWith("open: https://www.google.com/maps/place/+10.695,106.41/@10.695,106.41")));
             }
@@ -121,7 +118,7 @@ namespace SolarEye.Tests
         public void ScanPageReportsTheCodeInAPicture()
         {
             var (app, page, list) = MyViewTests.Dashboard();
-            Click(DashboardButton(page, "qlthietbi"));
+            Driver.Click(DashboardButton(page, "qlthietbi"));
             Driver.Until(() => Driver.Top(app) is AssetManagerment);
             Driver.OnMain(() => { ((IMenuItemController)Driver.Top(app).ToolbarItems[0]).Activate(); return true; });
             Driver.Until(() => Driver.Top(app) is Sample.Forms.CustomContinuousScanPage);

@@ -27,9 +27,6 @@ namespace SolarEye.Tests
             return (app, page, list);
         }
 
-        static void Click(Page page, string name) =>
-            Driver.OnMain(() => { ((IButtonController)page.FindByName<Button>(name)).SendClicked(); return true; });
-
         [Fact]
         public void DayDashboardMergesYieldLiveValuesAndFaults()
         {
@@ -53,7 +50,7 @@ namespace SolarEye.Tests
             Driver.OnMain(() => picker.Date = DateTime.Today.AddDays(-2));
             Driver.Until(() => list.ItemsSource.Cast<ProjectSanLuongModel>().Single().SanLuong != today);
 
-            Click(page, "bt2");
+            Driver.Click(page, "bt2");
             var chart = Driver.OnMain(() => page.FindByName<Microcharts.Forms.ChartView>("chartView"));
             var days = DateTime.DaysInMonth(DateTime.Today.Year, DateTime.Today.Month);
             Driver.Until(() => chart.Chart.Entries.Count() == days && page.FindByName<Label>("lbP").Text?.Contains("kWh") == true);
@@ -69,11 +66,11 @@ namespace SolarEye.Tests
         public void InverterButtonsShowEachGroupsEfficiencyFigures()
         {
             var (app, page, list) = Dashboard();
-            Click(page, "bt3");
+            Driver.Click(page, "bt3");
             Driver.Until(() => list.ItemsSource is System.Collections.Generic.List<WebApi.Entities.DataHienHanh> rows && rows.Count > 0);
             foreach (var i in new[] { 2, 5, 1 })
             {
-                Click(page, "btIn" + i);
+                Driver.Click(page, "btIn" + i);
                 Driver.Until(() => page.FindByName<Button>("btIn" + i).BackgroundColor == Color.LightBlue
                     && list.ItemsSource is System.Collections.Generic.List<WebApi.Entities.DataHienHanh> rows && rows.Count > 0);
             }

@@ -18,7 +18,7 @@ namespace SolarEye.Tests
         internal static App FromDashboard(string buttonText)
         {
             var (app, _, _) = MyViewTests.Dashboard();
-            Driver.OnMain(() => { ((IButtonController)All(Driver.Top(app)).OfType<Button>().First(b => b.Text == buttonText)).SendClicked(); return true; });
+            Driver.Click(Driver.OnMain(() => ButtonShowing(Driver.Top(app), buttonText)));
             return app;
         }
 
@@ -28,6 +28,8 @@ namespace SolarEye.Tests
 
         internal static IEnumerable<Element> All(Element e) =>
             new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(All));
+
+        internal static Button ButtonShowing(Element e, string text) => All(e).OfType<Button>().First(b => b.Text == text);
 
         /// Answers the next dialog, whose text must contain the given words.
         internal static void Answer(string contains, string answer)
@@ -63,7 +65,7 @@ namespace SolarEye.Tests
             Driver.Until(() => Rows(list).Any(l => l.Id == 2));
             Assert.All(Driver.OnMain(() => Rows(list)), l => Assert.Equal(DateTime.Today, l.ThoiGianBatDau.Value.Date));
 
-            Driver.OnMain(() => { ((IButtonController)page.FindByName<Button>("bt2")).SendClicked(); return true; });
+            Driver.Click(page, "bt2");
             Driver.Until(() => Rows(list).Any(l => l.Id == 1));
             // yesterday 2 h at 50 of 100 kW, today 1 h at 80 of 100 kW
             Driver.Until(() => page.FindByName<Label>("lbThatThoat").Text == ": 120.0 kWh");
@@ -81,7 +83,7 @@ namespace SolarEye.Tests
                 page.FindByName<TimePicker>("tpTu").Time = new TimeSpan(20, 0, 0);
                 page.FindByName<TimePicker>("tpDen").Time = new TimeSpan(21, 0, 0);
                 page.FindByName<Entry>("eMaxp").Text = maxp;
-                ((IButtonController)All((Element)list.Header).OfType<Button>().First(b => b.Text == R("lenlich"))).SendClicked();
+                Driver.Click(ButtonShowing((Element)list.Header, R("lenlich")));
                 return true;
             });
 
