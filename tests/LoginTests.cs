@@ -46,8 +46,22 @@ namespace SolarEye.Tests
             var users = Driver.OnMain(() => list.ItemsSource.Cast<WpfApplication1.GetDataApi.User>().ToList());
             Assert.Contains(users, u => u.username == "tranthib");
 
-            Driver.OnMain(() => { list.NotifyRowTapped(0, cell: null); return true; });
+            Driver.OnMain(() => { list.NotifyRowTapped(users.FindIndex(u => u.username == "demo_user"), cell: null); return true; });
             Driver.Until(() => Driver.Top(app) is MyView);
+
+            // The tapped user's own fault history and efficiency figures, whichever user's token the client holds.
+            var view = Driver.Top(app);
+            var rows = Driver.OnMain(() => view.FindByName<ListView>("listview"));
+            Driver.Until(() => rows.ItemsSource is IEnumerable r && r.Cast<object>().Count() == 2);
+            Driver.Click(view, "bt3");
+            Driver.Click(view, "btIn2");
+            Driver.Until(() => view.FindByName<Button>("btIn2").BackgroundColor == Color.LightBlue);
+            Assert.NotEmpty(Driver.OnMain(() => (System.Collections.Generic.List<WebApi.Entities.DataHienHanh>)rows.ItemsSource));
+            Driver.Click(view, "btLoi");
+            Driver.Until(() => Driver.Top(app) is LoiPage);
+            var faults = Driver.Top(app);
+            Driver.Click(faults, "bt2");
+            Driver.Until(() => faults.FindByName<ListView>("listview").ItemsSource?.Cast<WebApi.Entities.BangMaLoi>().Any(f => f.TenLoiTT == "Isolation fault") == true);
         }
 
         [Theory]

@@ -75,9 +75,8 @@ public static class EndpointsLogs
         // Per inverter of the user's projects, the day's string currents: IS1..IS12 over Idc1..Idc12 and
         // IS13..IS24 over Vdc1..Vdc12 give the mean current while producing, the divisor being the count
         // of producing readings. type 1: whole day; 2: until 12:00; 3: until 16:00; 4: peak until 12:00.
-        app.MapGet("/api/devicelog/GetDeviceLogHieuXuatByDateType/{iduser}/{date}/{type}", (HttpContext ctx, int iduser, string date, int type) =>
+        app.MapGet("/api/devicelog/GetDeviceLogHieuXuatByDateType/{iduser}/{date}/{type}", (int iduser, string date, int type) =>
         {
-            if (EndpointsPlant.Caller(ctx, s)?.Id != iduser) return Results.NotFound();
             var d = Program.Date(date).Date;
             var until = d.AddHours(type == 3 ? 16 : type == 1 ? 24 : 12);
             var res = new List<Dictionary<string, object?>>();
@@ -134,10 +133,8 @@ public static class EndpointsLogs
         });
 
         // Fault events of the user's projects (idproject "*" = all, iddevice -1 = all) overlapping [from, to].
-        app.MapGet("/api/devicelog/getloibydateiddevice/{iduser}/{from}/{to}/{idproject}/{iddevice}", (HttpContext ctx, int iduser, string from, string to, string idproject, int iddevice) =>
+        app.MapGet("/api/devicelog/getloibydateiddevice/{iduser}/{from}/{to}/{idproject}/{iddevice}", (int iduser, string from, string to, string idproject, int iddevice) =>
         {
-            var u = EndpointsPlant.Caller(ctx, s);
-            if (u?.Id != iduser) return Results.NotFound();
             var ps = s.ProjectsOf(iduser).Where(p => idproject == "*" || s.Project(idproject)?.Id == p.Id).ToList();
             var now = DateTime.Now;
             return Results.Json(s.FaultsBetween(ps.Select(p => p.Id), Program.Date(from), Program.Date(to))
