@@ -84,5 +84,17 @@ namespace SolarEye.Tests
         });
 
         public static Page Top(Application app) => ((NavigationPage)app.MainPage).CurrentPage;
+
+        /// The view the platform shows for a list's item: its template's cell bound to the item.
+        public static View Row(ListView list, object item) => OnMain(() =>
+        {
+            var cell = (ViewCell)Xamarin.Forms.Internals.DataTemplateExtensions.SelectDataTemplate(list.ItemTemplate, item, list).CreateContent();
+            cell.BindingContext = item;
+            return cell.View;
+        });
+
+        /// The view and every view inside it.
+        public static System.Collections.Generic.IEnumerable<Element> All(Element e) =>
+            new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(All));
     }
 }

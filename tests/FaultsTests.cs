@@ -65,13 +65,8 @@ namespace SolarEye.Tests
             // A property's switch, in the page's own row template, adds its line to the plot.
             var property = Driver.OnMain(() => ((System.Collections.Generic.List<testxamarin.Entities.ThuocTinh>)page.FindByName<ListView>("listView").ItemsSource)
                 .First(t => !t.IsChecked && t.donvi?.Length > 0));
-            Driver.OnMain(() =>
-            {
-                var cell = (ViewCell)page.FindByName<ListView>("listView").ItemTemplate.CreateContent();
-                cell.BindingContext = property;
-                ((Grid)cell.View).Children.OfType<Switch>().Single().IsToggled = true;
-                return true;
-            });
+            var row = (Grid)Driver.Row(Driver.OnMain(() => page.FindByName<ListView>("listView")), property);
+            Driver.OnMain(() => row.Children.OfType<Switch>().Single().IsToggled = true);
             Driver.Until(() => plot.Model.Series.Any(l => l.Title == property.NamePro));
         }
     }

@@ -98,6 +98,11 @@ namespace SolarEye.Tests
             Driver.OnMain(() => picker.SelectedIndex = 2);
             Driver.OpenAndClose(picker);
             Assert.All(Driver.OnMain(() => (List<DeviceLog>)list.ItemsSource), r => Assert.Same(r.BieuDoVdc, r.BieuDoChart));
+            // Each device row shows its serial and the chart the picker chose.
+            var device = Driver.OnMain(() => ((List<DeviceLog>)list.ItemsSource)[0]);
+            var row = Driver.All(Driver.Row(list, device)).ToList();
+            Assert.Contains(row.OfType<Label>(), l => l.Text == device.SN);
+            Assert.Same(device.BieuDoVdc, row.OfType<Microcharts.Forms.ChartView>().First().Chart);
 
             var plot = Driver.OnMain(() => page.FindByName<OxyPlot.Xamarin.Forms.PlotView>("oxyplot"));
             var touch = Driver.OnMain(() => ((Grid)plot.Parent).Effects.OfType<TouchTracking.TouchEffect>().Single());

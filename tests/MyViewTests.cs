@@ -34,6 +34,11 @@ namespace SolarEye.Tests
             var row = Driver.OnMain(() => list.ItemsSource.Cast<ProjectSanLuongModel>().Single());
             Assert.Equal("DA001", row.IdProjectString);
             Driver.Until(() => row["TextF2"] is string text && text.Contains("Grid over voltage"));
+            // The row shows the plant, its inverters' badges and the fault line.
+            var shown = Driver.OnMain(() => Driver.All(Driver.Row(list, row)).OfType<Label>().Where(l => l.IsVisible).ToList());
+            Assert.Contains(shown, l => l.Text == row.TenDuAn);
+            Assert.Contains(shown, l => l.Text == row.id2.ToString() && l.BackgroundColor == row.color2);
+            Assert.Contains(shown, l => l.Text == row.TextF2);
             Assert.Equal(Driver.Store.Projects[0].CongXuatPin.Value.ToString("N0"), Driver.OnMain(() => page.FindByName<Label>("lbSoDuAn").Text));
             // The solar atlas gives the month's total; the row keeps its daily mean, a few kWh per kWp in the south.
             Driver.Until(() => row.BucXaH != 4);
@@ -68,6 +73,13 @@ namespace SolarEye.Tests
             var (app, page, list) = Dashboard();
             Driver.Click(page, "bt3");
             Driver.Until(() => list.ItemsSource is System.Collections.Generic.List<WebApi.Entities.DataHienHanh> rows && rows.Count > 0);
+            // An inverter row: its id and 24 string bars coloured by each string's current.
+            var inverter = Driver.OnMain(() => list.ItemsSource.Cast<WebApi.Entities.DataHienHanh>().First(r => r.IdDevice != null));
+            var view = Driver.Row(list, inverter);
+            Assert.Contains(Driver.All(view).OfType<Label>(), l => l.Text == inverter.IdDevice.ToString());
+            var bars = Driver.All(view).OfType<BoxView>().ToList();
+            Assert.Equal(24, bars.Count);
+            Assert.NotEqual(Color.Default, bars[0].BackgroundColor);
             foreach (var i in new[] { 2, 5, 1 })
             {
                 Driver.Click(page, "btIn" + i);

@@ -237,6 +237,7 @@ namespace testxamarin
         public MainPage(ProjectSanLuongModel projectmodel, DateTime date, string SN = null, int? Fault_code = null)
         {
             InitializeComponent();
+            listview.ItemTemplate = new DataTemplate(CreateDeviceCell);
 
             pickerBieudo.Items.Add(AppResources.bieudoidc);
             pickerBieudo.Items.Add(AppResources.bieudolechidc10);

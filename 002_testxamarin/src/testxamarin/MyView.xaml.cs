@@ -103,6 +103,7 @@ namespace testxamarin
 
 
 			InitializeComponent();
+			((DatatemplateSelector)Resources["RowTemplate"]).InverterTemplate = new DataTemplate(CreateDeviceRow);
 			_notificationRegistrationService = ServiceContainer.Resolve<INotificationRegistrationService>();
 
 			datepicker.Date = DateTime.Now;
