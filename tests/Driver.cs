@@ -32,15 +32,17 @@ namespace SolarEye.Tests
             Environment.SetEnvironmentVariable("SOLAREYE_ATLAS_BASE", address);
             Environment.SetEnvironmentVariable("SOLAREYE_IMAGE_BASE", address);
             Environment.SetEnvironmentVariable("SOLAREYE_PUSH_BACKEND", address + "/");
-            Directory.CreateDirectory(DataFolder);
+            Directory.CreateDirectory(Path.GetDirectoryName(SavedLogin));
             Host.Output += line => { Recent.Enqueue(line); while (Recent.Count > 8) Recent.TryDequeue(out _); };
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
+            Host.Init();
         }
 
         public static ApiServer.Store Store;
         static readonly System.Collections.Concurrent.ConcurrentQueue<string> Recent = new();
 
-        public static string SavedLogin => Path.Combine(DataFolder, "cahepass");
+        /// The saved login as the host's secure storage keeps it.
+        public static string SavedLogin => Path.Combine(DataFolder, "securestorage", "cahepass");
 
         static testxamarin.App last;
 

@@ -17,6 +17,7 @@ namespace SolarEye.Tests
             Driver.OnMain(() =>
             {
                 var page = Driver.Top(app);
+                Assert.True(string.IsNullOrEmpty(page.FindByName<Entry>("Password").Text));
                 page.FindByName<Entry>("Email").Text = user;
                 page.FindByName<Entry>("Password").Text = pass;
                 Driver.Click(page, "btlogin");
@@ -30,7 +31,8 @@ namespace SolarEye.Tests
         {
             var app = LoginAs("nguyenvana", "solar2024");
             Driver.Until(() => Driver.Top(app) is MyView);
-            Assert.Contains("nguyenvana", File.ReadAllText(Driver.SavedLogin));
+            Assert.True(File.Exists(Driver.SavedLogin));
+            Assert.DoesNotContain(Directory.EnumerateFiles(Driver.DataFolder, "*", SearchOption.AllDirectories), f => File.ReadAllText(f).Contains("solar2024"));
 
             var next = Driver.Start();
             Driver.Until(() => Driver.Top(next) is MyView);
@@ -62,6 +64,18 @@ namespace SolarEye.Tests
             var faults = Driver.Top(app);
             Driver.Click(faults, "bt2");
             Driver.Until(() => faults.FindByName<ListView>("listview").ItemsSource?.Cast<WebApi.Entities.BangMaLoi>().Any(f => f.TenLoiTT == "Isolation fault") == true);
+        }
+
+        [Fact]
+        public void LoggingInAgainSendsTheNewLoginsToken()
+        {
+            var first = LoginAs("nguyenvana", "solar2024");
+            Driver.Until(() => Driver.Top(first) is MyView);
+            // The server forgets every earlier session, as on its restart.
+            lock (Driver.Store.Lock) Driver.Store.Tokens.Clear();
+            var app = LoginAs("demouser", "demo123");
+            Driver.Until(() => Driver.Top(app) is DangNhap);
+            Driver.Until(() => Driver.Top(app).FindByName<ListView>("listview").ItemsSource != null);
         }
 
         [Theory]

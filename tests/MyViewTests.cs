@@ -18,7 +18,7 @@ namespace SolarEye.Tests
         /// Logs in as nguyenvana (project DA001) and waits for the day dashboard's rows.
         internal static (App app, MyView page, ListView list) Dashboard()
         {
-            File.WriteAllText(Driver.SavedLogin, "[\"nguyenvana\",\"solar2024\"]");
+            Xamarin.Essentials.SecureStorage.SetAsync("cahepass", "[\"nguyenvana\",\"solar2024\"]").Wait();
             var app = Driver.Start();
             Driver.Until(() => Driver.Top(app) is MyView);
             var page = (MyView)Driver.OnMain(() => Driver.Top(app));

@@ -1,8 +1,8 @@
 // Stand-in for the Xamarin.Forms platform (the Android head's renderers): a headless host. It runs a
 // main-thread loop (BeginInvokeOnMainThread, timers, async continuations), answers IPlatformServices
 // and ISystemResourcesProvider, reports each page shown and each alert, prompt and action sheet, and
-// gives the Xamarin.Essentials calls that throw off-device (MainThread, Launcher, Browser, Clipboard)
-// this host's answer.
+// gives the Xamarin.Essentials calls that throw off-device (MainThread, Launcher, Browser, Clipboard,
+// SecureStorage) this host's answer.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -148,6 +148,8 @@ namespace HeadlessHost
             Patch(typeof(Xamarin.Essentials.Launcher), "PlatformOpenAsync", nameof(LauncherPrefix), typeof(Uri));
             Patch(typeof(Xamarin.Essentials.Browser), "PlatformOpenAsync", nameof(BrowserPrefix), typeof(Uri), typeof(Xamarin.Essentials.BrowserLaunchOptions));
             Patch(typeof(Xamarin.Essentials.Clipboard), "PlatformSetTextAsync", nameof(ClipboardPrefix), typeof(string));
+            Patch(typeof(Xamarin.Essentials.SecureStorage), "PlatformGetAsync", nameof(SecureGetPrefix), typeof(string));
+            Patch(typeof(Xamarin.Essentials.SecureStorage), "PlatformSetAsync", nameof(SecureSetPrefix), typeof(string), typeof(string));
         }
 
         static bool IsMainThreadPrefix(ref bool __result) { __result = IsMainThread; return false; }
@@ -155,6 +157,45 @@ namespace HeadlessHost
         static bool LauncherPrefix(Uri uri, ref Task __result) { Report("open: " + uri); __result = Task.CompletedTask; return false; }
         static bool BrowserPrefix(Uri uri, ref Task<bool> __result) { Report("open: " + uri); __result = Task.FromResult(true); return false; }
         static bool ClipboardPrefix(string text, ref Task __result) { Clipboard = text; __result = Task.CompletedTask; return false; }
+
+        // SecureStorage: the device keeps its key in the keystore; here each value is kept AES-encrypted in
+        // securestorage/<key> under the app's data folder, with the key in securestorage/.key beside it.
+        static string SecureFile(string key)
+        {
+            var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "securestorage");
+            Directory.CreateDirectory(folder);
+            return Path.Combine(folder, key);
+        }
+
+        static Aes SecureKey()
+        {
+            var aes = Aes.Create();
+            var file = SecureFile(".key");
+            if (File.Exists(file)) aes.Key = File.ReadAllBytes(file);
+            else File.WriteAllBytes(file, aes.Key);
+            return aes;
+        }
+
+        static bool SecureGetPrefix(string __0, ref Task<string> __result)
+        {
+            string value = null;
+            if (File.Exists(SecureFile(__0)))
+            {
+                var data = File.ReadAllBytes(SecureFile(__0));
+                using var aes = SecureKey();
+                value = Encoding.UTF8.GetString(aes.DecryptCbc(data[16..], data[..16]));
+            }
+            __result = Task.FromResult(value);
+            return false;
+        }
+
+        static bool SecureSetPrefix(string __0, string __1, ref Task __result)
+        {
+            using var aes = SecureKey();
+            File.WriteAllBytes(SecureFile(__0), aes.IV.Concat(aes.EncryptCbc(Encoding.UTF8.GetBytes(__1), aes.IV)).ToArray());
+            __result = Task.CompletedTask;
+            return false;
+        }
 
         class MainContext : SynchronizationContext
         {

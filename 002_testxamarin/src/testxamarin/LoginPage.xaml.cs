@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -10,26 +11,27 @@ namespace testxamarin
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LoginPage : ContentPage
     {
-        String FileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "cahepass");
+        // The saved login's key in the device's secure storage.
+        String FileName = "cahepass";
         public LoginPage()
         {
             InitializeComponent();
-            Password.Text = "my-super-secret-password";
-            if (File.Exists(FileName))
+            // Runs once the app has shown this page, so a fast answer cannot push before the page is in its NavigationPage.
+            Device.BeginInvokeOnMainThread(async () =>
             {
                 try
                 {
-                   
-                    List<String> arrr = JsonConvert.DeserializeObject<List<String>>(File.ReadAllText(FileName));
-                    // Runs once the app has shown this page, so a fast answer cannot push before the page is in its NavigationPage.
+                    String saved = await SecureStorage.GetAsync(FileName);
+                    if (saved == null) return;
+                    List<String> arrr = JsonConvert.DeserializeObject<List<String>>(saved);
                     String email = arrr[0], passs = arrr[1];
-                    Device.BeginInvokeOnMainThread(() => Login(email, passs));
+                    Login(email, passs);
                 }
                 catch (Exception ex)
                 {
 
                 }
-            }
+            });
         }
 
         async void Login(String email,String passs)
@@ -47,7 +49,7 @@ namespace testxamarin
                 {
 
                     String text = JsonConvert.SerializeObject(arr);
-                    File.WriteAllText(FileName, text);
+                    await SecureStorage.SetAsync(FileName, text);
                 }
                 catch
                 {

@@ -349,9 +349,9 @@ namespace WpfApplication1.GetDataApi
                     var res = Reader.ReadToEnd();
 
                     var time = DateTime.Now;
-                    if (res.ToString().Length < 10) return null;
                     Stream.Dispose();
                     Reader.Dispose();
+                    if (res.ToString().Length < 10) return null;
                     var pin1 = JsonConvert.DeserializeObject<PinLuu>(res.ToString());
                     var dt = DateTime.Now - time; double a = dt.TotalMilliseconds;
                     return pin1;
@@ -367,27 +367,28 @@ namespace WpfApplication1.GetDataApi
             }
         }
         //Update Project
-        public static async void UpdateProject(Project project)
+        public static async Task<bool> UpdateProject(Project project)
         {
             string url = ApiBase + "/api/project/UpdateProject";
             string authInfo = "Bearer " + userlogin.token;
             string requestBody = Newtonsoft.Json.JsonConvert.SerializeObject(project);
             try
             {
-                if (!CreateHeaderHttpClient()) return ;
+                if (!CreateHeaderHttpClient()) return false;
                 var conten = new StringContent(requestBody, System.Text.Encoding.UTF8, "application/json");
 
                 var kq = await httpClient.PostAsync(url, conten);
 
                 if (kq.IsSuccessStatusCode)
                 {
-                  
+                    return true;
                 }
                
             }
             catch
             {
             }
+            return false;
         }
         public static async void UpdateCongSuatInverter(string idproject,double congsuat)
         {
@@ -456,9 +457,9 @@ namespace WpfApplication1.GetDataApi
                     var res = Reader.ReadToEnd();
                
                     var time = DateTime.Now;
-                    if (res.ToString().Length < 10) return null;
                     Stream.Dispose();
                     Reader.Dispose();
+                    if (res.ToString().Length < 10) return null;
                     var list = JsonConvert.DeserializeObject<List<DeviceLog>>(res.ToString());
                     var dt = DateTime.Now - time; double a = dt.TotalMilliseconds;
                     return list;
@@ -1023,13 +1024,18 @@ namespace WpfApplication1.GetDataApi
         public static bool CreateHeaderHttpClient()
         {
             if (userlogin == null || userlogin.token.Length == 0) return false;
-            if (isCreated) return true;
             string authInfoPerson = "Bearer " + userlogin.token;
-            httpClient.DefaultRequestHeaders.Add("authorization", authInfoPerson);
-            httpClient.DefaultRequestHeaders.Add("cache-control", "no-cache");
-            httpClient.DefaultRequestHeaders.AcceptEncoding.Add(new StringWithQualityHeaderValue("gzip"));
-            isCreated = true;
-            return true;
+            lock (httpClient)
+            {
+                // The header follows the latest login's token, so a later login acts as its own user.
+                if (httpClient.DefaultRequestHeaders.Authorization?.ToString() != authInfoPerson)
+                    httpClient.DefaultRequestHeaders.Authorization = AuthenticationHeaderValue.Parse(authInfoPerson);
+                if (isCreated) return true;
+                httpClient.DefaultRequestHeaders.Add("cache-control", "no-cache");
+                httpClient.DefaultRequestHeaders.AcceptEncoding.Add(new StringWithQualityHeaderValue("gzip"));
+                isCreated = true;
+                return true;
+            }
         }
         //devicelog/:date/:idproject/:page
         public static List<DeviceLog> GetLogProjectByPage(DateTime date, string idproject, int page)
@@ -1500,13 +1506,13 @@ namespace WpfApplication1.GetDataApi
             {
                 var response = (HttpWebResponse)request.GetResponse();
                 string jsonResult = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                response.Close();
+                response.Dispose();
 
                 JObject test = (JObject)JsonConvert.DeserializeObject(jsonResult.ToString());
                 var hourly = test["hourly"].ToObject<List<Hourly>>();
                 var current = test["current"].ToObject<Hourly>();
                 hourly.Add(current);
-                response.Close();
-                response.Dispose();
                 return hourly;
             }
             catch (Exception ex)
@@ -1528,8 +1534,8 @@ namespace WpfApplication1.GetDataApi
                 var filePath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), imagepath);
                 if (!File.Exists(filePath))
                 {
-                    HttpWebResponse response = (HttpWebResponse)WebRequest.Create(url).GetResponse();
-                    var stream = response.GetResponseStream();
+                    using HttpWebResponse response = (HttpWebResponse)WebRequest.Create(url).GetResponse();
+                    using var stream = response.GetResponseStream();
 
                     var ms = new MemoryStream();
                     stream.CopyTo(ms);
@@ -1747,7 +1753,6 @@ namespace WpfApplication1.GetDataApi
                         }
                         else if (i % 14 == 13)
                         {
-                            GiaPhut = int.Parse(rs1[i]);
                             ds.MaxP = double.Parse(rs1[i]);
                         }
                     }
@@ -1843,7 +1848,6 @@ namespace WpfApplication1.GetDataApi
                         }
                         else if (i % 15 == 13)
                         {
-                            GiaPhut = int.Parse(rs1[i]);
                             ds.MaxP = double.Parse(rs1[i]);
                         }
                         else if (i % 15 == 14)
