@@ -115,6 +115,10 @@ namespace SolarEye.Tests
             Assert.StartsWith("H=10:", Driver.OnMain(() => page.FindByName<Label>("lbH").Text));
             Assert.All(Driver.OnMain(() => (List<DeviceLog>)list.ItemsSource), r => Assert.Equal(10, r.Datetime.Value.Hour));
             Assert.Contains(Driver.OnMain(() => plot.Model.Series.ToList()), s => (string)s.Tag == "linexoa");
+            // The string current chart's scale reaches its largest string.
+            var inverters = Driver.OnMain(() => ((List<DeviceLog>)list.ItemsSource).Where(r => r.IS1 != null).ToList());
+            Assert.Contains(inverters, r => r.BieuDoIdc.Entries.Max(e => e.Value) > 1);
+            Assert.All(inverters, r => Assert.True(r.BieuDoIdc.MaxValue >= r.BieuDoIdc.Entries.Max(e => e.Value)));
         }
 
         [Fact]

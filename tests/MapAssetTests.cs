@@ -41,7 +41,7 @@ namespace SolarEye.Tests
             var rows = Driver.OnMain(() => ((IEnumerable)listview.ItemsSource).Cast<object>().ToList());
             Assert.Equal(8, rows.Count);
 
-            // Delete, as the code has it, removes only schedule rows: an asset row's delete removes no schedule.
+            // Delete removes the device's row from the list, and no schedule.
             int schedules;
             lock (Driver.Store.Lock) schedules = Driver.Store.Seed.lichcatgiam.Count;
             Driver.OnMain(() =>
@@ -52,6 +52,8 @@ namespace SolarEye.Tests
                 return true;
             });
             lock (Driver.Store.Lock) Assert.Equal(schedules, Driver.Store.Seed.lichcatgiam.Count);
+            var left = Driver.OnMain(() => ((IEnumerable)listview.ItemsSource).Cast<object>().ToList());
+            Assert.Equal(rows.Skip(1), left);
             var frame = Driver.OnMain(() => assets.FindByName<Frame>("fAdvance"));
             var toggle = Driver.OnMain(() => assets.FindByName<Button>("bAdvance"));
             Driver.Click(toggle);

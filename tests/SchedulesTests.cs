@@ -69,6 +69,12 @@ namespace SolarEye.Tests
             Driver.Until(() => Rows(list).Any(l => l.Id == 1));
             // yesterday 2 h at 50 of 100 kW, today 1 h at 80 of 100 kW
             Driver.Until(() => page.FindByName<Label>("lbThatThoat").Text == ": 120.0 kWh");
+
+            // A month without schedules shows no rows and no loss, not the month shown before.
+            var dpDate = Driver.OnMain(() => page.FindByName<DatePicker>("dpDate"));
+            Driver.OnMain(() => dpDate.Date = DateTime.Today.AddYears(-1));
+            Driver.OpenAndClose(dpDate);
+            Driver.Until(() => Rows(list).Count == 0 && page.FindByName<Label>("lbThatThoat").Text == ": 0.0 kWh");
         }
 
         [Fact]
@@ -111,6 +117,58 @@ namespace SolarEye.Tests
                 return true;
             });
             Driver.Until(() => Rows(list).Count == before && Rows(list).All(l => l.Id != added.Id));
+        }
+
+        [Fact]
+        public void MyPagePostsAnInverterLimitWithItsSlotsCapacityAndADecimalLimit()
+        {
+            var (app, view, _) = MyViewTests.Dashboard();
+            // Slot 1 holds no inverter, slot 2 inverter 2 of 50 kW.
+            var project = new ProjectSanLuongModel { IdProjectString = "DA001", TenDuAn = "Nha may DM Long An", CongXuatPin = 120, CongXuatInverter = 100, id2 = 2, CX2 = 50 };
+            var page = Driver.OnMain(() => new MyPage(project));
+            Driver.OnMain(() => view.Navigation.PushAsync(page));
+            var list = Driver.OnMain(() => page.FindByName<ListView>("listview"));
+            long last;
+            lock (Driver.Store.Lock) last = Driver.Store.Lich.Max(l => l.Id);
+            var shown = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            Host.Output += shown.Enqueue;
+            try
+            {
+                void Post(string maxp) => Driver.OnMain(() =>
+                {
+                    page.FindByName<DatePicker>("dpNgay").Date = DateTime.Today.AddDays(1);
+                    page.FindByName<TimePicker>("tpTu").Time = new TimeSpan(20, 0, 0);
+                    page.FindByName<TimePicker>("tpDen").Time = new TimeSpan(21, 0, 0);
+                    page.FindByName<Entry>("eMaxp").Text = maxp;
+                    Driver.Click(ButtonShowing((Element)list.Header, R("lenlich")));
+                    return true;
+                });
+                Driver.OnMain(() => { page.FindByName<Picker>("pickchonloai").SelectedIndex = 1; page.FindByName<Picker>("pickchonin").SelectedIndex = 0; return true; });
+                Post("30000");
+                Answer(R("banmuonthemlichcatgiam"), "yes");
+                Driver.Until(() => Rows(list).Any(l => l.Id > last));
+                lock (Driver.Store.Lock)
+                {
+                    var posted = Driver.Store.Lich.Single(l => l.Id > last);
+                    Assert.Equal(2, posted.status);
+                    Assert.Equal((double?)50000, posted.PhanTram);
+                }
+
+                // Text that is no number posts nothing; a decimal limit is posted as whole watts.
+                Driver.OnMain(() => page.FindByName<Picker>("pickchonloai").SelectedIndex = 0);
+                Post("abc");
+                Answer(R("banmuonthemlichcatgiam"), "yes");
+                Post(12.5.ToString());
+                Answer(R("banmuonthemlichcatgiam"), "yes");
+                Answer(R("banmuonthaphon1000"), "yes");
+                Driver.Until(() => Rows(list).Any(l => l.MaxP == 12));
+                Assert.DoesNotContain(shown, l => l.StartsWith("error:"));
+            }
+            finally
+            {
+                Host.Output -= shown.Enqueue;
+                lock (Driver.Store.Lock) Driver.Store.Lich.RemoveAll(l => l.Id > last);
+            }
         }
 
         [Fact]

@@ -94,14 +94,16 @@ namespace testxamarin
 		void MenuItem_Clicked(object sender, System.EventArgs e)
 		{
 			var mi = sender as MenuItem;
-			// Does nothing unless the sender is a MenuItem and its CommandParameter, the row's
-			// bound item, casts to LichCatGiam; only then is the delete call made with that Id.
+			// Does nothing unless the sender is a MenuItem and its CommandParameter is the row's
+			// bound device; that device is then taken out of listthietbi and the list rebound.
 			if (mi != null)
 			{
-				var user = mi.CommandParameter as WpfApplication1.GetDataApi.LichCatGiam;
+				var user = mi.CommandParameter as WebApi.Entities.QuanLyThietBi;
 				if (user != null)
 				{
-					WpfApplication1.GetDataApi.GetDataApiService.DeleteLichById(user.Id);
+					listthietbi.Remove(user);
+					listview.ItemsSource = null;
+					listview.ItemsSource = listthietbi;
 				}
 			}
 		}

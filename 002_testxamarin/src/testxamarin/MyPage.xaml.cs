@@ -107,9 +107,10 @@ namespace testxamarin
 				eMaxp.Text = null;
 				return;
 			}
-			// The span must lie within the day chosen in dpNgay, and the end must be later than
-			// the start. Otherwise nothing is posted and no message is shown.
-			if (eMaxp.Text != null && eMaxp.Text.Length > 0 && tpDen.Time > tpTu.Time)
+			// The span must lie within the day chosen in dpNgay, the end must be later than the
+			// start, and eMaxp must hold a number. Otherwise nothing is posted and no message is
+			// shown.
+			if (eMaxp.Text != null && eMaxp.Text.Length > 0 && tpDen.Time > tpTu.Time && double.TryParse(eMaxp.Text, out double so))
 			{
 				if (pickchonloai.SelectedIndex == 0)
 				{
@@ -117,8 +118,8 @@ namespace testxamarin
 					{
 						DateTime? dtTu = new DateTime(dpNgay.Date.Year, dpNgay.Date.Month, dpNgay.Date.Day, tpTu.Time.Hours, tpTu.Time.Minutes, 0);
 						DateTime? dtDen = new DateTime(dpNgay.Date.Year, dpNgay.Date.Month, dpNgay.Date.Day, tpDen.Time.Hours, tpDen.Time.Minutes, 0);
-						// int.Parse throws unless eMaxp holds a whole number.
-						int? maxp = int.Parse(eMaxp.Text);
+						// A decimal limit is cut to whole watts.
+						int? maxp = (int)so;
 						// A limit under 1000 W needs a second confirmation before it is posted.
 						if (maxp < 1000)
 						{
@@ -183,12 +184,13 @@ namespace testxamarin
 					{
 						DateTime? dtTu = new DateTime(dpNgay.Date.Year, dpNgay.Date.Month, dpNgay.Date.Day, tpTu.Time.Hours, tpTu.Time.Minutes, 0);
 						DateTime? dtDen = new DateTime(dpNgay.Date.Year, dpNgay.Date.Month, dpNgay.Date.Day, tpDen.Time.Hours, tpDen.Time.Minutes, 0);
-						int? maxp = int.Parse(eMaxp.Text);
+						int? maxp = (int)so;
 						// The picker text is the inverter id taken from a non-zero id slot.
 						var maxinverter = int.Parse(pickchonin.SelectedItem.ToString());
-						// The picker position plus one selects the CX capacity slot. Capacity is
-						// in kW and is multiplied by 1000 below.
-						int cxin = (int)project["CX" + (pickchonin.SelectedIndex + 1)];
+						// The CX capacity slot is the one whose id slot holds the picked id, since
+						// zero id slots are left out of the picker. Capacity is in kW and is
+						// multiplied by 1000 below.
+						int cxin = (int)project["CX" + Enumerable.Range(1, 14).First(i => project["id" + i].ToString() == pickchonin.SelectedItem.ToString())];
 
 						GetDataApiService.PostLichCatGiam(project.IdProjectString, dtTu.Value, dtDen.Value, maxp.Value, cxin * 1000, maxinverter);
 						LoadLich();
@@ -200,7 +202,7 @@ namespace testxamarin
 
 						double? phantram = double.Parse(eMaxp.Text);
 						var idinverter = int.Parse(pickchonin.SelectedItem.ToString());
-						int cxin = (int)project["CX" + (pickchonin.SelectedIndex + 1)];
+						int cxin = (int)project["CX" + Enumerable.Range(1, 14).First(i => project["id" + i].ToString() == pickchonin.SelectedItem.ToString())];
 						double congxuatoff = cxin * 1000;
 						if (phantram > 90)
 						{
@@ -242,11 +244,11 @@ namespace testxamarin
 		/// </summary>
 		void Handle_SlideCompleted(object sender, System.EventArgs e)
 		{
-			if (eMaxp.Text != null && eMaxp.Text.Length > 0 && tpDen.Time > tpTu.Time)
+			if (eMaxp.Text != null && eMaxp.Text.Length > 0 && tpDen.Time > tpTu.Time && double.TryParse(eMaxp.Text, out double so))
 			{
 				DateTime? dtTu = new DateTime(dpNgay.Date.Year, dpNgay.Date.Month, dpNgay.Date.Day, tpTu.Time.Hours, tpTu.Time.Minutes, 0);
 				DateTime? dtDen = new DateTime(dpNgay.Date.Year, dpNgay.Date.Month, dpNgay.Date.Day, tpDen.Time.Hours, tpDen.Time.Minutes, 0);
-				int? maxp = int.Parse(eMaxp.Text);
+				int? maxp = (int)so;
 				GetDataApiService.PostLichCatGiam(project.IdProjectString, dtTu.Value, dtDen.Value, maxp.Value, (int)project.CongXuatInverter.Value * 1000, null);
 				LoadLich();
 			}

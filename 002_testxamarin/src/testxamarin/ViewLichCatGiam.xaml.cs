@@ -27,7 +27,7 @@ namespace testxamarin
         /// </summary>
         List<LichCatGiam> listlischsu;
         /// <summary>
-        /// Cached result for today; it keeps its previous value when a fetch returns nothing.
+        /// Cached result for today; it keeps its previous value when a fetch fails.
         /// </summary>
         List<LichCatGiam> listBangLoiHienTai;
         /// <summary>
@@ -142,7 +142,7 @@ namespace testxamarin
                 li1 = Lissanluong.Where(p => p.IdProjectString == ((ProjectSanLuongModel)pickerBieudo.SelectedItem).IdProjectString).ToList();
 
             }
-            if (list == null || list.Count == 0 || li1 == null || li1.Count == 0)
+            if (list == null || li1 == null || li1.Count == 0)
             {
                 return;
             }
@@ -218,8 +218,7 @@ namespace testxamarin
                 chontime = chontime.AddDays(1);
             }
 
-            // With no matched hours, the labels and chart keep whatever they showed before.
-            if (tongsohcat > 0)
+            // With no matched hours, the labels show zero and every bar of the chart is empty.
             {
                 var sanluognphat = li1.Where(p => p.CongXuatPin != null).Sum(p => p.CongXuatPin.Value);
                 lbDenNgay.Text = AppResources.denngay + dpDate.Date.AddMonths(1).ToString("dd/MM/yyyy");
@@ -227,7 +226,7 @@ namespace testxamarin
                 // Average power is lost energy divided by total hours: 40 kWh over 2 h gives 20
                 // kW.
                 lbTongH.Text = ": " + (congxuatcat / sanluognphat).ToString("N1") + " h";
-                lbCongSuatTB.Text = ": " + (congxuatcat / tongsohcat).ToString("N1") + " kW";
+                lbCongSuatTB.Text = ": " + (tongsohcat > 0 ? congxuatcat / tongsohcat : 0).ToString("N1") + " kW";
                 lbThatThoat.Text = ": " + (congxuatcat).ToString("N1") + " kWh";
                 var chart2 = new Microcharts.BarChart()
                 {
@@ -249,9 +248,9 @@ namespace testxamarin
             if (luachon == 2)
             {
                 var list = await GetDataApiService.GetLichCatGiamListByDate(dpDate.Date, dpDate.Date.AddMonths(1));
-                // An empty history result returns before Filter runs, leaving the old list and
-                // statistics in place.
-                if (list == null || list.Count == 0)
+                // A failed fetch returns before Filter runs, leaving the old list and statistics in
+                // place; an empty month is shown as such.
+                if (list == null)
                 {
                     return;
                 }
@@ -267,10 +266,11 @@ namespace testxamarin
 
 
                 var list = await GetDataApiService.GetLichCatGiamList(DateTime.Now.Date);
-                if (list != null && list.Count > 0)
+                if (list != null)
                 {
-                    // Rows are ordered mainly by the red channel of ColorText, highest first.
-                    list = list.OrderByDescending(p => p.ColorText.R * 100 + 100000.1f / p.ThoiGianBatDau.Value.Ticks).ToList();
+                    // Rows are ordered by the red channel of ColorText, highest first, and rows of
+                    // one color by start time, earliest first.
+                    list = list.OrderByDescending(p => p.ColorText.R).ThenBy(p => p.ThoiGianBatDau).ToList();
                     listBangLoiHienTai = list;
                     this.listview.ItemsSource = listBangLoiHienTai;
 

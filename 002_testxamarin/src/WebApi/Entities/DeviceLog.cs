@@ -382,8 +382,8 @@ namespace WebApi.Entities
             this.Vdc11= dv.Vdc11;
             this.Vdc12 = dv.Vdc12;
             // Pac goes through its setter, so TiLEChuyenDoi is recomputed here against this
-            // object's current pdc, before pdc is copied below. A null dv.Pac leaves the old Pac
-            // in place.
+            // object's current pdc, and again once pdc is copied below. A null dv.Pac leaves the
+            // old Pac in place.
             this.Pac = dv.Pac;
             this.Temp = dv.Temp;
 
@@ -420,9 +420,11 @@ namespace WebApi.Entities
             this.Name_dv = dv.Name_dv;
             this.Status = dv.Status;
 
-            // Written to the backing field, so a null pdc is copied as well. Unlike the Pdc
-            // setter, this does not recompute TiLEChuyenDoi.
+            // Written to the backing field, so a null pdc is copied as well. As in the Pdc setter,
+            // TiLEChuyenDoi is then recomputed against the copied pdc.
             this.pdc = dv.pdc;
+            if (pac != null && pdc != null)
+                TiLEChuyenDoi = pac.Value / pdc.Value*100;
         }
         /// <summary>
         /// Text colour matching ColorTemp. Below 65 uses "TextGray", and everything else is white,
@@ -589,7 +591,7 @@ namespace WebApi.Entities
             return tongstring.Value;
         }
         
-        private double? MaxValueI=0;
+        private double? MaxValueI;
         /// <summary>
         /// Holds IS1–IS24 for indexed access. It has 24 slots, all null until GetTong fills them.
         /// </summary>
@@ -599,9 +601,9 @@ namespace WebApi.Entities
             if (MaxValueI == null)
             {
                 
-                // Each step keeps the larger of the running value and the next IS value. A null IS
-                // value compares false and leaves the running value unchanged.
-                MaxValueI = this.IS1 > MaxValueI?this.IS1: MaxValueI;
+                // Each step keeps the larger of the running value, which starts at 0, and the next IS
+                // value. A null IS value compares false and leaves the running value unchanged.
+                MaxValueI = this.IS1 > 0?this.IS1: 0;
                 MaxValueI = this.IS2 > MaxValueI ? this.IS2 : MaxValueI;
                 MaxValueI = this.IS3 > MaxValueI ? this.IS3 : MaxValueI;
                 MaxValueI = this.IS4 > MaxValueI ? this.IS4 : MaxValueI;
