@@ -1,9 +1,9 @@
 /*
  * Holds one inverter log record: identity fields, counters and nullable DC, string-current, AC and
- * temperature readings. Custom binary serialization round-trips all of it: GetObjectData writes
- * every public property under its own name, and the serialization constructor reads back each
- * entry it finds. The public parameterless constructor is what JSON deserialization and object
- * initializers use.
+ * temperature readings. Custom binary serialization round-trips only part of it. GetObjectData
+ * writes IdProject and Datetime, and the serialization constructor reads both back, so every other
+ * property keeps its default after deserialization. The public parameterless
+ * constructor is what JSON deserialization and object initializers use.
  */
 using System;
 using System.Runtime.Serialization;
@@ -85,33 +85,29 @@ namespace WebApi.Models
 
         /// <summary>
         /// Serialization constructor, called by the formatter with the values that GetObjectData
-        /// stored. It is private, so ordinary code cannot call it. Each entry goes back into the
-        /// property of its name, so a record that stored only "IdProject" and "Datetime" reads too.
+        /// stored. It is private, so ordinary code cannot call it. It pulls the "IdProject" and
+        /// "Datetime" entries.
         /// </summary>
         [System.Security.Permissions.SecurityPermission(System.Security.Permissions.SecurityAction.Demand, SerializationFormatter = true)]
 
         private DeviceLogPModel(SerializationInfo info, StreamingContext context)
         {
-            foreach (SerializationEntry entry in info)
-            {
-                var property = GetType().GetProperty(entry.Name);
-                property.SetValue(this, info.GetValue(entry.Name, property.PropertyType));
-            }
+            IdProject = (String)info.GetString("IdProject");
+            Datetime = (DateTime?)info.GetValue("Datetime", typeof(DateTime?));
+
         }
 
         /// <summary>
         /// Explicit interface implementation, so the method is reachable only through an
-        /// ISerializable reference. Each public property, such as the nullable Datetime, is stored
-        /// as an object under its own name, such as "Datetime" and "IdProject".
+        /// ISerializable reference. The nullable Datetime is stored as an object under "Datetime",
+        /// alongside "IdProject".
         /// </summary>
         [System.Security.Permissions.SecurityPermission(System.Security.Permissions.SecurityAction.Demand, SerializationFormatter = true)]
 
         void ISerializable.GetObjectData(SerializationInfo info, StreamingContext context)
         {
-            foreach (var property in GetType().GetProperties())
-            {
-                info.AddValue(property.Name, property.GetValue(this), property.PropertyType);
-            }
+            info.AddValue("IdProject", IdProject);
+            info.AddValue("Datetime", Datetime);
         }
         /// <summary>
         /// Declaring the serialization constructor removes the implicit default one, so this empty
