@@ -1,8 +1,8 @@
 /*
  * Holds one inverter log record: identity fields, counters and nullable DC, string-current, AC and
  * temperature readings. Custom binary serialization round-trips only part of it. GetObjectData
- * writes IdProject and Datetime, but the serialization constructor reads back only IdProject, so
- * every other property keeps its default after deserialization. The public parameterless
+ * writes IdProject and Datetime, and the serialization constructor reads both back, so every other
+ * property keeps its default after deserialization. The public parameterless
  * constructor is what JSON deserialization and object initializers use.
  */
 using System;
@@ -85,14 +85,15 @@ namespace WebApi.Models
 
         /// <summary>
         /// Serialization constructor, called by the formatter with the values that GetObjectData
-        /// stored. It is private, so ordinary code cannot call it. It pulls only the "IdProject"
-        /// entry.
+        /// stored. It is private, so ordinary code cannot call it. It pulls the "IdProject" and
+        /// "Datetime" entries.
         /// </summary>
         [System.Security.Permissions.SecurityPermission(System.Security.Permissions.SecurityAction.Demand, SerializationFormatter = true)]
 
         private DeviceLogPModel(SerializationInfo info, StreamingContext context)
         {
             IdProject = (String)info.GetString("IdProject");
+            Datetime = (DateTime?)info.GetValue("Datetime", typeof(DateTime?));
 
         }
 
