@@ -226,7 +226,7 @@ namespace Bikr
                 // because donvi is matched by position. Here Vdc1 is labelled as phase A voltage
                 // and IS5 as phase A power.
                 ListProperties = new string[] {
-      "Vdc1","Vdc2","Vdc3","Vac1","Vac2","Vac3","Vdc4","Vdc5","IS1","IS2","IS3","IS4","IS5","IS6","IS7","IS8","IS9","IS10","IS11","IS12","IS13","IS14","IS15","IS16","IS17","IS18","IS19","IS20","Vdc6","Vdc7","Vdc8","Vdc9","Vdc10","Vdc11"," E_today","E_total","IS21","IS22","IS23","IS24","Pac","Temp","F","Status","Fault_code","TypeDevice","Name_dv","SN"
+      "Vdc1","Vdc2","Vdc3","Vac1","Vac2","Vac3","Vdc4","Vdc5","IS1","IS2","IS3","IS4","IS5","IS6","IS7","IS8","IS9","IS10","IS11","IS12","IS13","IS14","IS15","IS16","IS17","IS18","IS19","IS20","Vdc6","Vdc7","Vdc8","Vdc9","Vdc10","Vdc11","E_today","E_total","IS21","IS22","IS23","IS24","Pac","Temp","F","Status","Fault_code","TypeDevice","Name_dv","SN"
       };
                 // Units line up one-to-one with the type 2 keys. IS1 sits at index 8 and pairs
                 // with "A", IS5 at index 12 pairs with "W", and F at index 42 pairs with "hz". A
@@ -356,7 +356,8 @@ namespace Bikr
         }
         /// <summary>
         /// Switches to the today view. The previous picker date is saved in ngaydachonhientai
-        /// before the picker is reset to today. The grid is shown and the OxyPlot view is hidden.
+        /// before the picker is reset to today. The grid is shown and the OxyPlot and chart views are
+        /// hidden.
         /// </summary>
         private void Button_Clicked(object sender, EventArgs e)
         {
@@ -366,7 +367,7 @@ namespace Bikr
             SetLuaChon(1);
             gridToday.IsVisible = true;
             oxyplot.IsVisible = false;
-            
+            chartView.IsVisible = false;
         }
 
         /// <summary>
@@ -767,11 +768,17 @@ namespace Bikr
         {
             if (listdvInverter == null || listdvInverter.Count == 0)
             {
+                aBusy.IsRunning = false;
+                aBusy.IsVisible = false;
+                datepicker.IsEnabled = true;
                 return;
             }
             // A serial number starting with '?' stops the load before any request is made.
             if (SN[0] == '?')
             {
+                aBusy.IsRunning = false;
+                aBusy.IsVisible = false;
+                datepicker.IsEnabled = true;
                 return;
             }
             List<string> listsn = new List<string>();
@@ -1334,9 +1341,9 @@ namespace Bikr
 
                 var test = GetDataApiService.GetImageStream((ImageBase ?? "https://melrevel.blob.core.windows.net") + "/shareimage/SolroTor/SolroTor/IN%20" + inv.ToString() + "/IN%20" + inv.ToString() + "%20(" + st.ToString() + ").png");
                 canvas.DrawBitmap(test, 0, 0, null);
-                System.IO.Stream modelImage =null;
+                byte[] modelImage = test.Encode(SKEncodedImageFormat.Png, 100).ToArray();
                 test.Dispose();
-                return ImageSource.FromStream(() => modelImage);
+                return ImageSource.FromStream(() => new System.IO.MemoryStream(modelImage));
             }
             catch (Exception)
             {
@@ -1464,8 +1471,9 @@ namespace Bikr
                     soLuongCheck++;
                     isDelete = true;
                     // Reached for every checked property not yet on the plot, including a line
-                    // cached from an earlier toggle.
-                    oxyplot.Model.Series.Add(listthuoctinh[i].lineoxy);
+                    // cached from an earlier toggle; a property without a unit has no line.
+                    if (listthuoctinh[i].lineoxy != null)
+                        oxyplot.Model.Series.Add(listthuoctinh[i].lineoxy);
                     }
 
             }
@@ -1504,9 +1512,9 @@ namespace Bikr
                         isTonTai = true;
                         bool ktdvTonTai = false;
                         // A later property with the same unit widens the existing axis instead of
-                        // adding one. MajorStep then becomes a tenth of that property's own range,
-                        // not of the widened axis. E.g. an axis 0..100 and a property 10..200 give
-                        // Maximum 200 and MajorStep (200-10)/10 = 19.
+                        // adding one. MajorStep then becomes a tenth of the widened axis's range.
+                        // E.g. an axis 0..100 and a property 10..200 give Maximum 200 and
+                        // MajorStep (200-0)/10 = 20.
                         for ( int j = 0; j < oxyplot.Model.Axes.Count; j++ )
                         {
                             if ( listthuoctinh[i].donvi == oxyplot.Model.Axes[j].Key )
@@ -1515,12 +1523,12 @@ namespace Bikr
                                 if ( listthuoctinh[i].MaxValue > oxyplot.Model.Axes[j].Maximum )
                                 {
                                     oxyplot.Model.Axes[j].Maximum = listthuoctinh[i].MaxValue;
-                                    oxyplot.Model.Axes[j].MajorStep = (listthuoctinh[i].MaxValue - listthuoctinh[i].MinValue) / 10;
+                                    oxyplot.Model.Axes[j].MajorStep = (oxyplot.Model.Axes[j].Maximum - oxyplot.Model.Axes[j].Minimum) / 10;
                                 }
                                 if ( listthuoctinh[i].MinValue < oxyplot.Model.Axes[j].Minimum )
                                 {
                                     oxyplot.Model.Axes[j].Minimum = listthuoctinh[i].MinValue;
-                                    oxyplot.Model.Axes[j].MajorStep = (listthuoctinh[i].MaxValue - listthuoctinh[i].MinValue) / 10;
+                                    oxyplot.Model.Axes[j].MajorStep = (oxyplot.Model.Axes[j].Maximum - oxyplot.Model.Axes[j].Minimum) / 10;
                                 }
 
                                 break;

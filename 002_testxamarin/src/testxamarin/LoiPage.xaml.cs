@@ -162,10 +162,11 @@ namespace testxamarin
                         {
                             bangma.ColorError = Color.DarkGray;
                         }
-                        // Each fault's IdProject must match an entry in Lissanluong. Storing that
+                        // Each fault's IdProject should match an entry in Lissanluong. Storing that
                         // same object in project is what lets Filter's reference comparison match
-                        // the picker selection.
-                        var Project = Lissanluong.Find(p => p.IdProjectString == list[i].IdProject);
+                        // the picker selection; a project the picker lacks gets its own entry,
+                        // named by its id, which only the "all" choice shows.
+                        var Project = Lissanluong.Find(p => p.IdProjectString == list[i].IdProject) ?? new ProjectSanLuongModel() { TenDuAn = list[i].IdProject, IdProjectString = list[i].IdProject };
                         bangma.TenDuAn = Project.TenDuAn;
                         bangma.IdDevice = list[i].IdDevice.Value;
                         bangma.Datetime = list[i].Datetime.ToString("yyyy/MM/dd HH:mm:ss");
