@@ -115,6 +115,13 @@ namespace SolarEye.Tests
             Driver.Until(() => page.FindByName<ListView>("listView").ItemsSource is System.Collections.Generic.List<testxamarin.Entities.ThuocTinh> l && l.Count > 0);
             var shown = Driver.OnMain(() => (System.Collections.Generic.List<testxamarin.Entities.ThuocTinh>)page.FindByName<ListView>("listView").ItemsSource);
             Assert.Contains(shown, t => t.NamePro == "E_today" && t.Title == "Tỉ lệ biến áp");
+
+            // The serial number's switch plots nothing; the ratio's adds its line.
+            void Toggle(string name) => Driver.OnMain(() => ((Grid)Driver.Row(page.FindByName<ListView>("listView"), shown.First(t => t.NamePro == name))).Children.OfType<Switch>().Single().IsToggled = true);
+            Toggle("SN");
+            Toggle("E_today");
+            var plot = Driver.OnMain(() => page.FindByName<OxyPlot.Xamarin.Forms.PlotView>("oxyplot"));
+            Driver.Until(() => plot.Model.Series.Any(l => l.Title == "E_today"));
         }
 
         [Fact]

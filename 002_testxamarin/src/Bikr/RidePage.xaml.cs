@@ -1411,10 +1411,10 @@ namespace Bikr
                 {
                     if( listthuoctinh[i].lineoxy == null )
                     {
-                    // A line is built only for a property with a non-empty unit; the unit becomes
-                    // YAxisKey, so the line binds to the axis keyed by that unit in the rebuild
-                    // below.
-                    if(listthuoctinh[i].donvi != null && listthuoctinh[i].donvi.Length > 0)
+                    // A line is built only for a property with a non-empty unit and a value that
+                    // is not text; the unit becomes YAxisKey, so the line binds to the axis keyed
+                    // by that unit in the rebuild below.
+                    if(listthuoctinh[i].donvi != null && listthuoctinh[i].donvi.Length > 0 && !(listdvInverter[0][listthuoctinh[i].NamePro] is string))
                     {
                                 var color1 = GetColorNext();
                                 listthuoctinh[i].lineoxy = new LineSeries { LineStyle = LineStyle.Solid, Color = color1 };
