@@ -65,6 +65,93 @@ namespace SolarEye.Tests
             Driver.OnMain(() => picker.Date = new DateTime(2026, 2, 1));
             Driver.OpenAndClose(picker);
             Driver.Until(() => chart.Chart.Entries.Count() == 28 && page.FindByName<Label>("lbP").Text != month);
+
+            // A second press of the month button keeps the day that the day view goes back to.
+            Driver.Click(page, "bt2");
+            Driver.Click(page, "bt1");
+            Assert.Equal(DateTime.Today.AddDays(-2), Driver.OnMain(() => picker.Date));
+        }
+
+        /// The lines the host reports while the action runs, the main thread's queue drained.
+        static System.Collections.Generic.List<string> Reported(Action action)
+        {
+            var shown = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            Host.Output += shown.Enqueue;
+            try { action(); Driver.OnMain(() => true); }
+            finally { Host.Output -= shown.Enqueue; }
+            return shown.ToList();
+        }
+
+        [Fact]
+        public void DashboardLoadsWhenATodaysReadingHasNoCapacityCode()
+        {
+            var inverter = Driver.Store.Devices.First(d => d.SN == "INV1A0001");
+            var project = Driver.Store.Projects.First(p => p.IdProjectString == "DA001");
+            lock (Driver.Store.Lock) { inverter.NoNameDv = true; project.SoInThayStatus = 1; }
+            try
+            {
+                // Slots follow the project's serial list, then every reading of the group.
+                var (app, page, list) = Dashboard();
+                var row = Driver.OnMain(() => list.ItemsSource.Cast<ProjectSanLuongModel>().Single());
+                Assert.Equal(1, row["id1"]);
+                lock (Driver.Store.Lock) project.SoInThayStatus = 0;
+                var before = Driver.OnMain(() => list.ItemsSource);
+                Driver.OnMain(() => { list.SendRefreshing(); return true; });
+                Driver.Until(() => list.ItemsSource != before && list.ItemsSource.Cast<ProjectSanLuongModel>().Single()["id1"] is 1);
+            }
+            finally
+            {
+                lock (Driver.Store.Lock) { inverter.NoNameDv = false; project.SoInThayStatus = 0; }
+            }
+        }
+
+        [Fact]
+        public void ChartRowOfAPlantWithoutYieldRowsOpensNothing()
+        {
+            // Yield rows of a serial holding "??" are dropped, so the second plant has none.
+            var user = Driver.Store.Users.First(u => u.username == "nguyenvana");
+            var inverter = Driver.Store.Devices.First(d => d.SN == "INV2B0001");
+            lock (Driver.Store.Lock) { user.projects.Add(2); inverter.SN = "INV2B??01"; }
+            try
+            {
+                var (app, page, list) = Dashboard();
+                Driver.Click(page, "bt3");
+                Driver.Until(() => list.ItemsSource is System.Collections.Generic.List<WebApi.Entities.DataHienHanh> rows && rows.Any(r => r.IdProjectString == "DA002"));
+                var rows = Driver.OnMain(() => list.ItemsSource.Cast<WebApi.Entities.DataHienHanh>().ToList());
+                Assert.DoesNotContain(Reported(() => Driver.OnMain(() => { list.NotifyRowTapped(rows.FindIndex(r => r.IdProjectString == "DA002"), cell: null); return true; })),
+                    l => l.StartsWith("error:"));
+                Assert.IsType<MyView>(Driver.OnMain(() => Driver.Top(app)));
+                Driver.OnMain(() => { list.NotifyRowTapped(rows.FindIndex(r => r.IdProjectString == "DA001"), cell: null); return true; });
+                Driver.Until(() => Driver.Top(app) is MainPage);
+            }
+            finally
+            {
+                lock (Driver.Store.Lock) { user.projects.Remove(2); inverter.SN = "INV2B0001"; }
+                Driver.Store.Invalidate();
+            }
+        }
+
+        [Fact]
+        public void FaultBlinkStopsWhileThePageIsHiddenAndGoesOnWhenItShows()
+        {
+            var (app, page, list) = Dashboard();
+            var row = Driver.OnMain(() => list.ItemsSource.Cast<ProjectSanLuongModel>().Single());
+            Driver.Until(() => row["TextF2"] is string text && text.Contains("Grid over voltage"));
+            var bv = Driver.OnMain(() => page.FindByName<BoxView>("bvLoi"));
+            int Colours()
+            {
+                var seen = new System.Collections.Generic.HashSet<Color>();
+                for (int i = 0; i < 15; i++) { seen.Add(Driver.OnMain(() => bv.BackgroundColor)); System.Threading.Thread.Sleep(100); }
+                return seen.Count;
+            }
+            Assert.True(Colours() > 1);
+            Driver.Click(Driver.OnMain(() => SchedulesTests.ButtonShowing(page, SchedulesTests.R("lichcatgiam"))));
+            Driver.Until(() => Driver.Top(app) is ViewLichCatGiam);
+            System.Threading.Thread.Sleep(700);
+            Assert.Equal(1, Colours());
+            Driver.OnMain(() => app.MainPage.Navigation.PopAsync());
+            Driver.Until(() => Driver.Top(app) is MyView);
+            Assert.True(Colours() > 1);
         }
 
         [Fact]

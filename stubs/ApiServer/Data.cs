@@ -71,7 +71,9 @@ public class DeviceRec
     public bool IsMeter => TypeDevice / 100000000 == 2 || TypeDevice / 10 == 2;
     public int Mppt => IsMeter ? 0 : Math.Max(1, TypeDevice / 1000000 % 100);
     public int PerMppt => IsMeter ? 0 : Math.Max(1, TypeDevice / 10000 % 100);
-    public int NameDv => IsMeter ? 0 : 1000 + PowerType % 1000;
+    /// The inverter's readings carry no Name_dv.
+    public bool NoNameDv { get; set; }
+    public int? NameDv => IsMeter ? 0 : NoNameDv ? null : 1000 + PowerType % 1000;
 }
 
 public class FaultRec

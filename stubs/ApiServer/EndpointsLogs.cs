@@ -49,7 +49,7 @@ public static class EndpointsLogs
                 w.Write(r.T.Ticks); w.Write(r.Proj.IdProjectString); w.Write(r.Dev.SN);
                 w.Write(r.Etoday); w.Write(r.Etotal); w.Write(r.F); w.Write(r.Fault); w.Write(r.Status); w.Write(r.IR);
                 w.Write(r.NumBlock); w.Write(r.Pac); w.Write(r.Pdc); w.Write(r.Temp);
-                w.Write(r.Dev.IdLocal); w.Write(r.Dev.NameDv); w.Write(r.Dev.TypeDevice);
+                w.Write(r.Dev.IdLocal); w.Write(r.Dev.NameDv ?? 0); w.Write(r.Dev.TypeDevice);
                 foreach (var v in r.IS) w.Write((float)(v ?? 1000));
                 foreach (var v in r.Vac) w.Write((float)v);
                 for (int k = 0; k < 12; k++) w.Write((float)(k < r.Vdc.Length ? r.Vdc[k] : 1000));

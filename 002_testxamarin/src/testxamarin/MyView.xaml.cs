@@ -3,7 +3,8 @@
  * an OxyPlot model holding three fixed sample series, then signs in with the stored credentials.
  * Two repeating UI timers run from construction: a 500 ms one drives the blinking fault indicator
  * in SetMau and a 200 ms one calls SetMauNang. After a non-empty token comes back, Login loads
- * data at once and again every minute, then checks a local "config" file. MakeRequestBucXaAsync
+ * data at once and again every minute, then checks a local "config" file. The timers stop while
+ * the page is hidden and start again when it shows. MakeRequestBucXaAsync
  * runs the GetBucXa lookup off the UI thread and returns 4 when it throws.
  */
 using Microcharts;
@@ -81,6 +82,10 @@ namespace testxamarin
 		double hnangKyVong = 4;
 		List<ProjectSanLuongNgayThangModel> listsanluongngay;
 		ObservableCollection<ProjectSanLuongModel> listHBucXa;
+		/// <summary>
+		/// The detail yield rows of the last full LoadData, which LoadData(false) reuses.
+		/// </summary>
+		List<ProjectSanLuongModel> listHBucXaChiTiet = new List<ProjectSanLuongModel>();
 		bool bucxadaload = false;
 		List<WebApi.Entities.BangMaLoi> Bangloihientai;
 		List<WebApi.Entities.DataHienHanh> listInverter;
@@ -306,8 +311,9 @@ namespace testxamarin
 			aBusy.IsVisible = false;
 			SizeChanged += MainPage_SizeChanged;
 			// SetMau shows the fault colour only on every other tick, so this 500 ms timer gives a
-			// one-second blink: 0.5 s gray, then 0.5 s fault colour. Returning true keeps the
-			// timer repeating.
+			// one-second blink: 0.5 s gray, then 0.5 s fault colour. The timers repeat until the
+			// page disappears; OnAppearing starts them again.
+			int lan = lantimer;
 			Device.StartTimer(new TimeSpan(0, 0, 0, 0, 500), () =>
 			{
 				// interact with UI elements
@@ -316,7 +322,7 @@ namespace testxamarin
 					SetMau();
 
 				});
-				return true; // True = Repeat again, False = Stop the timer
+				return lan == lantimer; // True = Repeat again, False = Stop the timer
 			});
 			Device.StartTimer(new TimeSpan(0, 0, 0, 0, 200), () =>
 			{
@@ -325,7 +331,7 @@ namespace testxamarin
 				{
 					SetMauNang();
 				});
-				return true; // True = Repeat again, False = Stop the timer
+				return lan == lantimer; // True = Repeat again, False = Stop the timer
 			});
 			model.Series.Add(voltline);
 
@@ -390,9 +396,11 @@ namespace testxamarin
 
             if (token != null && token.Length > 0)
             {
-                // Every minute LoadData(true) runs on the main thread. The direct call after it
-                // loads once right away, so the first data doesn't wait a minute. Each successful
-                // Login adds another such timer.
+                // Every minute LoadData(true) runs on the main thread until the page disappears;
+                // OnAppearing starts it again. The direct call after it loads once right away, so
+                // the first data doesn't wait a minute.
+                dangnhap = true;
+                int lan = lantimer;
                 Device.StartTimer(new TimeSpan(0, 1, 0), () =>
                 {
                     // interact with UI elements
@@ -400,7 +408,7 @@ namespace testxamarin
                     {
                         LoadData(true);
                     });
-                    return true; // True = Repeat again, False = Stop the timer
+                    return lan == lantimer; // True = Repeat again, False = Stop the timer
                 }
                                     );
 
@@ -427,11 +435,38 @@ namespace testxamarin
         /// </summary>
         bool isrun=true;
 		/// <summary>
+		/// Round of the page's repeating timers: each timer stops once OnDisappearing has moved it
+		/// on. dangnhap tells OnAppearing that Login had started the one-minute reload.
+		/// </summary>
+		int lantimer = 0;
+		bool dangnhap = false;
+		/// <summary>
 		/// Time the page was last hidden; until then it holds the construction time.
 		/// </summary>
 		DateTime datetimeDisappear = DateTime.Now;
         protected override void OnAppearing()
         {
+			// Back from hidden: the timers that OnDisappearing stopped start again.
+			if (!isrun)
+			{
+				int lan = lantimer;
+				Device.StartTimer(new TimeSpan(0, 0, 0, 0, 500), () =>
+				{
+					Device.BeginInvokeOnMainThread(() => SetMau());
+					return lan == lantimer;
+				});
+				Device.StartTimer(new TimeSpan(0, 0, 0, 0, 200), () =>
+				{
+					Device.BeginInvokeOnMainThread(() => SetMauNang());
+					return lan == lantimer;
+				});
+				if (dangnhap)
+					Device.StartTimer(new TimeSpan(0, 1, 0), () =>
+					{
+						Device.BeginInvokeOnMainThread(() => LoadData(true));
+						return lan == lantimer;
+					});
+			}
 			isrun = true;
 			base.OnAppearing();
            
@@ -444,6 +479,7 @@ namespace testxamarin
 
 			base.OnDisappearing();
 			isrun = false;
+			lantimer++;
 			// Requests a full garbage collection each time the page goes off screen.
 			GC.Collect();
 		}
@@ -547,8 +583,9 @@ namespace testxamarin
             if (dientich > 0)
             {
                 // Average sun hours is total output divided by dientich, then by the days with
-                // data: 3000 kWh, dientich 100 and h 30 give 1.0 h per day.
-                lbTL.Text = Resx.AppResources.sohnangtb + " = " + ((sanluong / dientich) / h).ToString("N1") + "h/Ngày";
+                // data: 3000 kWh, dientich 100 and h 30 give 1.0 h per day; a month without data
+                // gives 0.
+                lbTL.Text = Resx.AppResources.sohnangtb + " = " + ((sanluong / dientich) / Math.Max(h, 1)).ToString("N1") + "h/Ngày";
             }
             aBusy.IsRunning = false;
             aBusy.IsVisible = false;
@@ -701,10 +738,14 @@ namespace testxamarin
                     {
                         idproject = listgroup[i].IdProjectString;
                         WebApi.Entities.DataHienHanh g = new WebApi.Entities.DataHienHanh();
-                        // First throws if a project in list has no matching entry in listchitiet.
-                        item = listchitiet.Where(p => p.IdProjectString == idproject).First();
-                        g.TenDuAn = item.TenDuAn;
-                        g.ColorID = item.ColorID;
+                        // A project in list with no matching entry in listchitiet gets a header
+                        // without name and colour.
+                        item = listchitiet.Where(p => p.IdProjectString == idproject).FirstOrDefault();
+                        if (item != null)
+                        {
+                            g.TenDuAn = item.TenDuAn;
+                            g.ColorID = item.ColorID;
+                        }
                         g.IdProjectString = idproject;
 
                         // After the insert, index i holds the header row, and the next pass
@@ -864,10 +905,12 @@ namespace testxamarin
 
         private void Button_Clicked_1(object sender, EventArgs e)
         {
+            bool dangthang = luachon == 2;
             SetLuaChon(2);
             // The day is saved before the picker is snapped below, so the day and chart buttons
-            // can restore it.
-            ngaydachonhientai = datepicker.Date;
+            // can restore it; a second press in month view keeps the day saved by the first.
+            if (!dangthang)
+                ngaydachonhientai = datepicker.Date;
             // Snaps to the first of the month, so 17 March becomes 1 March for the month query.
             datepicker.Date = new DateTime(datepicker.Date.Year, datepicker.Date.Month, 1);
             gridToday.IsVisible = false;
@@ -942,7 +985,7 @@ namespace testxamarin
             else
             {
                 var item = e.Item as DataHienHanh;
-                var s = loaddatahientai.Where(p=>p.IdProjectString==item.IdProjectString).First();
+                var s = loaddatahientai.Where(p=>p.IdProjectString==item.IdProjectString).FirstOrDefault();
                 if (s != null)
                 {
                     MainPage page = new MainPage(s, datepicker.Date, null, null);
@@ -1726,6 +1769,9 @@ namespace testxamarin
                 // button 5 asks for 4. The date is read from datepicker at the moment of the
                 // click.
                 List<WebApi.Entities.DeviceLog> deviceLogs = await GetDataApiService.GetLogHieuXuat(datepicker.Date, i - 1);
+                // A fetch that returns after another inverter or view was chosen is dropped.
+                if (chonLoadInverer != i || luachon != 3)
+                    return;
                 // If the fetch returns null, the conversion returns null, and that null is what
                 // LoadListInverter receives.
                 List<WebApi.Entities.DataHienHanh> datahientai = ConvertDevicelogToDataHienHanh(deviceLogs);
@@ -1922,7 +1968,8 @@ namespace testxamarin
  * re-applying the current list selection through SetLuaChon.
  */
 		/// <summary>
-		/// Passing false skips the yield download and rebuilds only the live part from listHBucXa.
+		/// Passing false skips the yield download and rebuilds only the live part from listHBucXa
+		/// and listHBucXaChiTiet.
 		/// The method is async void, so callers cannot await it, and two overlapping calls both
 		/// write the same labels, charts and Bangloihientai.
 		/// </summary>
@@ -1992,12 +2039,14 @@ namespace testxamarin
 				// Hands the new summaries to LoadBucXa. The same objects are then updated in place
 				// by the live-data pass below.
 				LoadBucXa(lissanluong);
+				listHBucXaChiTiet = lissanluongChiTiet;
 			}
 			else
 			{
-				// Reuses the summaries from an earlier load, so the live pass overwrites their
-				// slot values and Fault_code.
+				// Reuses the summaries and detail rows from an earlier load, so the live pass
+				// overwrites their slot values and Fault_code.
 				lissanluong = listHBucXa;
+				lissanluongChiTiet = listHBucXaChiTiet;
 			}
 			// Totals the panel capacity of all projects; the next line totals yield times SoInLoi
 			// per project.
@@ -2096,7 +2145,7 @@ namespace testxamarin
 											{
 												iscapnhat = false;
 											}
-											PInverter += itt.Name_dv.Value % 1000;
+											PInverter += itt.CongSuatIn;
 											PAC += itt.Pac.Value;
 											// The slot percentage is Pac / 10 / CongSuatIn, capped
 											// at 99. For example, Pac 5000 with CongSuatIn 50
@@ -2286,7 +2335,7 @@ namespace testxamarin
 											iscapnhat = false;
 										}
 										PAC += itt.Pac.Value;
-										PInverter += itt.Name_dv.Value % 1000;
+										PInverter += itt.CongSuatIn;
 										double rdom = itt.Pac.Value / 10 / itt.CongSuatIn;
 										if (rdom > 99)
 										{
@@ -2414,9 +2463,9 @@ namespace testxamarin
 								}
 							}
 							// The measured inverter capacity replaces CongXuatInverter only in
-							// this path, and only when every reading of today carried a Name_dv
-							// above 1000.
-							if (iscapnhat)
+							// this path, and only when there are readings of today and every one
+							// carried a Name_dv above 1000.
+							if (iscapnhat && count > 0)
 							{
 								if (pr.CongXuatInverter != congsuatinverter)
 								{
@@ -2497,9 +2546,7 @@ namespace testxamarin
 								}
 								else if (statuss > 0)
 								{
-									// The warning total grows by the number of warning readings
-									// plus one for the project.
-									sostatus++;
+									// The warning total grows by the number of warning readings.
 									if (pr != null)
 									{
 										pr.Fault_code = 3;
@@ -2538,7 +2585,6 @@ namespace testxamarin
 								}
 								else if (statuss > 0)
 								{
-									sostatus++;
 									if (pr != null)
 									{
 										pr.Fault_code = 3;
@@ -2557,8 +2603,8 @@ namespace testxamarin
 			}
 
 			// The power bar width is PAC / PInverter / 1000 * 100. For example, PAC 40000 with
-			// PInverter 50 gives 80.
-			bvNang.WidthRequest = (int)(PAC / PInverter / 1000 * 100);
+			// PInverter 50 gives 80; with no capacity of today it is 0.
+			bvNang.WidthRequest = PInverter > 0 ? (int)(PAC / PInverter / 1000 * 100) : 0;
 			lbPac.Text = (PAC / 1000).ToString("N1");
 
 			var var_Chart = new BarChart();
