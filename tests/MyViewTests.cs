@@ -176,6 +176,18 @@ namespace SolarEye.Tests
         }
 
         [Fact]
+        public void InverterButtonPressedBeforeTheFirstLoadShowsTheInvertersOnceLoaded()
+        {
+            File.WriteAllText(Driver.SavedLogin, "[\"nguyenvana\",\"solar2024\"]");
+            var app = Driver.Start();
+            Driver.Until(() => Driver.Top(app) is MyView);
+            var page = (MyView)Driver.OnMain(() => Driver.Top(app));
+            var list = Driver.OnMain(() => page.FindByName<ListView>("listview"));
+            Assert.DoesNotContain(Reported(() => Driver.Click(page, "bt3")), l => l.StartsWith("error:"));
+            Driver.Until(() => list.ItemsSource is System.Collections.Generic.List<WebApi.Entities.DataHienHanh> rows && rows.Count > 0);
+        }
+
+        [Fact]
         public void PushRegistersUserTagAndActionReachesTheDashboard()
         {
             var config = Path.Combine(Driver.DataFolder, "config");

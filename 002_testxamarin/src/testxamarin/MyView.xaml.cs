@@ -1761,8 +1761,8 @@ namespace testxamarin
             btIn4.BackgroundColor = Color.WhiteSmoke;
             btIn5.BackgroundColor = Color.WhiteSmoke;
             // Inverter 1 is served from listInverter without a network call. Before that list is
-            // bound, listInverter[0].DongMax is copied into the App's dongmax, which requires
-            // listInverter to hold at least one item. Every other number goes through a fetch.
+            // bound, listInverter[0].DongMax is copied into the App's dongmax when the list holds
+            // an item; before the first load it is null. Every other number goes through a fetch.
             if (i != 1)
             {
                 // The API argument is one lower than the button number, so button 2 asks for 1 and
@@ -1785,7 +1785,8 @@ namespace testxamarin
             }
             else
             {
-                (Application.Current as App).dongmax = listInverter[0].DongMax;
+                if (listInverter != null && listInverter.Count > 0)
+                    (Application.Current as App).dongmax = listInverter[0].DongMax;
                 // The cached list is bound directly, so the view shows the same list object that
                 // listInverter refers to.
                 listview.ItemsSource = listInverter;
@@ -1996,6 +1997,9 @@ namespace testxamarin
 				// Yield rows whose SN contains "??" are dropped. Ordering by IdProject makes the
 				// grouping, and so each project's colour index, follow project id order.
 				var listdatadetail = await WpfApplication1.GetDataApi.GetDataApiService.GetProjectSanLuongByDatePlusChiTiet(datepicker.Date);
+				// A failed download leaves the figures shown until the next load.
+				if (listdatadetail == null)
+					return;
 				lissanluongChiTiet = listdatadetail.Where(h => h.SN.Contains("??") == false).OrderBy(p => p.IdProject).ToList();
 				var listgroup = lissanluongChiTiet.GroupBy(p => p.IdProject);
 				int demloi = 0;
