@@ -178,7 +178,7 @@ namespace SolarEye.Tests
         [Fact]
         public void InverterButtonPressedBeforeTheFirstLoadShowsTheInvertersOnceLoaded()
         {
-            File.WriteAllText(Driver.SavedLogin, "[\"nguyenvana\",\"solar2024\"]");
+            Xamarin.Essentials.SecureStorage.SetAsync("cahepass", "[\"nguyenvana\",\"solar2024\"]").Wait();
             var app = Driver.Start();
             Driver.Until(() => Driver.Top(app) is MyView);
             var page = (MyView)Driver.OnMain(() => Driver.Top(app));
