@@ -77,21 +77,24 @@ namespace SolarEye.Tests
             Driver.Until(() => Rows(list).Count == 0 && page.FindByName<Label>("lbThatThoat").Text == ": 0.0 kWh");
         }
 
+        /// Fills in tomorrow 20:00-21:00 with the given limit and taps the post button.
+        static void PostSchedule(MyPage page, ListView list, string maxp) => Driver.OnMain(() =>
+        {
+            page.FindByName<DatePicker>("dpNgay").Date = DateTime.Today.AddDays(1);
+            page.FindByName<TimePicker>("tpTu").Time = new TimeSpan(20, 0, 0);
+            page.FindByName<TimePicker>("tpDen").Time = new TimeSpan(21, 0, 0);
+            page.FindByName<Entry>("eMaxp").Text = maxp;
+            Driver.Click(ButtonShowing((Element)list.Header, R("lenlich")));
+            return true;
+        });
+
         [Fact]
         public void MyPagePostsAndDeletesAScheduleButNotAnEmptyOneOrAnInverterOneWithoutInverter()
         {
             var (app, page, list) = OpenMyPage();
             Assert.Contains(Driver.OnMain(() => Rows(list)), l => l.Id == 3 && l.status == 2);
             int before = Driver.OnMain(() => Rows(list).Count);
-            void Post(string maxp) => Driver.OnMain(() =>
-            {
-                page.FindByName<DatePicker>("dpNgay").Date = DateTime.Today.AddDays(1);
-                page.FindByName<TimePicker>("tpTu").Time = new TimeSpan(20, 0, 0);
-                page.FindByName<TimePicker>("tpDen").Time = new TimeSpan(21, 0, 0);
-                page.FindByName<Entry>("eMaxp").Text = maxp;
-                Driver.Click(ButtonShowing((Element)list.Header, R("lenlich")));
-                return true;
-            });
+            void Post(string maxp) => PostSchedule(page, list, maxp);
 
             Post("");
             Answer(R("banmuonthemlichcatgiam"), "yes");
@@ -134,15 +137,7 @@ namespace SolarEye.Tests
             Host.Output += shown.Enqueue;
             try
             {
-                void Post(string maxp) => Driver.OnMain(() =>
-                {
-                    page.FindByName<DatePicker>("dpNgay").Date = DateTime.Today.AddDays(1);
-                    page.FindByName<TimePicker>("tpTu").Time = new TimeSpan(20, 0, 0);
-                    page.FindByName<TimePicker>("tpDen").Time = new TimeSpan(21, 0, 0);
-                    page.FindByName<Entry>("eMaxp").Text = maxp;
-                    Driver.Click(ButtonShowing((Element)list.Header, R("lenlich")));
-                    return true;
-                });
+                void Post(string maxp) => PostSchedule(page, list, maxp);
                 Driver.OnMain(() => { page.FindByName<Picker>("pickchonloai").SelectedIndex = 1; page.FindByName<Picker>("pickchonin").SelectedIndex = 0; return true; });
                 Post("30000");
                 Answer(R("banmuonthemlichcatgiam"), "yes");
