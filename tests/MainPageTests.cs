@@ -141,5 +141,96 @@ namespace SolarEye.Tests
             });
             Opens<Bikr.RidePage>(() => list.NotifyRowTapped(0, cell: null));
         }
+
+        /// Yesterday's logs of the plant as the server keeps them; a test that changes them puts them back with Invalidate.
+        static List<ApiServer.LogRec> Yesterday() => Driver.Store.Day(Driver.Store.Project("DA001"), System.DateTime.Today.AddDays(-1));
+
+        static List<DeviceLog> Rows(Page page)
+        {
+            Driver.Until(() => page.FindByName<ListView>("listview").ItemsSource is List<DeviceLog> rows && rows.Count > 0);
+            return Driver.OnMain(() => (List<DeviceLog>)page.FindByName<ListView>("listview").ItemsSource);
+        }
+
+        [Fact]
+        public void LeavingThePageStopsItsTimersAndComingBackStartsThemAgain()
+        {
+            // The plant stood still from 13:00 yesterday, so each tick of the power-flow timer paints
+            // the boxes gray.
+            lock (Driver.Store.Lock) foreach (var r in Yesterday().Where(r => r.T.Hour >= 13)) r.Pac = 0;
+            try
+            {
+                var (app, page, project) = OpenPlant(daysAgo: 1);
+                Rows(page);
+                Assert.Equal("0kW", Driver.OnMain(() => page.FindByName<Label>("lbPac").Text));
+                var box = Driver.OnMain(() => page.FindByName<BoxView>("boxAc"));
+                Driver.Click(SchedulesTests.ButtonShowing(page, SchedulesTests.R("loi")));
+                Driver.Until(() => Driver.Top(app) is LoiPage);
+                Driver.OnMain(() => box.BackgroundColor = Color.Red);
+                System.Threading.Thread.Sleep(1000);
+                Assert.Equal(Color.Red, Driver.OnMain(() => box.BackgroundColor));
+                Driver.OnMain(() => page.Navigation.PopAsync());
+                Driver.Until(() => Driver.Top(app) == page);
+                Driver.Until(() => box.BackgroundColor == Color.Gray, 5);
+            }
+            finally { Driver.Store.Invalidate(); }
+        }
+
+        [Fact]
+        public void PlantWhoseDevicesHaveNoPositiveIdStillLoads()
+        {
+            List<ApiServer.DeviceRec> devices;
+            lock (Driver.Store.Lock) { devices = Driver.Store.DevicesOf(Driver.Store.Project("DA001")); foreach (var d in devices) d.IdLocal = -d.IdLocal; }
+            try
+            {
+                var (app, page, project) = OpenPlant(daysAgo: 1);
+                Assert.All(Rows(page), r => Assert.True(r.IdDevice <= 0));
+            }
+            finally { lock (Driver.Store.Lock) foreach (var d in devices) d.IdLocal = -d.IdLocal; }
+        }
+
+        [Fact]
+        public void StringChartsTakeChannelsThatOnlyLaterLogsCarry()
+        {
+            try
+            {
+                lock (Driver.Store.Lock)
+                {
+                    var logs = Yesterday();
+                    // Inverter 1's first log lacks string 3, which its later logs carry: at 8:00 its
+                    // strings run well, and at 11:00 both inverters' strings run even, so that block
+                    // counts for the mean deviation chart.
+                    logs.First(r => r.Dev.IdLocal == 1).IS[2] = null;
+                    foreach (var r in logs.Where(r => !r.Dev.IsMeter && (r.T.TimeOfDay == new System.TimeSpan(11, 0, 0) || r.T.TimeOfDay == new System.TimeSpan(8, 0, 0))))
+                        for (int k = 0; k < 4; k++) r.IS[k] = 8;
+                }
+                var (app, page, project) = OpenPlant(daysAgo: 1);
+                var rows = Rows(page);
+                Assert.Contains(rows.First(r => r.IdDevice == 1).BieuDoLechDongTrungBinh.Entries, e => e.Label == "2");
+                Assert.Contains(rows.First(r => r.IdDevice == 1).BieuDoLechDongSangChieu.Entries, e => e.Label == "M2");
+            }
+            finally { Driver.Store.Invalidate(); }
+        }
+
+        [Fact]
+        public void PowerAxisReachesTheLowestGridReading()
+        {
+            try
+            {
+                lock (Driver.Store.Lock)
+                {
+                    var meter = Yesterday().First(r => r.Dev.IsMeter && r.T.TimeOfDay == new System.TimeSpan(10, 0, 0));
+                    meter.IS[13] = -300000;
+                    meter.IS[16] = 500;
+                }
+                var (app, page, project) = OpenPlant(daysAgo: 1);
+                var plot = Driver.OnMain(() => page.FindByName<OxyPlot.Xamarin.Forms.PlotView>("oxyplot"));
+                OxyPlot.Series.AreaSeries Grid() => plot.Model?.Series.OfType<OxyPlot.Series.AreaSeries>().FirstOrDefault(s => s.Title == SchedulesTests.R("congsuatluoi"));
+                Driver.Until(() => Grid() != null);
+                var (model, grid) = Driver.OnMain(() => (plot.Model, Grid()));
+                Assert.Equal(-300000, Driver.OnMain(() => model.Axes[1].Minimum));
+                Assert.Contains(grid.Points, p => p.Y == -300000);
+            }
+            finally { Driver.Store.Invalidate(); }
+        }
     }
 }

@@ -1,7 +1,8 @@
 /*
  * Drives a solar project monitoring page: the constructor fills two chart pickers, stores the
  * project and the optional serial and fault filters, and starts three repeating timers that call
- * LoadData every minute, LoadWeather every ten minutes and SetMau every 300 ms. SetMau animates
+ * LoadData every minute, LoadWeather every ten minutes and SetMau every 300 ms; they stop once the
+ * page is left and OnAppearing starts them again. SetMau animates
  * the two power-flow boxes from the number shown in lbPac, and the shared isrun flag, toggled by
  * OnAppearing and OnDisappearing, stops that animation while the page is hidden. Touching the plot
  * moves a vertical marker series tagged "linexoa". On release, LoadBieuDoDong snaps the marker to
@@ -191,6 +192,13 @@ namespace testxamarin
         /// </summary>
         bool isrun = true;
         /// <summary>
+        /// OnDisappearing counts each time the page is left. A timer keeps the count it was
+        /// started under and stops at its next tick once the page has been left since, and
+        /// OnAppearing starts the three timers again for the count it finds (luotdongho).
+        /// </summary>
+        int luothien = 0;
+        int luotdongho = 0;
+        /// <summary>
         /// Offsets from 0 to 1 of the moving cyan gradient stops. They start at 0 and 1, step by
         /// 0.1 on each tick and wrap to 0 once they reach 1, so the two boxes animate out of phase.
         /// </summary>
@@ -274,10 +282,12 @@ namespace testxamarin
 
             lastclick = DateTime.Now;
             this.isrun = true;
-            // Each callback returns true, so every timer keeps repeating; only SetMau's work is
-            // gated by isrun.
+            // Each callback returns true, so every timer keeps repeating until the page is left;
+            // while it is shown only SetMau's work is gated by isrun.
+            var luot = luothien;
             Device.StartTimer(new TimeSpan(0, 1, 0), () =>
             {
+                if (luot != luothien) return false;
                 // Marshalled to the main thread because the called methods update UI elements.
                 Device.BeginInvokeOnMainThread(() =>
                 {
@@ -287,6 +297,7 @@ namespace testxamarin
             });
             Device.StartTimer(new TimeSpan(0, 10, 0), () =>
             {
+                if (luot != luothien) return false;
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     LoadWeather();
@@ -299,6 +310,7 @@ namespace testxamarin
 
             Device.StartTimer(new TimeSpan(0, 0, 0,0,300), () =>
             {
+                if (luot != luothien) return false;
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     SetMau();
@@ -335,12 +347,21 @@ namespace testxamarin
         {
             base.OnAppearing();
             this.isrun = true;
+            // The timers stopped when the page was left; they start again as the constructor's.
+            if (luotdongho != luothien)
+            {
+                var luot = luotdongho = luothien;
+                Device.StartTimer(new TimeSpan(0, 1, 0), () => { if (luot != luothien) return false; Device.BeginInvokeOnMainThread(() => LoadData(0)); return true; });
+                Device.StartTimer(new TimeSpan(0, 10, 0), () => { if (luot != luothien) return false; Device.BeginInvokeOnMainThread(() => LoadWeather()); return true; });
+                Device.StartTimer(new TimeSpan(0, 0, 0, 0, 300), () => { if (luot != luothien) return false; Device.BeginInvokeOnMainThread(() => SetMau()); return true; });
+            }
         }
 
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
             this.isrun = false;
+            luothien++;
             GC.Collect();
         }
 
@@ -857,7 +878,7 @@ namespace testxamarin
                 if(device.Idc7 != null)
                     entries.Add(CreateBar(device.Idc7.Value, "M7"));
                 if(device.Idc8 != null)
-                    entries.Add(CreateBar(device.Idc8.Value, "m8"));
+                    entries.Add(CreateBar(device.Idc8.Value, "M8"));
                 if(device.Idc9 != null)
                     entries.Add(CreateBar(device.Idc9.Value, "M9"));
                 if(device.Idc10 != null)
@@ -970,10 +991,10 @@ namespace testxamarin
                             try
                             {
                                 var item = ((List<int>)(((CategoryAxis)chartSoSanhInverter.Model.Axes[0]).ItemsSource))[(int)t.First().Index];
-                                // The bar takes the inverter's own color from App.AlistColor. Any
-                                // error in the id lookup or color conversion is swallowed, leaving
-                                // the bar selected.
-                                listbarPdc[(int)t.First().Index].Color = App.AlistColor[item].ToOxyColor();
+                                // The bar takes the inverter's own color from App.AlistColor, by
+                                // id modulo 28 as its row. Any error in the id lookup or color
+                                // conversion is swallowed, leaving the bar selected.
+                                listbarPdc[(int)t.First().Index].Color = App.AlistColor[item % 28].ToOxyColor();
                                 LoadInverterPlot(item);
                             }
                             catch { }
@@ -1422,13 +1443,13 @@ namespace testxamarin
 							if (log.Datetime.Value.TimeOfDay <= new TimeSpan(14, 0, 0) && log.Datetime.Value.TimeOfDay >= new TimeSpan(10, 0, 0) && log.Pac < 98500)
 							{
 								// Adding to a null nullable double leaves it null, so each channel
-								// the log reports is zeroed before accumulating. Channels the log
-								// leaves null stay null and show no value.
+								// some log of the device reports is zeroed before accumulating.
+								// Channels no log reports stay null and show no value.
 								if (data.Idc1 == null)
 								{
 									for (int i = 1; i <= 12; i++)
 									{
-										if (log["Idc" + i] != null && data["Idc" + i] == null)
+										if (group.Any(p => p["Idc" + i] != null) && data["Idc" + i] == null)
 										{
 											data["Idc" + i] = 0d;
 										}
@@ -1576,7 +1597,7 @@ namespace testxamarin
 							// above, |0.222| / 1 × 100 ≈ 22.2.
 							for (int i = 1; i <= 12; i++)
 							{
-								if (arrCount[i - 1] > 0)
+								if (arrCount[i - 1] > 0 && data["Idc" + i] != null)
 								{
 									data["Idc" + i] = ((Math.Abs((double)data["Idc" + i]) / arrCount[i - 1]) * 100);
 								}
@@ -1626,7 +1647,7 @@ namespace testxamarin
 				// The highest per-device maximum becomes the shared scale. An all-zero result is
 				// raised to 1 to keep the scale positive.
 				double value1 = 0;
-				value1 = listDataChart.Max(p => p.BieuDoLechDong.MaxValue);
+				value1 = listDataChart.Max(p => (float?)p.BieuDoLechDong.MaxValue) ?? 0;
 				if (value1 == 0)
 				{
 					value1 = 1;
@@ -1829,11 +1850,11 @@ namespace testxamarin
                     var min = new DeviceLog();
                     min.IdDevice = item.Key;
                     max.IdDevice = item.Key;
-                    // Channels are zeroed only when the first log of the device has a value in
+                    // Channels are zeroed only when some log of the device has a value in
                     // property IS1..IS24, so only those slots can accumulate later.
                     for (int i = 1; i <= 24; i++)
                     {
-                        if (item.First()["IS" + i.ToString()] != null)
+                        if (item.Any(p => p["IS" + i.ToString()] != null))
                         {
                             max.ISA[i - 1] = 0;
                             min.ISA[i - 1] = 0;
@@ -2019,10 +2040,10 @@ namespace testxamarin
                                 // Chi so hien tai (dong bo)
                                 if (l.Idc1 == null) {
                                     // A slot that is still null stays null under +=, so a slot
-                                    // becomes 0.0 only once some record carries a value for that
-                                    // Idc. This step runs again on each record for as long as Idc1
-                                    // is null.
-                                    for (int i = 1; i <= 12; i++) { if (l2["Idc" + i] != null && l["Idc" + i] == null) { l["Idc" + i] = 0.0; } } }
+                                    // becomes 0.0 on the first record once some record of the
+                                    // device carries a value for that Idc. This step runs again on
+                                    // each record for as long as Idc1 is null.
+                                    for (int i = 1; i <= 12; i++) { if (group.Any(p => p["Idc" + i] != null) && l["Idc" + i] == null) { l["Idc" + i] = 0.0; } } }
 
                                 // Idc1
                                 if (l2.IS1 > 2 && l2.IS2 > 2)
@@ -2132,7 +2153,7 @@ namespace testxamarin
                                 // Chi so hien tai (dong bo)
                                 if (l.Idc1 == null)
                                 {
-                                    for (int i = 1; i <= 12; i++) { if (l2["Idc" + i] != null && l["Idc" + i] == null) { l["Idc" + i] = 0.0; } }
+                                    for (int i = 1; i <= 12; i++) { if (group.Any(p => p["Idc" + i] != null) && l["Idc" + i] == null) { l["Idc" + i] = 0.0; } }
                                 }
 
                                 if (l2.IS1 > 2 && l2.IS2 > 2)
@@ -2234,10 +2255,10 @@ namespace testxamarin
                         }
 
                         // A pair with no qualifying reading keeps its slot as it was, either null
-                        // or 0.0.
+                        // or 0.0, and so does a pair whose Idc no record carries.
                         for (int i = 1; i <= 12; i++)
                         {
-                            if (count[i - 1] > 0)
+                            if (count[i - 1] > 0 && l["Idc" + i] != null)
                             {
                                 // The absolute value is applied to each window's sum, not to each
                                 // reading, so readings of opposite sign within a window cancel
@@ -2266,9 +2287,8 @@ namespace testxamarin
 
                 var max = 0.0;
 
-                // At least one device with a positive id is needed, because Max throws on an empty
-                // sequence.
-                max = listTemp.Max(p => p.BieuDoLechDongSangChieu.MaxValue);
+                // With no device of a positive id there is no chart, and the maximum stays 0.
+                max = listTemp.Max(p => (float?)p.BieuDoLechDongSangChieu.MaxValue) ?? 0;
 
                 if(max == 0)
                 {
@@ -2371,17 +2391,17 @@ namespace testxamarin
                             }
                             // Lifted += on a null double? stays null, so a field must be 0.0
                             // before it can accumulate. This step runs for each entry until Idc1
-                            // has been set; channels first seen non-null after that point stay
-                            // null.
+                            // has been set; on the first entry it sets every channel that some
+                            // entry of the device carries.
                             if (devicelog.Idc1 == null)
                             {
                                 for (int i = 1; i < 13; i++)
                                 {
 
-                                    // A field is set to 0.0 only when this entry carries a value
-                                    // and the summary field is still null, so a running sum is
-                                    // never reset.
-                                    if (devicelogsbien["Idc" + i.ToString()] != null && devicelog["Idc" + i.ToString()] == null)
+                                    // A field is set to 0.0 only when an entry of the device
+                                    // carries a value and the summary field is still null, so a
+                                    // running sum is never reset.
+                                    if (devicelogs.Any(p => p["Idc" + i.ToString()] != null) && devicelog["Idc" + i.ToString()] == null)
                                     {
                                         devicelog["Idc" + i.ToString()] = 0.0;
                                     }
@@ -2544,8 +2564,9 @@ namespace testxamarin
                             {
                                 for (int i = 1; i < 13; i++)
                                 {
-                                    // A count of 0 leaves the field unchanged, as 0.0 or null.
-                                    if (Blkatd[i - 1] > 0)
+                                    // A count of 0 leaves the field unchanged, as 0.0 or null, and
+                                    // a channel that no entry carries stays null.
+                                    if (Blkatd[i - 1] > 0 && devicelog["Idc" + i.ToString()] != null)
                                     {
                                         devicelog["Idc" + i.ToString()] = Math.Abs((double)devicelog["Idc" + i.ToString()]) / Blkatd[i - 1] * 100;
                                     }
@@ -2605,7 +2626,7 @@ namespace testxamarin
                 // Finds the largest chart maximum across all summarised devices, so the final pass
                 // can give every chart one common scale.
                 var maxval = (double)0;
-                maxval = listdevice.Max(p => p.BieuDoLechDongSangChieu.MaxValue);
+                maxval = listdevice.Max(p => (float?)p.BieuDoLechDongSangChieu.MaxValue) ?? 0;
                 // If every chart peaks at 0, the shared maximum becomes 1 instead, which keeps the
                 // common scale non-zero.
                 if (maxval == 0)
@@ -2935,15 +2956,15 @@ namespace testxamarin
                 LineSeries lineSeries = new LineSeries
                 {
                     LineStyle = LineStyle.Solid,
-                    Color = App.AlistColor[iddevice].ToOxyColor()
+                    Color = App.AlistColor[iddevice % 28].ToOxyColor()
                 };
                 lineSeries.Title = iddevice.ToString();
                 lineSeries.StrokeThickness = 2;
                 lineSeries.BrokenLineThickness = 2;
                 lineSeries.MarkerSize = 2;
                 lineSeries.MarkerType = MarkerType.None;
-                lineSeries.MarkerStroke = App.AlistColor[iddevice].ToOxyColor();
-                lineSeries.MarkerFill = App.AlistColor[iddevice].ToOxyColor();
+                lineSeries.MarkerStroke = App.AlistColor[iddevice % 28].ToOxyColor();
+                lineSeries.MarkerFill = App.AlistColor[iddevice % 28].ToOxyColor();
                 lineSeries.MarkerStrokeThickness = 1;
                 // The series title is set to the device id so that a later call with the same id
                 // finds this series and removes it.
@@ -3177,7 +3198,7 @@ namespace testxamarin
                 if (listDevicelog[i].BieuDoVdc == null) listDevicelog[i].BieuDoVdc = CreateBarchartVdc(listDevicelog[i]);
                 if (listDevicelog[i].BieuDoPdc == null)
                     try { listDevicelog[i].BieuDoPdc = CreateBarchartPdc(listDevicelog[i]); }
-                    catch { i++; }
+                    catch { }
             }
             tongtg = (DateTime.Now - demthoigian).TotalMilliseconds;
             // Each NumBlock group collects the records of all devices that share that block
@@ -3297,7 +3318,7 @@ namespace testxamarin
             {
                 for (int i = 0; i < listmeter.Count; i++)
                 {
-                    if (listmeter[i].IS17 < minV && listmeter[i].IS17 != null)
+                    if (listmeter[i].IS14 < minV && listmeter[i].IS14 != null)
                     {
                         minV = listmeter[i].IS14.Value;
                     }
@@ -3371,8 +3392,8 @@ namespace testxamarin
                     {
                         // The area height is the average power per producing device times the
                         // number of faulting devices. For example, allA 30000, dung 3 and den 1
-                        // give 10000.
-                        ggbd.Points.Add(new DataPoint(time.TimeOfDay.TotalHours, (allA / dung) * den));
+                        // give 10000. With no producing device the height is 0.
+                        ggbd.Points.Add(new DataPoint(time.TimeOfDay.TotalHours, (dung == 0 ? 0 : allA / dung) * den));
                     }
                     if (nen == 0)
                     {
@@ -3380,7 +3401,7 @@ namespace testxamarin
                     }
                     else
                     {
-                        ebd.Points.Add(new DataPoint(time.TimeOfDay.TotalHours, (allA / dung) * nen));
+                        ebd.Points.Add(new DataPoint(time.TimeOfDay.TotalHours, (dung == 0 ? 0 : allA / dung) * nen));
                     }
                     if (xam == 0)
                     {
@@ -3388,7 +3409,7 @@ namespace testxamarin
                     }
                     else
                     {
-                        fbd.Points.Add(new DataPoint(time.TimeOfDay.TotalHours, (allA / dung) * xam));
+                        fbd.Points.Add(new DataPoint(time.TimeOfDay.TotalHours, (dung == 0 ? 0 : allA / dung) * xam));
                     }
                     if (islcc)
                     {
@@ -3559,7 +3580,7 @@ namespace testxamarin
                         {
                             if (cgszsl.Points[i].X < bd.Points[j].X)
                             {
-                                if (bd.Points[j].X - cgszsl.Points[i].X < 0.15)
+                                if (bd.Points[j].X - cgszsl.Points[i].X < lech)
                                 {
                                     chisotuthu = j;
                                     lech = bd.Points[j].X - cgszsl.Points[i].X;
@@ -4106,7 +4127,7 @@ namespace testxamarin
             if (device.Idc7 != null)
                 entries.Add(CreateBar((double)device.Idc7, "M7", false, -(double)device.Idc7 / 100));
             if (device.Idc8 != null)
-                entries.Add(CreateBar((double)device.Idc8, "m8", false, -(double)device.Idc8 / 100));
+                entries.Add(CreateBar((double)device.Idc8, "M8", false, -(double)device.Idc8 / 100));
             if (device.Idc9 != null)
                 entries.Add(CreateBar((double)device.Idc9, "M9", false, -(double)device.Idc9 / 100));
             if (device.Idc10 != null)
