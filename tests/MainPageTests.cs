@@ -212,6 +212,26 @@ namespace SolarEye.Tests
         }
 
         [Fact]
+        public void PlantWithAnInverterOfThreeStringsPerInputStillLoads()
+        {
+            // Inverter 4 has three inputs of three strings, so its strings 7 and 8 make a pair of the
+            // first inverter's kind whose input current Idc4 it never reports; at 10:00 both run.
+            var inverter = new ApiServer.DeviceRec { Id = 5, IdLocal = 4, IdProject = 1, SN = "INV1A0004", Name = "Inverter 4", TypeDevice = 103030000, PowerType = 50 };
+            lock (Driver.Store.Lock)
+            {
+                Driver.Store.Devices.Add(inverter);
+                Driver.Store.Invalidate();
+                foreach (var r in Yesterday().Where(r => r.Dev == inverter && r.T.TimeOfDay == new System.TimeSpan(10, 0, 0))) r.IS[6] = r.IS[7] = 8;
+            }
+            try
+            {
+                var (app, page, project) = OpenPlant(daysAgo: 1);
+                Assert.Equal(new[] { "M1", "M2", "M3" }, Rows(page).First(r => r.IdDevice == 4).BieuDoLechDong.Entries.Select(e => e.Label));
+            }
+            finally { lock (Driver.Store.Lock) Driver.Store.Devices.Remove(inverter); Driver.Store.Invalidate(); }
+        }
+
+        [Fact]
         public void PowerAxisReachesTheLowestGridReading()
         {
             try
