@@ -33,7 +33,7 @@ public static class EndpointsLogs
     static IEnumerable<LogRec> After(Store s, ProjectRec p, DateTime date, long numblock, Func<LogRec, bool>? keep) =>
         s.Day(p, date).Where(r => r.NumBlock > numblock && (keep == null || keep(r)));
 
-    static IEnumerable<LogRec> Page(IEnumerable<LogRec> l, int page) => l.Skip(Math.Max(0, page - 1) * PageSize).Take(PageSize);
+    static IEnumerable<LogRec> Page(IEnumerable<LogRec> l, int page, int size = PageSize) => l.Skip(Math.Max(0, page - 1) * size).Take(size);
 
     static bool Owns(HttpContext ctx, Store s, ProjectRec p) => EndpointsPlant.Caller(ctx, s)?.projects.Contains(p.Id) == true;
 
@@ -123,7 +123,8 @@ public static class EndpointsLogs
         {
             var ids = await EndpointsPlant.Body<List<int>>(ctx.Request) ?? new();
             if (s.Project(idproject) is not { } p || !Owns(ctx, s, p)) return Results.NotFound();
-            return Results.Json(Bytes(Page(After(s, p, Program.Date(date), numblock, ids.Count == 0 ? null : r => ids.Contains(r.Dev.IdLocal)), page).ToList()));
+            // The plant page sends its page size here (numberrow) and reads a shorter page as the day's last.
+            return Results.Json(Bytes(Page(After(s, p, Program.Date(date), 0, ids.Count == 0 ? null : r => ids.Contains(r.Dev.IdLocal)), page, (int)numblock).ToList()));
         });
         app.MapPost("/api/devicelog/getallbyidprojectnewplus/{date}/{idproject}", async (HttpContext ctx, string date, string idproject) =>
         {
