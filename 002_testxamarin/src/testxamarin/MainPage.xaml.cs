@@ -1229,7 +1229,7 @@ namespace testxamarin
         /// </summary>
         void FinishWebRequest(IAsyncResult result)
         {
-            webRequest.EndGetResponse(result);
+            webRequest.EndGetResponse(result).Close();
         }
 
         /// <summary>
