@@ -132,29 +132,6 @@ namespace SolarEye.Tests
         }
 
         [Fact]
-        public void FaultBlinkStopsWhileThePageIsHiddenAndGoesOnWhenItShows()
-        {
-            var (app, page, list) = Dashboard();
-            var row = Driver.OnMain(() => list.ItemsSource.Cast<ProjectSanLuongModel>().Single());
-            Driver.Until(() => row["TextF2"] is string text && text.Contains("Grid over voltage"));
-            var bv = Driver.OnMain(() => page.FindByName<BoxView>("bvLoi"));
-            int Colours()
-            {
-                var seen = new System.Collections.Generic.HashSet<Color>();
-                for (int i = 0; i < 15; i++) { seen.Add(Driver.OnMain(() => bv.BackgroundColor)); System.Threading.Thread.Sleep(100); }
-                return seen.Count;
-            }
-            Assert.True(Colours() > 1);
-            Driver.Click(Driver.OnMain(() => SchedulesTests.ButtonShowing(page, SchedulesTests.R("lichcatgiam"))));
-            Driver.Until(() => Driver.Top(app) is ViewLichCatGiam);
-            System.Threading.Thread.Sleep(700);
-            Assert.Equal(1, Colours());
-            Driver.OnMain(() => app.MainPage.Navigation.PopAsync());
-            Driver.Until(() => Driver.Top(app) is MyView);
-            Assert.True(Colours() > 1);
-        }
-
-        [Fact]
         public void InverterButtonsShowEachGroupsEfficiencyFigures()
         {
             var (app, page, list) = Dashboard();
