@@ -221,13 +221,13 @@ namespace testxamarin
         List<ProjectSanLuongNgayThangModel> listsanluongngay;
         List<ProjectSanLuongNgayThangModel> listsanluongthang;
 
-        ToolbarItem menu1 = new ToolbarItem();
-        ToolbarItem menu2 = new ToolbarItem();
+        ToolbarItem menuLuuCauHinh = new ToolbarItem();
+        ToolbarItem menuCongSuat = new ToolbarItem();
         bool dk = true;
 
         HttpWebRequest webRequest;
 
-        List<IGrouping<long?, WebApi.Entities.DeviceLog>> listgroub;
+        List<IGrouping<long?, WebApi.Entities.DeviceLog>> listgroup;
         List<Hourly> listWeather;
         bool islock = false;
 
@@ -328,13 +328,13 @@ namespace testxamarin
             LoadData(1);
             // Secondary order places both toolbar items in the overflow menu rather than the main
             // bar.
-            menu1.Text = AppResources.luucauhinhdc;
-            menu1.Order = ToolbarItemOrder.Secondary;
-            menu1.Clicked += toolLuuCauHinh_Clicked;
+            menuLuuCauHinh.Text = AppResources.luucauhinhdc;
+            menuLuuCauHinh.Order = ToolbarItemOrder.Secondary;
+            menuLuuCauHinh.Clicked += toolLuuCauHinh_Clicked;
 
-            menu2.Text = AppResources.dieuchinhcongsuat;
-            menu2.Order = ToolbarItemOrder.Secondary;
-            menu2.Clicked += ToolbarItem_Clicked;
+            menuCongSuat.Text = AppResources.dieuchinhcongsuat;
+            menuCongSuat.Order = ToolbarItemOrder.Secondary;
+            menuCongSuat.Clicked += ToolbarItem_Clicked;
 
             stValue.IsVisible = false;
             // Invoked with a null sender and null event args.
@@ -606,9 +606,9 @@ namespace testxamarin
 
                 // Rows are ordered by IdDevice.
                 this.listview.ItemsSource = list.ToList().OrderBy(p => p.IdDevice).ToList();
-                var t3 = TimeSpan.FromHours(truc1);
+                var gio = TimeSpan.FromHours(truc1);
                 // TimeSpan.FromHours(9.75) formats as "H=9:45".
-                lbH.Text = "H=" + t3.ToString(@"h\:mm");
+                lbH.Text = "H=" + gio.ToString(@"h\:mm");
                 // Sums Pac over every log in the group, so each Pac must have a value. Logs of
                 // 1200.4 and 800.3 show as "P=2001".
                 lbP.Text = "P=" + list.Sum(p => p.Pac.Value).ToString("F0");
@@ -1037,7 +1037,7 @@ namespace testxamarin
                 listsanluongngay = new List<ProjectSanLuongNgayThangModel>();
             }
             //ghi nhận bức xạ theo tháng
-            int mont = 0;
+            int month = 0;
             double bucxathang = 0;
             double tongbucxa = 0;
             // Irradiance is fetched once per distinct month in the data, in list order, and spread
@@ -1046,10 +1046,10 @@ namespace testxamarin
             // with data count.
             for (int i = 0; i < listsanluongngay.Count; i++)
             {
-                if (mont != listsanluongngay[i].Month)
+                if (month != listsanluongngay[i].Month)
                 {
-                    mont = listsanluongngay[i].Month;
-                    bucxathang = await MakeRequestBucXaAsync(mont, (project.ViTri));
+                    month = listsanluongngay[i].Month;
+                    bucxathang = await MakeRequestBucXaAsync(month, (project.ViTri));
                     bucxathang /= DateTime.DaysInMonth(listsanluongngay[i].Year, listsanluongngay[i].Month);
                 }
                 tongbucxa += bucxathang;
@@ -1074,14 +1074,14 @@ namespace testxamarin
             // day 1 (31m+32).
             listsanluongngay = listsanluongngay.OrderBy(p => p.Year * 380 + p.Month * 31 + p.Day).ToList();
             gridToday.IsVisible = false;
-            var entries = new BarChart()
+            var chart = new BarChart()
             {
                 Entries = listsanluongngay.Select(CreateEntry),
                 BackgroundColor = SKColors.Transparent,
                 Margin = 5,
                 LabelTextSize = 25
             };
-            chartView.Chart = entries;
+            chartView.Chart = chart;
             var sl = listsanluongngay.Sum(p => p.SanLuong);
             lbP.Text = Resx.AppResources.tongsl + " = " + sl.ToString("N0") + " kWh";
             // Specific yield is total kWh divided by installed capacity; the summed daily
@@ -1115,10 +1115,10 @@ namespace testxamarin
                 listsanluong = new List<ProjectSanLuongNgayThangModel>();
             }
             listsanluongthang = new List<ProjectSanLuongNgayThangModel>();
-            var listlinq = listsanluong.GroupBy(p => p.Month).ToList();
+            var listthang = listsanluong.GroupBy(p => p.Month).ToList();
             for (int i = 1; i <= 12; i++)
             {
-                var x = listlinq.Where(p => p.Key == i);
+                var x = listthang.Where(p => p.Key == i);
                 // A month with no records gets a near-zero placeholder dated the 1st, so all
                 // twelve months appear.
                 if (x.Count() == 0)
@@ -1142,7 +1142,7 @@ namespace testxamarin
                 }
             }
             gridToday.IsVisible = false;
-            var entries = new BarChart()
+            var chart = new BarChart()
             {
                 Entries = listsanluongthang.Select(CreateEntryThang),
                 BackgroundColor = SKColors.Transparent,
@@ -1150,14 +1150,14 @@ namespace testxamarin
                 LabelTextSize = 25,
 
             };
-            var sl1 = listsanluongthang.Sum(p => p.SanLuong);
-            lbP.Text = Resx.AppResources.tongsl + " = " + sl1.ToString("N0") + " kWh";
-            lbTL.Text = Resx.AppResources.sohnangtong + " = " + (sl1 / project.CongXuatPin.Value).ToString("N1");
+            var tongsl = listsanluongthang.Sum(p => p.SanLuong);
+            lbP.Text = Resx.AppResources.tongsl + " = " + tongsl.ToString("N0") + " kWh";
+            lbTL.Text = Resx.AppResources.sohnangtong + " = " + (tongsl / project.CongXuatPin.Value).ToString("N1");
             // Money here multiplies the yearly total by the fixed factor 1.978 instead of the App
             // price.
-            lbH.Text = Resx.AppResources.tien + " = " + (sl1 * 1.978f).ToString("N0") + " NVND";
+            lbH.Text = Resx.AppResources.tien + " = " + (tongsl * 1.978f).ToString("N0") + " NVND";
 
-            chartView.Chart = entries;
+            chartView.Chart = chart;
         }
         /// <summary>
         /// Runs the blocking device-log request on the thread pool. A null result becomes an empty
@@ -1188,13 +1188,13 @@ namespace testxamarin
         /// Fetches monthly irradiance for a location off the UI thread. Any exception is logged and
         /// the value 4 is returned, so the month still counts.
         /// </summary>
-        async Task<double> MakeRequestBucXaAsync(int mont, string vitri)
+        async Task<double> MakeRequestBucXaAsync(int month, string vitri)
         {
             return await Task.Run(() =>
             {
                 try
                 {
-                    var dv = GetDataApiService.GetBucXa(vitri, mont);
+                    var dv = GetDataApiService.GetBucXa(vitri, month);
                     return dv;
                 }
                 catch (Exception e)
@@ -1238,18 +1238,18 @@ namespace testxamarin
         /// </summary>
         PlotModel GetBieuDo(DeviceLog dv)
         {
-            var plan = new BarSeries();
-            plan.Items.Add(new BarItem((double)(dv.Pdc1 / dv.Vdc1), -1));
-            plan.Items.Add(new BarItem((double)(dv.Pdc2 / dv.Vdc2), -1));
-            plan.Items.Add(new BarItem((double)(dv.Pdc3 / dv.Vdc3), -1));
-            plan.Items.Add(new BarItem((double)(dv.Pdc4 / dv.Vdc4), -1));
-            plan.Items.Add(new BarItem((double)(dv.Pdc5 / dv.Vdc5), -1));
-            plan.Items.Add(new BarItem((double)(dv.Pdc6 / dv.Vdc6), -1));
-            plan.Items.Add(new BarItem((double)(dv.Pdc7 / dv.Vdc7), -1));
-            plan.Items.Add(new BarItem((double)(dv.Pdc8 / dv.Vdc8), -1));
-            plan.Items.Add(new BarItem((double)(dv.Pdc9 / dv.Vdc9), -1));
+            var series = new BarSeries();
+            series.Items.Add(new BarItem((double)(dv.Pdc1 / dv.Vdc1), -1));
+            series.Items.Add(new BarItem((double)(dv.Pdc2 / dv.Vdc2), -1));
+            series.Items.Add(new BarItem((double)(dv.Pdc3 / dv.Vdc3), -1));
+            series.Items.Add(new BarItem((double)(dv.Pdc4 / dv.Vdc4), -1));
+            series.Items.Add(new BarItem((double)(dv.Pdc5 / dv.Vdc5), -1));
+            series.Items.Add(new BarItem((double)(dv.Pdc6 / dv.Vdc6), -1));
+            series.Items.Add(new BarItem((double)(dv.Pdc7 / dv.Vdc7), -1));
+            series.Items.Add(new BarItem((double)(dv.Pdc8 / dv.Vdc8), -1));
+            series.Items.Add(new BarItem((double)(dv.Pdc9 / dv.Vdc9), -1));
             var model = new PlotModel();
-            model.Series.Add(plan);
+            model.Series.Add(series);
             return model;
         }
         /// <summary>
@@ -1261,26 +1261,26 @@ namespace testxamarin
         /// </summary>
         IGrouping<long?, DeviceLog> GetGroup(double gio)
         {
-            for (int i = 0; i < listgroub.Count; i++)
+            for (int i = 0; i < listgroup.Count; i++)
             {
-                foreach (var item in listgroub[i])
+                foreach (var item in listgroup[i])
                 {
                     if ((item.Datetime.Value.TimeOfDay.TotalHours - gio) > 0)
                     {
-                        if (i == 0) return listgroub[i];
-                        if ((item.Datetime.Value.TimeOfDay.TotalHours - gio) > (gio - listgroub[i - 1].First().Datetime.Value.TimeOfDay.TotalHours))
+                        if (i == 0) return listgroup[i];
+                        if ((item.Datetime.Value.TimeOfDay.TotalHours - gio) > (gio - listgroup[i - 1].First().Datetime.Value.TimeOfDay.TotalHours))
                         {
-                            return listgroub[i - 1];
+                            return listgroup[i - 1];
                         }
                         else
                         {
-                            return listgroub[i];
+                            return listgroup[i];
                         }
                     }
                 }
             }
             // No item is later than gio, so the last group is used.
-            return listgroub[listgroub.Count - 1];
+            return listgroup[listgroup.Count - 1];
         }
         /// <summary>
         /// Where consecutive points are more than 0.25 apart on X (a quarter hour when X is hours),
@@ -1331,7 +1331,7 @@ namespace testxamarin
         /// and 15:00, with Pac between 80000 and 98000, and only once per log, since StringLoi is
         /// set to 0 before counting.
         /// </summary>
-        void CheckLoiStirng(DeviceLog dv)
+        void CheckLoiString(DeviceLog dv)
         {
             if (dv.Datetime.Value.Hour < 9 || dv.Datetime.Value.TimeOfDay> new TimeSpan(15,0,0) || dv.Pac< 80000 || dv.Pac > 98000||dv.StringLoi.HasValue) return;
             if (dv.IS1 == null) return;
@@ -1412,30 +1412,30 @@ namespace testxamarin
 						data.Vac2 = group.Max(p => p.Vac2);
 						data.Vac3 = group.Max(p => p.Vac3);
 						data.F = group.Max(p => p.F);
-						// numberSource picks the pairing scheme and is read from the first log of
+						// stringsPerInput picks the pairing scheme and is read from the first log of
 						// the whole list, not of the group. For example, TypeDevice 30512 gives
 						// 30512 / 10000 = 3, then 3 % 100 = 3. Any other decoded value leaves the
 						// channels at 0 or null.
-						int numberSource = 2;
+						int stringsPerInput = 2;
 						if (list[0].TypeDevice > 1)
 						{
-							numberSource = (int)list[0].TypeDevice / 10000 % 100;
+							stringsPerInput = (int)list[0].TypeDevice / 10000 % 100;
 						}
 						// arrCount[k] counts the logs that fed accumulator k and is the divisor
 						// for its mean.
 						int[] arrCount = new int[24];
-						double? IaIa = 0;
-						double? IbIb = 0;
-						double? IcIc = 0;
-						double? IabIab = 0;
-						double? IbcIbc = 0;
-						double? IacIac = 0;
-						double? I1I1 = 0;
-						double? I2I2 = 0;
-						double? I3I3 = 0;
-						double? I4I4 = 0;
-						double? I5I5 = 0;
-						double? I6I6 = 0;
+						double? lech1_2 = 0;
+						double? lech2_3 = 0;
+						double? lech1_3 = 0;
+						double? lech4_5 = 0;
+						double? lech5_6 = 0;
+						double? lech4_6 = 0;
+						double? lech7_8 = 0;
+						double? lech8_9 = 0;
+						double? lech7_9 = 0;
+						double? lech10_11 = 0;
+						double? lech11_12 = 0;
+						double? lech10_12 = 0;
 						foreach (DeviceLog log in group)
 						{
 							// Only logs between 10:00 and 14:00 inclusive with Pac below 98500
@@ -1455,7 +1455,7 @@ namespace testxamarin
 										}
 									}
 								}
-								if (numberSource == 2)
+								if (stringsPerInput == 2)
 								{
 									// Each reading adds 2(a−b)/(a+b), the gap relative to the
 									// pair's mean. Both currents must exceed 2, which also keeps
@@ -1522,75 +1522,75 @@ namespace testxamarin
 										arrCount[11]++;
 									}
 								}
-								else if (numberSource == 3)
+								else if (stringsPerInput == 3)
 								{
 									// Strings come in threes, and each three is compared pairwise
 									// (1–2, 2–3, 1–3). Strings 1–3 feed slots 0–2, 4–6 feed slots
 									// 3–5, 7–9 feed slots 6–8, and 10–12 feed slots 9–11.
 									if (log.IS1 > 2 && log.IS2 > 2)
 									{
-										IaIa += ((log.IS1 - log.IS2) / (log.IS1 + log.IS2)) * 2;
+										lech1_2 += ((log.IS1 - log.IS2) / (log.IS1 + log.IS2)) * 2;
 										arrCount[0]++;
 									}
 									if (log.IS2 > 2 && log.IS3 > 2)
 									{
-										IbIb += ((log.IS2 - log.IS3) / (log.IS2 + log.IS3)) * 2;
+										lech2_3 += ((log.IS2 - log.IS3) / (log.IS2 + log.IS3)) * 2;
 										arrCount[1]++;
 									}
 									if (log.IS1 > 2 && log.IS3 > 2)
 									{
-										IcIc += ((log.IS1 - log.IS3) / (log.IS1 + log.IS3)) * 2;
+										lech1_3 += ((log.IS1 - log.IS3) / (log.IS1 + log.IS3)) * 2;
 										arrCount[2]++;
 									}
 									if (log.IS4 > 2 && log.IS5 > 2)
 									{
-										IabIab += ((log.IS4 - log.IS5) / (log.IS4 + log.IS5)) * 2;
+										lech4_5 += ((log.IS4 - log.IS5) / (log.IS4 + log.IS5)) * 2;
 										arrCount[3]++;
 									}
 									if (log.IS5 > 2 && log.IS6 > 2)
 									{
-										IbcIbc += ((log.IS5 - log.IS6) / (log.IS5 + log.IS6)) * 2;
+										lech5_6 += ((log.IS5 - log.IS6) / (log.IS5 + log.IS6)) * 2;
 										arrCount[4]++;
 									}
 									if (log.IS4 > 2 && log.IS6 > 2)
 									{
-										IacIac += ((log.IS4 - log.IS6) / (log.IS4 + log.IS6)) * 2;
+										lech4_6 += ((log.IS4 - log.IS6) / (log.IS4 + log.IS6)) * 2;
 										arrCount[5]++;
 									}
 									if (log.IS7 > 2 && log.IS8 > 2)
 									{
-										I1I1 += ((log.IS7 - log.IS8) / (log.IS7 + log.IS8)) * 2;
+										lech7_8 += ((log.IS7 - log.IS8) / (log.IS7 + log.IS8)) * 2;
 										arrCount[6]++;
 									}
 									if (log.IS8 > 2 && log.IS9 > 2)
 									{
-										I2I2 += ((log.IS8 - log.IS9) / (log.IS8 + log.IS9)) * 2;
+										lech8_9 += ((log.IS8 - log.IS9) / (log.IS8 + log.IS9)) * 2;
 										arrCount[7]++;
 									}
 									if (log.IS7 > 2 && log.IS9 > 2)
 									{
-										I3I3 += ((log.IS7 - log.IS9) / (log.IS7 + log.IS9)) * 2;
+										lech7_9 += ((log.IS7 - log.IS9) / (log.IS7 + log.IS9)) * 2;
 										arrCount[8]++;
 									}
 									if (log.IS10 > 2 && log.IS11 > 2)
 									{
-										I4I4 += ((log.IS10 - log.IS11) / (log.IS10 + log.IS11)) * 2;
+										lech10_11 += ((log.IS10 - log.IS11) / (log.IS10 + log.IS11)) * 2;
 										arrCount[9]++;
 									}
 									if (log.IS11 > 2 && log.IS12 > 2)
 									{
-										I5I5 += ((log.IS11 - log.IS12) / (log.IS11 + log.IS12)) * 2;
+										lech11_12 += ((log.IS11 - log.IS12) / (log.IS11 + log.IS12)) * 2;
 										arrCount[10]++;
 									}
 									if (log.IS10 > 2 && log.IS12 > 2)
 									{
-										I6I6 += ((log.IS10 - log.IS12) / (log.IS10 + log.IS12)) * 2;
+										lech10_12 += ((log.IS10 - log.IS12) / (log.IS10 + log.IS12)) * 2;
 										arrCount[11]++;
 									}
 								}
 							}
 						}
-						if (numberSource == 2)
+						if (stringsPerInput == 2)
 						{
 							// Signed ratios are summed first, so opposite deviations cancel before
 							// the absolute value is scaled to percent. For the single reading
@@ -1603,7 +1603,7 @@ namespace testxamarin
 								}
 							}
 						}
-						if (numberSource == 3)
+						if (stringsPerInput == 3)
 						{
 							for (int i = 1; i <= 12; i++)
 							{
@@ -1618,27 +1618,27 @@ namespace testxamarin
 							// imbalances, in percent. Idc5 to Idc12 keep their initial 0 or null.
 							if (data.Idc1 != null)
 							{
-								data.Idc1 = Math.Max(Math.Max((Math.Abs(IaIa.Value) / arrCount[0]), (Math.Abs(IbIb.Value) / arrCount[1])), (Math.Abs(IcIc.Value) / arrCount[2])) * 100;
+								data.Idc1 = Math.Max(Math.Max((Math.Abs(lech1_2.Value) / arrCount[0]), (Math.Abs(lech2_3.Value) / arrCount[1])), (Math.Abs(lech1_3.Value) / arrCount[2])) * 100;
 							}
 							if (data.Idc2 != null)
 							{
-								data.Idc2 = Math.Max(Math.Max((Math.Abs(IabIab.Value) / arrCount[3]), (Math.Abs(IbcIbc.Value) / arrCount[4])), (Math.Abs(IacIac.Value) / arrCount[5])) * 100;
+								data.Idc2 = Math.Max(Math.Max((Math.Abs(lech4_5.Value) / arrCount[3]), (Math.Abs(lech5_6.Value) / arrCount[4])), (Math.Abs(lech4_6.Value) / arrCount[5])) * 100;
 							}
 							if (data.Idc3 != null)
 							{
-								data.Idc3 = Math.Max(Math.Max((Math.Abs(I1I1.Value) / arrCount[6]), (Math.Abs(I2I2.Value) / arrCount[7])), (Math.Abs(I3I3.Value) / arrCount[8])) * 100;
+								data.Idc3 = Math.Max(Math.Max((Math.Abs(lech7_8.Value) / arrCount[6]), (Math.Abs(lech8_9.Value) / arrCount[7])), (Math.Abs(lech7_9.Value) / arrCount[8])) * 100;
 							}
 							if (data.Idc4 != null)
 							{
-								data.Idc4 = Math.Max(Math.Max((Math.Abs(I4I4.Value) / arrCount[9]), (Math.Abs(I5I5.Value) / arrCount[10])), (Math.Abs(I6I6.Value) / arrCount[11])) * 100;
+								data.Idc4 = Math.Max(Math.Max((Math.Abs(lech10_11.Value) / arrCount[9]), (Math.Abs(lech11_12.Value) / arrCount[10])), (Math.Abs(lech10_12.Value) / arrCount[11])) * 100;
 							}
 						}
 						// One chart object is shared by every log of the group, so a later change
 						// through any log reaches them all.
 						Microcharts.BarChart bieuDoLechDong = CreateBarchartLechDong(data);
-						foreach (DeviceLog log1 in group)
+						foreach (DeviceLog log in group)
 						{
-							log1.BieuDoLechDong = bieuDoLechDong;
+							log.BieuDoLechDong = bieuDoLechDong;
 						}
 						data.BieuDoLechDong = bieuDoLechDong;
 						listDataChart.Add(data);
@@ -1646,19 +1646,19 @@ namespace testxamarin
 				}
 				// The highest per-device maximum becomes the shared scale. An all-zero result is
 				// raised to 1 to keep the scale positive.
-				double value1 = 0;
-				value1 = listDataChart.Max(p => (float?)p.BieuDoLechDong.MaxValue) ?? 0;
-				if (value1 == 0)
+				double maxValue = 0;
+				maxValue = listDataChart.Max(p => (float?)p.BieuDoLechDong.MaxValue) ?? 0;
+				if (maxValue == 0)
 				{
-					value1 = 1;
+					maxValue = 1;
 				}
 				// Writing through the logs reaches every group's chart. Logs without a chart are
 				// skipped.
-				for (int iCountValue = 0; iCountValue < list.Count; iCountValue++)
+				for (int i = 0; i < list.Count; i++)
 				{
-					if (list[iCountValue].BieuDoLechDong != null)
+					if (list[i].BieuDoLechDong != null)
 					{
-						list[iCountValue].BieuDoLechDong.MaxValue = (float)value1;
+						list[i].BieuDoLechDong.MaxValue = (float)maxValue;
 					}
 				}
 			}
@@ -1668,8 +1668,8 @@ namespace testxamarin
 		{
 			if (list != null && list.Count > 0)
 			{
-				var lstByIPD = list.GroupBy(p => p.IdDevice);
-				foreach (var grp in lstByIPD)
+				var listDevice = list.GroupBy(p => p.IdDevice);
+				foreach (var grp in listDevice)
 				{
 					// This DeviceLog only carries the maxima for chart building and is never added
 					// to the list.
@@ -1710,16 +1710,16 @@ namespace testxamarin
 
 				// The largest scale across all devices wins: charts with MaxValue 8 and 12 both
 				// end up at 12. A zero maximum becomes 1, so the shared scale is never zero.
-				double chuanz = list.Max(p => p.BieuDoMaxI.MaxValue);
-				if (chuanz == 0)
+				double maxValue = list.Max(p => p.BieuDoMaxI.MaxValue);
+				if (maxValue == 0)
 				{
-					chuanz = 1;
+					maxValue = 1;
 				}
 				for (int i = 0; i < list.Count; i++)
 				{
 					if (list[i].BieuDoMaxI != null)
 					{
-						list[i].BieuDoMaxI.MaxValue = (float)chuanz;
+						list[i].BieuDoMaxI.MaxValue = (float)maxValue;
 					}
 				}
 
@@ -1730,8 +1730,8 @@ namespace testxamarin
 		{
 			if (list != null && list.Count > 0)
 			{
-				var lstByVPD = list.GroupBy(p => p.IdDevice);
-				foreach (var grp in lstByVPD)
+				var listDevice = list.GroupBy(p => p.IdDevice);
+				foreach (var grp in listDevice)
 				{
 					DeviceLog d = new DeviceLog();
 					// Readings of 1000 or more are dropped before taking each channel's peak, so
@@ -1758,16 +1758,16 @@ namespace testxamarin
 
 				// This uses the same shared-scale step as the current charts, applied to the
 				// voltage charts.
-				double chuanz = list.Max(p => p.BieuDoMaxV.MaxValue);
-				if (chuanz == 0)
+				double maxValue = list.Max(p => p.BieuDoMaxV.MaxValue);
+				if (maxValue == 0)
 				{
-					chuanz = 1;
+					maxValue = 1;
 				}
 				for (int i = 0; i < list.Count; i++)
 				{
 					if (list[i].BieuDoMaxV != null)
 					{
-						list[i].BieuDoMaxV.MaxValue = (float)chuanz;
+						list[i].BieuDoMaxV.MaxValue = (float)maxValue;
 					}
 				}
 			}
@@ -1777,8 +1777,8 @@ namespace testxamarin
 		{
 			if (list != null && list.Count > 0)
 			{
-				var lstByPPD = list.GroupBy(p => p.IdDevice);
-				foreach (var grp in lstByPPD)
+				var listDevice = list.GroupBy(p => p.IdDevice);
+				foreach (var grp in listDevice)
 				{
 					DeviceLog d = new DeviceLog();
 					// This is the peak of each reading's voltage times current, not the product of
@@ -1819,16 +1819,16 @@ namespace testxamarin
 
 				// This uses the same shared-scale step, applied to the power charts, with 1 as the
 				// fallback for a zero maximum.
-				double chuanz = list.Max(p => p.BieuDoMaxP.MaxValue);
-				if (chuanz == 0)
+				double maxValue = list.Max(p => p.BieuDoMaxP.MaxValue);
+				if (maxValue == 0)
 				{
-					chuanz = 1;
+					maxValue = 1;
 				}
 				for (int i = 0; i < list.Count; i++)
 				{
 					if (list[i].BieuDoMaxP != null)
 					{
-						list[i].BieuDoMaxP.MaxValue = (float)chuanz;
+						list[i].BieuDoMaxP.MaxValue = (float)maxValue;
 					}
 				}
 			}
@@ -1838,31 +1838,31 @@ namespace testxamarin
         {
             if (list != null && list.Count > 0)
             {
-                // listTongHop holds the running deviation sums and settIncre the matching reading
+                // listTongHop holds the running deviation sums and listCount the matching reading
                 // counts, one entry per device, in the same order.
                 List<DeviceLog> listTongHop = new List<DeviceLog>();
-                List<DeviceLog> settIncre = new List<DeviceLog>();
+                List<DeviceLog> listCount = new List<DeviceLog>();
                 var listDevice = list.GroupBy(p => p.IdDevice);
                 var listBlock = list.GroupBy(p => p.NumBlock);
                 foreach (var item in listDevice)
                 {
-                    var max = new DeviceLog();
-                    var min = new DeviceLog();
-                    min.IdDevice = item.Key;
-                    max.IdDevice = item.Key;
+                    var sums = new DeviceLog();
+                    var counts = new DeviceLog();
+                    counts.IdDevice = item.Key;
+                    sums.IdDevice = item.Key;
                     // Channels are zeroed only when some log of the device has a value in
                     // property IS1..IS24, so only those slots can accumulate later.
                     for (int i = 1; i <= 24; i++)
                     {
                         if (item.Any(p => p["IS" + i.ToString()] != null))
                         {
-                            max.ISA[i - 1] = 0;
-                            min.ISA[i - 1] = 0;
+                            sums.ISA[i - 1] = 0;
+                            counts.ISA[i - 1] = 0;
                         }
 
                     }
-                    listTongHop.Add(max);
-                    settIncre.Add(min);
+                    listTongHop.Add(sums);
+                    listCount.Add(counts);
                 }
                 foreach (var item in listBlock)
                 {
@@ -1877,58 +1877,58 @@ namespace testxamarin
                             // further down skips the block.
                             var sum = 0.0;
                             var count = 0.0;
-                            foreach (var item1 in item)
+                            foreach (var log in item)
                             {
-                                if (item1.Status == 0)
+                                if (log.Status == 0)
                                 {
                                     for (int i = 0; i < 24; i++)
                                     {
-                                        if (item1.ISA[i] > 2)
+                                        if (log.ISA[i] > 2)
                                         {
-                                            sum = sum + item1.ISA[i].Value;
+                                            sum = sum + log.ISA[i].Value;
                                             count++;
                                         }
                                     }
                                 }
                             }
                             var average = sum / count;
-                            var max = 0.0;
-                            foreach (var item1 in item)
+                            var deviation = 0.0;
+                            foreach (var log in item)
                             {
-                                if (item1.Status == 0)
+                                if (log.Status == 0)
                                 {
                                     for (int i = 0; i < 24; i++)
                                     {
-                                        if (item1.ISA[i] > 2)
+                                        if (log.ISA[i] > 2)
                                         {
                                             // Adds each reading's absolute deviation as a
                                             // percentage of the block average. Example: readings
                                             // 10 and 12 give an average of 11 and about 9.09
                                             // percent each.
-                                            max += Math.Abs(item1.ISA[i].Value - average) / average * 100;
+                                            deviation += Math.Abs(log.ISA[i].Value - average) / average * 100;
                                         }
                                     }
                                 }
                             }
                             // Keeps the block only if the mean absolute deviation is under 10
                             // percent. The example above, at 9.09, passes.
-                            if (max / count < 10)
+                            if (deviation / count < 10)
                             {
-                                foreach (var item1 in item)
+                                foreach (var log in item)
                                 {
-                                    if (item1.Status == 0)
+                                    if (log.Status == 0)
                                     {
-                                        var itemNew = listTongHop.Find(p => p.IdDevice == item1.IdDevice);
-                                        var itemInc = settIncre.Find(p => p.IdDevice == item1.IdDevice);
+                                        var itemSum = listTongHop.Find(p => p.IdDevice == log.IdDevice);
+                                        var itemCount = listCount.Find(p => p.IdDevice == log.IdDevice);
                                         for (int i = 0; i < 24; i++)
                                         {
-                                            if (item1.ISA[i] > 2)
+                                            if (log.ISA[i] > 2)
                                             {
                                                 // Adds a signed fraction, not a percentage, so 10
                                                 // against 11 adds about -0.0909. The *100 is applied
                                                 // later, after averaging.
-                                                itemNew.ISA[i] = itemNew.ISA[i].Value + (item1.ISA[i].Value - average) / average;
-                                                itemInc.ISA[i] = itemInc.ISA[i].Value + 1;
+                                                itemSum.ISA[i] = itemSum.ISA[i].Value + (log.ISA[i].Value - average) / average;
+                                                itemCount.ISA[i] = itemCount.ISA[i].Value + 1;
                                             }
                                         }
                                     }
@@ -1944,11 +1944,11 @@ namespace testxamarin
                 {
                     for (int k = 0; k < 24; k++)
                     {
-                        if (settIncre[i].ISA[k] > 0)
+                        if (listCount[i].ISA[k] > 0)
                         {
                             // Mean fraction times 100 gives the average percentage deviation. A
                             // single -0.0909 becomes -9.09.
-                            listTongHop[i].ISA[k] = listTongHop[i].ISA[k].Value / (settIncre[i].ISA[k].Value) * 100;
+                            listTongHop[i].ISA[k] = listTongHop[i].ISA[k].Value / (listCount[i].ISA[k].Value) * 100;
                             if (maximum < listTongHop[i].ISA[k].Value)
                             {
                                 maximum = (double)listTongHop[i].ISA[k];
@@ -2006,21 +2006,21 @@ namespace testxamarin
                     // whatever chart they already had.
                     if (group.Key > 0)
                     {
-                        var l = new DeviceLog();
+                        var summary = new DeviceLog();
 
-                        l.IdDevice = group.Key;
+                        summary.IdDevice = group.Key;
                         // Each measured field of the summary takes the group's maximum, while
                         // Status and Fault_code are set to 0.
-                        l.Temp = group.Max(p => p.Temp.Value);
-                        l.Status = 0;
-                        l.IdDevice = group.First().IdDevice;
-                        l.Pac = group.Max(p => p.Pac);
-                        l.Fault_code = 0;
-                        l.E_today = group.Max(p => p.E_today);
-                        l.Vac1 = group.Max(p => p.Vac1);
-                        l.Vac2 = group.Max(p => p.Vac2);
-                        l.Vac3 = group.Max(p => p.Vac3);
-                        l.F = group.Max(p => p.F);
+                        summary.Temp = group.Max(p => p.Temp.Value);
+                        summary.Status = 0;
+                        summary.IdDevice = group.First().IdDevice;
+                        summary.Pac = group.Max(p => p.Pac);
+                        summary.Fault_code = 0;
+                        summary.E_today = group.Max(p => p.E_today);
+                        summary.Vac1 = group.Max(p => p.Vac1);
+                        summary.Vac2 = group.Max(p => p.Vac2);
+                        summary.Vac3 = group.Max(p => p.Vac3);
+                        summary.F = group.Max(p => p.F);
 
                         // Index k is the pair for Idc(k+1), made of strings IS(2k+1) and IS(2k+2),
                         // and it counts qualifying readings from both windows together.
@@ -2030,116 +2030,116 @@ namespace testxamarin
                         // the summary's Idc properties.
                         var total = new double[12];
 
-                        foreach (var l2 in group)
+                        foreach (var log in group)
                         {
                             // The morning window includes 9:00 exactly, and the afternoon window
                             // includes 15:00. Readings strictly between the two are skipped and
                             // are not counted.
-                            if(l2.Datetime.Value.TimeOfDay <= new TimeSpan(9, 0, 0))
+                            if(log.Datetime.Value.TimeOfDay <= new TimeSpan(9, 0, 0))
                             {
                                 // Chi so hien tai (dong bo)
-                                if (l.Idc1 == null) {
+                                if (summary.Idc1 == null) {
                                     // A slot that is still null stays null under +=, so a slot
                                     // becomes 0.0 on the first record once some record of the
                                     // device carries a value for that Idc. This step runs again on
                                     // each record for as long as Idc1 is null.
-                                    for (int i = 1; i <= 12; i++) { if (group.Any(p => p["Idc" + i] != null) && l["Idc" + i] == null) { l["Idc" + i] = 0.0; } } }
+                                    for (int i = 1; i <= 12; i++) { if (group.Any(p => p["Idc" + i] != null) && summary["Idc" + i] == null) { summary["Idc" + i] = 0.0; } } }
 
                                 // Idc1
-                                if (l2.IS1 > 2 && l2.IS2 > 2)
+                                if (log.IS1 > 2 && log.IS2 > 2)
                                 {
                                     // The morning ratio is twice the difference over the sum,
                                     // taken as odd string minus even string. For example, IS1=6
                                     // and IS2=4 give (2/10)*2 = 0.4.
-                                    l.Idc1 += (((l2.IS1 - l2.IS2) / (l2.IS1 + l2.IS2)) * 2);
+                                    summary.Idc1 += (((log.IS1 - log.IS2) / (log.IS1 + log.IS2)) * 2);
 
                                     count[0]++;
                                 }
 
                                 // Idc2
-                                if (l2.IS3 > 2 && l2.IS4 > 2)
+                                if (log.IS3 > 2 && log.IS4 > 2)
                                 {
-                                    l.Idc2 += (((l2.IS3 - l2.IS4) / (l2.IS3 + l2.IS4)) * 2);
+                                    summary.Idc2 += (((log.IS3 - log.IS4) / (log.IS3 + log.IS4)) * 2);
 
                                     count[1]++;
                                 }
 
                                 // Idc3
-                                if (l2.IS5 > 2 && l2.IS6 > 2)
+                                if (log.IS5 > 2 && log.IS6 > 2)
                                 {
-                                    l.Idc3 += (((l2.IS5 - l2.IS6) / (l2.IS5 + l2.IS6)) * 2);
+                                    summary.Idc3 += (((log.IS5 - log.IS6) / (log.IS5 + log.IS6)) * 2);
 
                                     count[2]++;
                                 }
 
                                 // Idc4
-                                if (l2.IS7 > 2 && l2.IS8 > 2)
+                                if (log.IS7 > 2 && log.IS8 > 2)
                                 {
-                                    l.Idc4 += (((l2.IS7 - l2.IS8) / (l2.IS7 + l2.IS8)) * 2);
+                                    summary.Idc4 += (((log.IS7 - log.IS8) / (log.IS7 + log.IS8)) * 2);
 
                                     count[3]++;
                                 }
 
                                 // Idc5
-                                if (l2.IS9 > 2 && l2.IS10 > 2)
+                                if (log.IS9 > 2 && log.IS10 > 2)
                                 {
-                                    l.Idc5 += (((l2.IS9 - l2.IS10) / (l2.IS9 + l2.IS10)) * 2);
+                                    summary.Idc5 += (((log.IS9 - log.IS10) / (log.IS9 + log.IS10)) * 2);
 
                                     count[4]++;
                                 }
 
                                 // Idc6
-                                if (l2.IS11 > 2 && l2.IS12 > 2)
+                                if (log.IS11 > 2 && log.IS12 > 2)
                                 {
-                                    l.Idc6 += (((l2.IS11 - l2.IS12) / (l2.IS11 + l2.IS12)) * 2);
+                                    summary.Idc6 += (((log.IS11 - log.IS12) / (log.IS11 + log.IS12)) * 2);
 
                                     count[5]++;
                                 }
 
                                 // Idc7
-                                if (l2.IS13 > 2 && l2.IS14 > 2)
+                                if (log.IS13 > 2 && log.IS14 > 2)
                                 {
-                                    l.Idc7 += (((l2.IS13 - l2.IS14) / (l2.IS13 + l2.IS14)) * 2);
+                                    summary.Idc7 += (((log.IS13 - log.IS14) / (log.IS13 + log.IS14)) * 2);
 
                                     count[6]++;
                                 }
 
                                 // Idc8
-                                if (l2.IS15 > 2 && l2.IS16 > 2)
+                                if (log.IS15 > 2 && log.IS16 > 2)
                                 {
-                                    l.Idc8 += (((l2.IS15 - l2.IS16) / (l2.IS15 + l2.IS16)) * 2);
+                                    summary.Idc8 += (((log.IS15 - log.IS16) / (log.IS15 + log.IS16)) * 2);
 
                                     count[7]++;
                                 }
 
                                 // Idc9
-                                if (l2.IS17 > 2 && l2.IS18 > 2)
+                                if (log.IS17 > 2 && log.IS18 > 2)
                                 {
-                                    l.Idc9 += (((l2.IS17 - l2.IS18) / (l2.IS17 + l2.IS18)) * 2);
+                                    summary.Idc9 += (((log.IS17 - log.IS18) / (log.IS17 + log.IS18)) * 2);
 
                                     count[8]++;
                                 }
 
                                 // Idc10
-                                if (l2.IS19 > 2 && l2.IS20 > 2)
+                                if (log.IS19 > 2 && log.IS20 > 2)
                                 {
-                                    l.Idc10 += (((l2.IS19 - l2.IS20) / (l2.IS19 + l2.IS20)) * 2);
+                                    summary.Idc10 += (((log.IS19 - log.IS20) / (log.IS19 + log.IS20)) * 2);
 
                                     count[9]++;
                                 }
 
                                 // Idc11
-                                if (l2.IS21 > 2 && l2.IS22 > 2)
+                                if (log.IS21 > 2 && log.IS22 > 2)
                                 {
-                                    l.Idc11 += (((l2.IS21 - l2.IS22) / (l2.IS21 + l2.IS22)) * 2);
+                                    summary.Idc11 += (((log.IS21 - log.IS22) / (log.IS21 + log.IS22)) * 2);
 
                                     count[10]++;
                                 }
 
                                 // Idc12
-                                if (l2.IS23 > 2 && l2.IS24 > 2)
+                                if (log.IS23 > 2 && log.IS24 > 2)
                                 {
-                                    l.Idc12 += (((l2.IS23 - l2.IS24) / (l2.IS23 + l2.IS24)) * 2);
+                                    summary.Idc12 += (((log.IS23 - log.IS24) / (log.IS23 + log.IS24)) * 2);
 
                                     count[11]++;
                                 }
@@ -2148,105 +2148,105 @@ namespace testxamarin
                             // The afternoon sign is reversed to even string minus odd string. For
                             // example, IS1=4 and IS2=6 give (2/10)*2 = 0.4. The > 2 checks are
                             // false for null, so .Value always has a number here.
-                            if (l2.Datetime.Value.TimeOfDay >= new TimeSpan(15, 0, 0))
+                            if (log.Datetime.Value.TimeOfDay >= new TimeSpan(15, 0, 0))
                             {
                                 // Chi so hien tai (dong bo)
-                                if (l.Idc1 == null)
+                                if (summary.Idc1 == null)
                                 {
-                                    for (int i = 1; i <= 12; i++) { if (group.Any(p => p["Idc" + i] != null) && l["Idc" + i] == null) { l["Idc" + i] = 0.0; } }
+                                    for (int i = 1; i <= 12; i++) { if (group.Any(p => p["Idc" + i] != null) && summary["Idc" + i] == null) { summary["Idc" + i] = 0.0; } }
                                 }
 
-                                if (l2.IS1 > 2 && l2.IS2 > 2)
+                                if (log.IS1 > 2 && log.IS2 > 2)
                                 {
-                                    total[0] += (((l2.IS2 - l2.IS1) / (l2.IS1 + l2.IS2)) * 2).Value;
+                                    total[0] += (((log.IS2 - log.IS1) / (log.IS1 + log.IS2)) * 2).Value;
 
                                     count[0]++;
                                 }
 
                                 // Idc2
-                                if (l2.IS3 > 2 && l2.IS4 > 2)
+                                if (log.IS3 > 2 && log.IS4 > 2)
                                 {
-                                    total[1] += (((l2.IS4 - l2.IS3) / (l2.IS3 + l2.IS4)) * 2).Value;
+                                    total[1] += (((log.IS4 - log.IS3) / (log.IS3 + log.IS4)) * 2).Value;
 
                                     count[1]++;
                                 }
 
                                 // Idc3
-                                if (l2.IS5 > 2 && l2.IS6 > 2)
+                                if (log.IS5 > 2 && log.IS6 > 2)
                                 {
-                                    total[2] += (((l2.IS6 - l2.IS5) / (l2.IS5 + l2.IS6)) * 2).Value;
+                                    total[2] += (((log.IS6 - log.IS5) / (log.IS5 + log.IS6)) * 2).Value;
 
                                     count[2]++;
                                 }
 
                                 // Idc4
-                                if (l2.IS7 > 2 && l2.IS8 > 2)
+                                if (log.IS7 > 2 && log.IS8 > 2)
                                 {
-                                    total[3] += (((l2.IS8 - l2.IS7) / (l2.IS7 + l2.IS8)) * 2).Value;
+                                    total[3] += (((log.IS8 - log.IS7) / (log.IS7 + log.IS8)) * 2).Value;
 
                                     count[3]++;
                                 }
 
                                 // Idc5
-                                if (l2.IS9 > 2 && l2.IS10 > 2)
+                                if (log.IS9 > 2 && log.IS10 > 2)
                                 {
-                                    total[4] += (((l2.IS10 - l2.IS9) / (l2.IS9 + l2.IS10)) * 2).Value;
+                                    total[4] += (((log.IS10 - log.IS9) / (log.IS9 + log.IS10)) * 2).Value;
 
                                     count[4]++;
                                 }
 
                                 // Idc6
-                                if (l2.IS11 > 2 && l2.IS12 > 2)
+                                if (log.IS11 > 2 && log.IS12 > 2)
                                 {
-                                    total[5] += (((l2.IS12 - l2.IS11) / (l2.IS11 + l2.IS12)) * 2).Value;
+                                    total[5] += (((log.IS12 - log.IS11) / (log.IS11 + log.IS12)) * 2).Value;
 
                                     count[5]++;
                                 }
 
                                 // Idc7
-                                if (l2.IS13 > 2 && l2.IS14 > 2)
+                                if (log.IS13 > 2 && log.IS14 > 2)
                                 {
-                                    total[6] += (((l2.IS14 - l2.IS13) / (l2.IS13 + l2.IS14)) * 2).Value;
+                                    total[6] += (((log.IS14 - log.IS13) / (log.IS13 + log.IS14)) * 2).Value;
 
                                     count[6]++;
                                 }
 
                                 // Idc8
-                                if (l2.IS15 > 2 && l2.IS16 > 2)
+                                if (log.IS15 > 2 && log.IS16 > 2)
                                 {
-                                    total[7] += (((l2.IS16 - l2.IS15) / (l2.IS15 + l2.IS16)) * 2).Value;
+                                    total[7] += (((log.IS16 - log.IS15) / (log.IS15 + log.IS16)) * 2).Value;
 
                                     count[7]++;
                                 }
 
                                 // Idc9
-                                if (l2.IS17 > 2 && l2.IS18 > 2)
+                                if (log.IS17 > 2 && log.IS18 > 2)
                                 {
-                                    total[8] += (((l2.IS18 - l2.IS17) / (l2.IS17 + l2.IS18)) * 2).Value;
+                                    total[8] += (((log.IS18 - log.IS17) / (log.IS17 + log.IS18)) * 2).Value;
 
                                     count[8]++;
                                 }
 
                                 // Idc10
-                                if (l2.IS19 > 2 && l2.IS20 > 2)
+                                if (log.IS19 > 2 && log.IS20 > 2)
                                 {
-                                    total[9] += (((l2.IS20 - l2.IS19) / (l2.IS19 + l2.IS20)) * 2).Value;
+                                    total[9] += (((log.IS20 - log.IS19) / (log.IS19 + log.IS20)) * 2).Value;
 
                                     count[9]++;
                                 }
 
                                 // Idc11
-                                if (l2.IS21 > 2 && l2.IS22 > 2)
+                                if (log.IS21 > 2 && log.IS22 > 2)
                                 {
-                                    total[10] += (((l2.IS22 - l2.IS21) / (l2.IS21 + l2.IS22)) * 2).Value;
+                                    total[10] += (((log.IS22 - log.IS21) / (log.IS21 + log.IS22)) * 2).Value;
 
                                     count[10]++;
                                 }
 
                                 // Idc12
-                                if (l2.IS23 > 2 && l2.IS24 > 2)
+                                if (log.IS23 > 2 && log.IS24 > 2)
                                 {
-                                    total[11] += (((l2.IS24 - l2.IS23) / (l2.IS23 + l2.IS24)) * 2).Value;
+                                    total[11] += (((log.IS24 - log.IS23) / (log.IS23 + log.IS24)) * 2).Value;
 
                                     count[11]++;
                                 }
@@ -2258,30 +2258,30 @@ namespace testxamarin
                         // or 0.0, and so does a pair whose Idc no record carries.
                         for (int i = 1; i <= 12; i++)
                         {
-                            if (count[i - 1] > 0 && l["Idc" + i] != null)
+                            if (count[i - 1] > 0 && summary["Idc" + i] != null)
                             {
                                 // The absolute value is applied to each window's sum, not to each
                                 // reading, so readings of opposite sign within a window cancel
                                 // out. For example, a morning sum of 0.4 and an afternoon total of
                                 // 0.4 with count 2 give (0.4+0.4)/2*100 = 40.
-                                l["Idc" + i] = (Math.Abs((double)l["Idc" + i]) + Math.Abs(total[i - 1])) / count[i - 1] * 100;
+                                summary["Idc" + i] = (Math.Abs((double)summary["Idc" + i]) + Math.Abs(total[i - 1])) / count[i - 1] * 100;
                             }
                         }
 
                         // The chart is built only after every Idc slot of the summary holds its
                         // final score.
-                        var t = CreateBarchartLechDong(l);
+                        var chart = CreateBarchartLechDong(summary);
 
-                        foreach (var l2 in group)
+                        foreach (var log in group)
                         {
                             // The same chart object is given to every raw log of the device, so
                             // rescaling it through the input list also reaches the summary.
-                            l2.BieuDoLechDongSangChieu = t;
+                            log.BieuDoLechDongSangChieu = chart;
                         }
 
-                        l.BieuDoLechDongSangChieu = t;
+                        summary.BieuDoLechDongSangChieu = chart;
 
-                        listTemp.Add(l);
+                        listTemp.Add(summary);
                     }
                 }
 
@@ -2356,38 +2356,38 @@ namespace testxamarin
                         }
                         // Slots 0 to 11 count how many readings passed the threshold test for each
                         // comparison, and each slot is the divisor for its matching sum.
-                        int[] Blkatd = new int[24];
+                        int[] arrCount = new int[24];
                         // These running sums are used only by layout 3, where three comparisons
                         // feed each of Idc1 to Idc4. They start at 0, so += never meets null.
-                        double? Idcdo1 = 0;
-                        double? Idcdo2 = 0;
-                        double? Idcdo3 = 0;
-                        double? Idcdo4 = 0;
-                        double? Idcdo5 = 0;
-                        double? Idcdo6 = 0;
-                        double? Idcdo7 = 0;
-                        double? Idcdo8 = 0;
-                        double? Idcdo9 = 0;
-                        double? Idcdo10 = 0;
-                        double? Idcdo11 = 0;
-                        double? Idcdo12 = 0;
-                        foreach (var devicelogsbien in devicelogs)
+                        double? lech1_2 = 0;
+                        double? lech2_3 = 0;
+                        double? lech1_3 = 0;
+                        double? lech4_5 = 0;
+                        double? lech5_6 = 0;
+                        double? lech4_6 = 0;
+                        double? lech7_8 = 0;
+                        double? lech8_9 = 0;
+                        double? lech7_9 = 0;
+                        double? lech10_11 = 0;
+                        double? lech11_12 = 0;
+                        double? lech10_12 = 0;
+                        foreach (var log in devicelogs)
                         {
-                            // pt is +1 for morning readings and -1 for afternoon readings.
-                            var pt = 1;
+                            // sign is +1 for morning readings and -1 for afternoon readings.
+                            var sign = 1;
                             // Skips readings strictly between 9:00 and 15:00; a reading at 12:30
                             // is dropped, while exactly 9:00 counts as morning and exactly 15:00
                             // as afternoon.
-                            if (!(devicelogsbien.Datetime.Value.TimeOfDay <= new TimeSpan(9, 00, 00) || devicelogsbien.Datetime.Value.TimeOfDay >= new TimeSpan(15, 00, 00)))
+                            if (!(log.Datetime.Value.TimeOfDay <= new TimeSpan(9, 00, 00) || log.Datetime.Value.TimeOfDay >= new TimeSpan(15, 00, 00)))
                             {
                                 continue;
                             }
                             // With the sign flipped, an imbalance that is the same in the morning
                             // and the afternoon cancels out. A ratio of +0.4 at 8:00 and +0.4 at
                             // 16:00 adds +0.4 and then -0.4, giving 0.
-                            if (devicelogsbien.Datetime.Value.TimeOfDay >= new TimeSpan(15, 00, 00))
+                            if (log.Datetime.Value.TimeOfDay >= new TimeSpan(15, 00, 00))
                             {
-                                pt = -1;
+                                sign = -1;
                             }
                             // Lifted += on a null double? stays null, so a field must be 0.0
                             // before it can accumulate. This step runs for each entry until Idc1
@@ -2417,67 +2417,67 @@ namespace testxamarin
                                 if (type == 2)
                                 {
                                     // Both readings must exceed 2, which keeps the divisor a + b
-                                    // positive. The added term is ((pt * (a - b)) / (a + b)) * 2,
+                                    // positive. The added term is ((sign * (a - b)) / (a + b)) * 2,
                                     // so equal readings add 0.
-                                    if (devicelogsbien.IS1 > 2 && devicelogsbien.IS2 > 2)
+                                    if (log.IS1 > 2 && log.IS2 > 2)
                                     {
-                                        devicelog.Idc1 += (pt * (devicelogsbien.IS1 - devicelogsbien.IS2) / (devicelogsbien.IS1 + devicelogsbien.IS2) * 2);
-                                        Blkatd[0]++;
+                                        devicelog.Idc1 += (sign * (log.IS1 - log.IS2) / (log.IS1 + log.IS2) * 2);
+                                        arrCount[0]++;
                                     }
-                                    if (devicelogsbien.IS3 > 2 && devicelogsbien.IS4 > 2)
+                                    if (log.IS3 > 2 && log.IS4 > 2)
                                     {
-                                        devicelog.Idc2 += (pt * (devicelogsbien.IS3 - devicelogsbien.IS4) / (devicelogsbien.IS3 + devicelogsbien.IS4) * 2);
-                                        Blkatd[1]++;
+                                        devicelog.Idc2 += (sign * (log.IS3 - log.IS4) / (log.IS3 + log.IS4) * 2);
+                                        arrCount[1]++;
                                     }
-                                    if (devicelogsbien.IS5 > 2 && devicelogsbien.IS6 > 2)
+                                    if (log.IS5 > 2 && log.IS6 > 2)
                                     {
-                                        devicelog.Idc3 += (pt * (devicelogsbien.IS5 - devicelogsbien.IS6) / (devicelogsbien.IS5 + devicelogsbien.IS6) * 2);
-                                        Blkatd[2]++;
+                                        devicelog.Idc3 += (sign * (log.IS5 - log.IS6) / (log.IS5 + log.IS6) * 2);
+                                        arrCount[2]++;
                                     }
-                                    if (devicelogsbien.IS7 > 2 && devicelogsbien.IS8 > 2)
+                                    if (log.IS7 > 2 && log.IS8 > 2)
                                     {
-                                        devicelog.Idc4 += (pt * (devicelogsbien.IS7 - devicelogsbien.IS8) / (devicelogsbien.IS7 + devicelogsbien.IS8) * 2);
-                                        Blkatd[3]++;
+                                        devicelog.Idc4 += (sign * (log.IS7 - log.IS8) / (log.IS7 + log.IS8) * 2);
+                                        arrCount[3]++;
                                     }
-                                    if (devicelogsbien.IS9 > 2 && devicelogsbien.IS10 > 2)
+                                    if (log.IS9 > 2 && log.IS10 > 2)
                                     {
-                                        devicelog.Idc5 += (pt * (devicelogsbien.IS9 - devicelogsbien.IS10) / (devicelogsbien.IS9 + devicelogsbien.IS10) * 2);
-                                        Blkatd[4]++;
+                                        devicelog.Idc5 += (sign * (log.IS9 - log.IS10) / (log.IS9 + log.IS10) * 2);
+                                        arrCount[4]++;
                                     }
-                                    if (devicelogsbien.IS11 > 2 && devicelogsbien.IS12 > 2)
+                                    if (log.IS11 > 2 && log.IS12 > 2)
                                     {
-                                        devicelog.Idc6 += (pt * (devicelogsbien.IS11 - devicelogsbien.IS12) / (devicelogsbien.IS11 + devicelogsbien.IS12) * 2);
-                                        Blkatd[5]++;
+                                        devicelog.Idc6 += (sign * (log.IS11 - log.IS12) / (log.IS11 + log.IS12) * 2);
+                                        arrCount[5]++;
                                     }
-                                    if (devicelogsbien.IS13 > 2 && devicelogsbien.IS14 > 2)
+                                    if (log.IS13 > 2 && log.IS14 > 2)
                                     {
-                                        devicelog.Idc7 += (pt * (devicelogsbien.IS13 - devicelogsbien.IS14) / (devicelogsbien.IS13 + devicelogsbien.IS14) * 2);
-                                        Blkatd[6]++;
+                                        devicelog.Idc7 += (sign * (log.IS13 - log.IS14) / (log.IS13 + log.IS14) * 2);
+                                        arrCount[6]++;
                                     }
-                                    if (devicelogsbien.IS15 > 2 && devicelogsbien.IS16 > 2)
+                                    if (log.IS15 > 2 && log.IS16 > 2)
                                     {
-                                        devicelog.Idc8 += (pt * (devicelogsbien.IS15 - devicelogsbien.IS16) / (devicelogsbien.IS15 + devicelogsbien.IS16) * 2);
-                                        Blkatd[7]++;
+                                        devicelog.Idc8 += (sign * (log.IS15 - log.IS16) / (log.IS15 + log.IS16) * 2);
+                                        arrCount[7]++;
                                     }
-                                    if (devicelogsbien.IS17 > 2 && devicelogsbien.IS18 > 2)
+                                    if (log.IS17 > 2 && log.IS18 > 2)
                                     {
-                                        devicelog.Idc9 += (pt * (devicelogsbien.IS17 - devicelogsbien.IS18) / (devicelogsbien.IS17 + devicelogsbien.IS18) * 2);
-                                        Blkatd[8]++;
+                                        devicelog.Idc9 += (sign * (log.IS17 - log.IS18) / (log.IS17 + log.IS18) * 2);
+                                        arrCount[8]++;
                                     }
-                                    if (devicelogsbien.IS19 > 2 && devicelogsbien.IS20 > 2)
+                                    if (log.IS19 > 2 && log.IS20 > 2)
                                     {
-                                        devicelog.Idc10 += (pt * (devicelogsbien.IS19 - devicelogsbien.IS20) / (devicelogsbien.IS19 + devicelogsbien.IS20) * 2);
-                                        Blkatd[9]++;
+                                        devicelog.Idc10 += (sign * (log.IS19 - log.IS20) / (log.IS19 + log.IS20) * 2);
+                                        arrCount[9]++;
                                     }
-                                    if (devicelogsbien.IS21 > 2 && devicelogsbien.IS22 > 2)
+                                    if (log.IS21 > 2 && log.IS22 > 2)
                                     {
-                                        devicelog.Idc11 += (pt * (devicelogsbien.IS21 - devicelogsbien.IS22) / (devicelogsbien.IS21 + devicelogsbien.IS22) * 2);
-                                        Blkatd[10]++;
+                                        devicelog.Idc11 += (sign * (log.IS21 - log.IS22) / (log.IS21 + log.IS22) * 2);
+                                        arrCount[10]++;
                                     }
-                                    if (devicelogsbien.IS23 > 2 && devicelogsbien.IS24 > 2)
+                                    if (log.IS23 > 2 && log.IS24 > 2)
                                     {
-                                        devicelog.Idc12 += (pt * (devicelogsbien.IS23 - devicelogsbien.IS24) / (devicelogsbien.IS23 + devicelogsbien.IS24) * 2);
-                                        Blkatd[11]++;
+                                        devicelog.Idc12 += (sign * (log.IS23 - log.IS24) / (log.IS23 + log.IS24) * 2);
+                                        arrCount[11]++;
                                     }
                                 }
                                 else if (type == 3)
@@ -2485,66 +2485,66 @@ namespace testxamarin
                                     // Layout 3 splits IS1 to IS12 into groups of three and
                                     // compares each group in all three pairs: (1,2), (2,3) and
                                     // (1,3), then likewise for 4-6, 7-9 and 10-12. The results go
-                                    // into Idcdo1 to Idcdo12 rather than into the summary.
-                                    if (devicelogsbien.IS1 > 2 && devicelogsbien.IS2 > 2)
+                                    // into lech1_2 to lech10_12 rather than into the summary.
+                                    if (log.IS1 > 2 && log.IS2 > 2)
                                     {
-                                        Idcdo1 += (pt * (devicelogsbien.IS1 - devicelogsbien.IS2) / (devicelogsbien.IS1 + devicelogsbien.IS2) * 2);
-                                        Blkatd[0]++;
+                                        lech1_2 += (sign * (log.IS1 - log.IS2) / (log.IS1 + log.IS2) * 2);
+                                        arrCount[0]++;
                                     }
-                                    if (devicelogsbien.IS2 > 2 && devicelogsbien.IS3 > 2)
+                                    if (log.IS2 > 2 && log.IS3 > 2)
                                     {
-                                        Idcdo2 += (pt * (devicelogsbien.IS2 - devicelogsbien.IS3) / (devicelogsbien.IS2 + devicelogsbien.IS3) * 2);
-                                        Blkatd[1]++;
+                                        lech2_3 += (sign * (log.IS2 - log.IS3) / (log.IS2 + log.IS3) * 2);
+                                        arrCount[1]++;
                                     }
-                                    if (devicelogsbien.IS1 > 2 && devicelogsbien.IS3 > 2)
+                                    if (log.IS1 > 2 && log.IS3 > 2)
                                     {
-                                        Idcdo3 += (pt * (devicelogsbien.IS1 - devicelogsbien.IS3) / (devicelogsbien.IS1 + devicelogsbien.IS3) * 2);
-                                        Blkatd[2]++;
+                                        lech1_3 += (sign * (log.IS1 - log.IS3) / (log.IS1 + log.IS3) * 2);
+                                        arrCount[2]++;
                                     }
-                                    if (devicelogsbien.IS4 > 2 && devicelogsbien.IS5 > 2)
+                                    if (log.IS4 > 2 && log.IS5 > 2)
                                     {
-                                        Idcdo4 += (pt * (devicelogsbien.IS4 - devicelogsbien.IS5) / (devicelogsbien.IS4 + devicelogsbien.IS5) * 2);
-                                        Blkatd[3]++;
+                                        lech4_5 += (sign * (log.IS4 - log.IS5) / (log.IS4 + log.IS5) * 2);
+                                        arrCount[3]++;
                                     }
-                                    if (devicelogsbien.IS5 > 2 && devicelogsbien.IS6 > 2)
+                                    if (log.IS5 > 2 && log.IS6 > 2)
                                     {
-                                        Idcdo5 += (pt * (devicelogsbien.IS5 - devicelogsbien.IS6) / (devicelogsbien.IS5 + devicelogsbien.IS6) * 2);
-                                        Blkatd[4]++;
+                                        lech5_6 += (sign * (log.IS5 - log.IS6) / (log.IS5 + log.IS6) * 2);
+                                        arrCount[4]++;
                                     }
-                                    if (devicelogsbien.IS4 > 2 && devicelogsbien.IS6 > 2)
+                                    if (log.IS4 > 2 && log.IS6 > 2)
                                     {
-                                        Idcdo6 += (pt * (devicelogsbien.IS4 - devicelogsbien.IS6) / (devicelogsbien.IS4 + devicelogsbien.IS6) * 2);
-                                        Blkatd[5]++;
+                                        lech4_6 += (sign * (log.IS4 - log.IS6) / (log.IS4 + log.IS6) * 2);
+                                        arrCount[5]++;
                                     }
-                                    if (devicelogsbien.IS7 > 2 && devicelogsbien.IS8 > 2)
+                                    if (log.IS7 > 2 && log.IS8 > 2)
                                     {
-                                        Idcdo7 += (pt * (devicelogsbien.IS7 - devicelogsbien.IS8) / (devicelogsbien.IS7 + devicelogsbien.IS8) * 2);
-                                        Blkatd[6]++;
+                                        lech7_8 += (sign * (log.IS7 - log.IS8) / (log.IS7 + log.IS8) * 2);
+                                        arrCount[6]++;
                                     }
-                                    if (devicelogsbien.IS8 > 2 && devicelogsbien.IS9 > 2)
+                                    if (log.IS8 > 2 && log.IS9 > 2)
                                     {
-                                        Idcdo8 += (pt * (devicelogsbien.IS8 - devicelogsbien.IS9) / (devicelogsbien.IS8 + devicelogsbien.IS9) * 2);
-                                        Blkatd[7]++;
+                                        lech8_9 += (sign * (log.IS8 - log.IS9) / (log.IS8 + log.IS9) * 2);
+                                        arrCount[7]++;
                                     }
-                                    if (devicelogsbien.IS7 > 2 && devicelogsbien.IS9 > 2)
+                                    if (log.IS7 > 2 && log.IS9 > 2)
                                     {
-                                        Idcdo9 += (pt * (devicelogsbien.IS7 - devicelogsbien.IS9) / (devicelogsbien.IS7 + devicelogsbien.IS9) * 2);
-                                        Blkatd[8]++;
+                                        lech7_9 += (sign * (log.IS7 - log.IS9) / (log.IS7 + log.IS9) * 2);
+                                        arrCount[8]++;
                                     }
-                                    if (devicelogsbien.IS10 > 2 && devicelogsbien.IS11 > 2)
+                                    if (log.IS10 > 2 && log.IS11 > 2)
                                     {
-                                        Idcdo10 += (pt * (devicelogsbien.IS10 - devicelogsbien.IS11) / (devicelogsbien.IS10 + devicelogsbien.IS11) * 2);
-                                        Blkatd[9]++;
+                                        lech10_11 += (sign * (log.IS10 - log.IS11) / (log.IS10 + log.IS11) * 2);
+                                        arrCount[9]++;
                                     }
-                                    if (devicelogsbien.IS11 > 2 && devicelogsbien.IS12 > 2)
+                                    if (log.IS11 > 2 && log.IS12 > 2)
                                     {
-                                        Idcdo11 += (pt * (devicelogsbien.IS11 - devicelogsbien.IS12) / (devicelogsbien.IS11 + devicelogsbien.IS12) * 2);
-                                        Blkatd[10]++;
+                                        lech11_12 += (sign * (log.IS11 - log.IS12) / (log.IS11 + log.IS12) * 2);
+                                        arrCount[10]++;
                                     }
-                                    if (devicelogsbien.IS10 > 2 && devicelogsbien.IS12 > 2)
+                                    if (log.IS10 > 2 && log.IS12 > 2)
                                     {
-                                        Idcdo12 += (pt * (devicelogsbien.IS10 - devicelogsbien.IS12) / (devicelogsbien.IS10 + devicelogsbien.IS12) * 2);
-                                        Blkatd[11]++;
+                                        lech10_12 += (sign * (log.IS10 - log.IS12) / (log.IS10 + log.IS12) * 2);
+                                        arrCount[11]++;
                                     }
                                 }
                             }
@@ -2566,9 +2566,9 @@ namespace testxamarin
                                 {
                                     // A count of 0 leaves the field unchanged, as 0.0 or null, and
                                     // a channel that no entry carries stays null.
-                                    if (Blkatd[i - 1] > 0 && devicelog["Idc" + i.ToString()] != null)
+                                    if (arrCount[i - 1] > 0 && devicelog["Idc" + i.ToString()] != null)
                                     {
-                                        devicelog["Idc" + i.ToString()] = Math.Abs((double)devicelog["Idc" + i.ToString()]) / Blkatd[i - 1] * 100;
+                                        devicelog["Idc" + i.ToString()] = Math.Abs((double)devicelog["Idc" + i.ToString()]) / arrCount[i - 1] * 100;
                                     }
                                 }
                             }
@@ -2584,9 +2584,9 @@ namespace testxamarin
                             {
                                 // Raising empty counts to 1 avoids division by zero. A sum that
                                 // counted nothing is still 0, so it yields 0.
-                                if (Blkatd[i - 1] == 0)
+                                if (arrCount[i - 1] == 0)
                                 {
-                                    Blkatd[i - 1] = 1;
+                                    arrCount[i - 1] = 1;
                                 }
                             }
                             // Only fields initialised earlier are written. Each one is the largest
@@ -2595,19 +2595,19 @@ namespace testxamarin
                             // them.
                             if (devicelog.Idc1 != null)
                             {
-                                devicelog.Idc1 = Math.Max(Math.Max(Math.Abs(Idcdo1.Value) / Blkatd[0], Math.Abs(Idcdo2.Value) / Blkatd[1]), Math.Abs(Idcdo3.Value) / Blkatd[2]) * 100;
+                                devicelog.Idc1 = Math.Max(Math.Max(Math.Abs(lech1_2.Value) / arrCount[0], Math.Abs(lech2_3.Value) / arrCount[1]), Math.Abs(lech1_3.Value) / arrCount[2]) * 100;
                             }
                             if (devicelog.Idc2 != null)
                             {
-                                devicelog.Idc2 = Math.Max(Math.Max(Math.Abs(Idcdo4.Value) / Blkatd[3], Math.Abs(Idcdo5.Value) / Blkatd[4]), Math.Abs(Idcdo6.Value) / Blkatd[5]) * 100;
+                                devicelog.Idc2 = Math.Max(Math.Max(Math.Abs(lech4_5.Value) / arrCount[3], Math.Abs(lech5_6.Value) / arrCount[4]), Math.Abs(lech4_6.Value) / arrCount[5]) * 100;
                             }
                             if (devicelog.Idc3 != null)
                             {
-                                devicelog.Idc3 = Math.Max(Math.Max(Math.Abs(Idcdo7.Value) / Blkatd[6], Math.Abs(Idcdo8.Value) / Blkatd[7]), Math.Abs(Idcdo9.Value) / Blkatd[8]) * 100;
+                                devicelog.Idc3 = Math.Max(Math.Max(Math.Abs(lech7_8.Value) / arrCount[6], Math.Abs(lech8_9.Value) / arrCount[7]), Math.Abs(lech7_9.Value) / arrCount[8]) * 100;
                             }
                             if (devicelog.Idc4 != null)
                             {
-                                devicelog.Idc4 = Math.Max(Math.Max(Math.Abs(Idcdo10.Value) / Blkatd[9], Math.Abs(Idcdo11.Value) / Blkatd[10]), Math.Abs(Idcdo12.Value) / Blkatd[11]) * 100;
+                                devicelog.Idc4 = Math.Max(Math.Max(Math.Abs(lech10_11.Value) / arrCount[9], Math.Abs(lech11_12.Value) / arrCount[10]), Math.Abs(lech10_12.Value) / arrCount[11]) * 100;
                             }
                         }
                         // The chart is built only after every Idc field of the summary holds its
@@ -2860,11 +2860,11 @@ namespace testxamarin
             {
                 for (int a = 0; a < listGroup.Count(); a++)
                 {
-                    for (int b = 0; b <listgroub[a].Count(); b++)
+                    for (int b = 0; b <listgroup[a].Count(); b++)
                     {
                         // An entry counts as missing when Fault_code is 65535 or E_today has no
                         // value.
-                        if (listgroub[a].ToList()[b].Fault_code == 65535 || !listgroub[a].ToList()[b].E_today.HasValue)
+                        if (listgroup[a].ToList()[b].Fault_code == 65535 || !listgroup[a].ToList()[b].E_today.HasValue)
                         {
                             bool exist = false;
                             // Walks back through earlier groups, nearest first, and stops at the
@@ -2874,37 +2874,37 @@ namespace testxamarin
                             {
                                 foreach (var c in listGroup[i])
                                 {
-                                    if (c.IdDevice == listgroub[a].ToList()[b].IdDevice)
+                                    if (c.IdDevice == listgroup[a].ToList()[b].IdDevice)
                                     {
                                         if (c.Fault_code != 65535 && c.E_today.HasValue)
                                         {
-                                            listgroub[a].ToList()[b].SN = c.SN;
-                                            listgroub[a].ToList()[b].E_today = c.E_today;
-                                            listgroub[a].ToList()[b].E_total = c.E_total;
+                                            listgroup[a].ToList()[b].SN = c.SN;
+                                            listgroup[a].ToList()[b].E_today = c.E_today;
+                                            listgroup[a].ToList()[b].E_total = c.E_total;
                                             // The NumBlock gap divided by 60 gives minutes, which
                                             // then give hours and days. For example, a gap of 7200
                                             // gives 120 minutes and 2 hours.
-                                            var miute = (listgroub[a].ToList()[b].NumBlock.Value - c.NumBlock.Value) / 60;
-                                            var hour = miute / 60;
+                                            var minute = (listgroup[a].ToList()[b].NumBlock.Value - c.NumBlock.Value) / 60;
+                                            var hour = minute / 60;
                                             var day = hour / 24;
                                             // The largest unit above zero wins: days, then hours,
                                             // then minutes. If minutes is not above zero,
                                             // ThoiGianTruoc is left as it was.
                                             if (day > 0)
                                             {
-                                                listgroub[a].ToList()[b].ThoiGianTruoc = day.ToString() + "d " + Resx.AppResources.ago;
+                                                listgroup[a].ToList()[b].ThoiGianTruoc = day.ToString() + "d " + Resx.AppResources.ago;
                                             }
                                             else
                                             {
                                                 if (hour > 0)
                                                 {
-                                                    listgroub[a].ToList()[b].ThoiGianTruoc = hour.ToString() + "h " + Resx.AppResources.ago;
+                                                    listgroup[a].ToList()[b].ThoiGianTruoc = hour.ToString() + "h " + Resx.AppResources.ago;
                                                 }
                                                 else
                                                 {
-                                                    if (miute > 0)
+                                                    if (minute > 0)
                                                     {
-                                                        listgroub[a].ToList()[b].ThoiGianTruoc = miute.ToString() + "m " + Resx.AppResources.ago;
+                                                        listgroup[a].ToList()[b].ThoiGianTruoc = minute.ToString() + "m " + Resx.AppResources.ago;
                                                     }
                                                 }
                                             }
@@ -2922,12 +2922,12 @@ namespace testxamarin
                             // fixed value "1d" followed by the ago text.
                             if(!exist)
                             {
-                                listgroub[a].ToList()[b].ThoiGianTruoc = "1d " + Resx.AppResources.ago;
+                                listgroup[a].ToList()[b].ThoiGianTruoc = "1d " + Resx.AppResources.ago;
                             }
                         }
                     }
                 }
-                return listgroub;
+                return listgroup;
             }
             return null;
         }
@@ -3203,16 +3203,16 @@ namespace testxamarin
             tongtg = (DateTime.Now - demthoigian).TotalMilliseconds;
             // Each NumBlock group collects the records of all devices that share that block
             // number.
-            listgroub = listDevicelog.GroupBy(p => p.NumBlock).ToList();
+            listgroup = listDevicelog.GroupBy(p => p.NumBlock).ToList();
 
-            listgroub = FixGroup(listgroub);
+            listgroup = FixGroup(listgroup);
 
             // allPac and allEtoday hold the totals for the last group, and maxP is the largest
             // group total, used as the top of the power axis.
             double allPac = 0, allEtoday = 0, maxP = 0;
-            // bd is the total power curve. ebd, ggbd and fbd are areas drawn over it whose heights
+            // seriesTong is the total power curve. seriesCanhBao, seriesLoi and seriesLoiMang are areas drawn over it whose heights
             // scale with counts of devices in the warning, fault and 0xffff fault-code states.
-            var bd = new AreaSeries
+            var seriesTong = new AreaSeries
             {
                 Title = testxamarin.Resx.AppResources.ondinh,
                 LineStyle = LineStyle.Solid,
@@ -3226,7 +3226,7 @@ namespace testxamarin
                 MarkerFill = OxyColor.Parse("#65858F"),
                 MarkerStrokeThickness = 2
             };
-            var ebd = new AreaSeries
+            var seriesCanhBao = new AreaSeries
             {
                 Title = testxamarin.Resx.AppResources.canhbao,
                 LineStyle = LineStyle.Solid,
@@ -3240,7 +3240,7 @@ namespace testxamarin
                 MarkerFill = OxyColors.Orange,
                 MarkerStrokeThickness = 2
             };
-            var fbd = new AreaSeries
+            var seriesLoiMang = new AreaSeries
             {
                 Title = testxamarin.Resx.AppResources.loimang,
                 LineStyle = LineStyle.Solid,
@@ -3254,7 +3254,7 @@ namespace testxamarin
                 MarkerFill = OxyColors.DarkGray,
                 MarkerStrokeThickness = 2
             };
-            var ggbd = new AreaSeries
+            var seriesLoi = new AreaSeries
             {
                 Title = testxamarin.Resx.AppResources.loitb,
                 LineStyle = LineStyle.Solid,
@@ -3268,9 +3268,9 @@ namespace testxamarin
                 MarkerFill = OxyColors.Red,
                 MarkerStrokeThickness = 2
             };
-            // xbd places plus markers only at groups that contain the selected serial with the
+            // seriesViTriLoi places plus markers only at groups that contain the selected serial with the
             // selected fault code.
-            var xbd = new LineSeries
+            var seriesViTriLoi = new LineSeries
             {
                 Title = testxamarin.Resx.AppResources.vitriloi,
                 LineStyle = LineStyle.None,
@@ -3282,8 +3282,8 @@ namespace testxamarin
                 MarkerFill = OxyColors.Black,
                 MarkerStrokeThickness = 1
             };
-            // cgszsl plots meter IS14 values. tbszsl is derived from cgszsl plus the total curve.
-            var cgszsl = new AreaSeries
+            // seriesLuoi plots meter IS14 values. seriesTieuThu is derived from seriesLuoi plus the total curve.
+            var seriesLuoi = new AreaSeries
             {
                 Title = testxamarin.Resx.AppResources.congsuatluoi,
                 LineStyle = LineStyle.Solid,
@@ -3297,7 +3297,7 @@ namespace testxamarin
                 MarkerFill = OxyColors.Gray,
                 MarkerStrokeThickness = 2
             };
-            var tbszsl = new AreaSeries
+            var seriesTieuThu = new AreaSeries
             {
                 Title = testxamarin.Resx.AppResources.congsuatltieuthu,
                 LineStyle = LineStyle.Solid,
@@ -3311,33 +3311,33 @@ namespace testxamarin
                 MarkerFill = OxyColor.FromArgb(100, 255, 50, 50),
                 MarkerStrokeThickness = 2
             };
-            // minV is the bottom of the power axis. It starts at 0 and can only move below zero.
-            double minV = 0;
+            // minP is the bottom of the power axis. It starts at 0 and can only move below zero.
+            double minP = 0;
 
             if (listmeter != null && listmeter.Count > 0)
             {
                 for (int i = 0; i < listmeter.Count; i++)
                 {
-                    if (listmeter[i].IS14 < minV && listmeter[i].IS14 != null)
+                    if (listmeter[i].IS14 < minP && listmeter[i].IS14 != null)
                     {
-                        minV = listmeter[i].IS14.Value;
+                        minP = listmeter[i].IS14.Value;
                     }
                     // X is the hour of day as a fraction, so 13:30 gives 13.5; the same mapping is
                     // used by every series.
-                    cgszsl.Points.Add(new DataPoint(listmeter[i].Datetime.Value.TimeOfDay.TotalHours, listmeter[i].IS14.Value));
+                    seriesLuoi.Points.Add(new DataPoint(listmeter[i].Datetime.Value.TimeOfDay.TotalHours, listmeter[i].IS14.Value));
                 }
-                CheckListPoint(cgszsl);
+                CheckListPoint(seriesLuoi);
             }
             if (listDevicelog != null && listDevicelog.Count > 0)
             {
-                foreach (var item in listgroub)
+                foreach (var item in listgroup)
                 {
-                    double allA = 0;
-                    // Per group, den counts positive fault codes other than 0xffff, nen counts
-                    // positive statuses other than 0xffff, xam counts fault code 0xffff, and dung
+                    double groupPac = 0;
+                    // Per group, soloi counts positive fault codes other than 0xffff, socanhbao counts
+                    // positive statuses other than 0xffff, soloimang counts fault code 0xffff, and sodangphat
                     // counts devices with Pac above zero.
-                    int den = 0; int xam = 0; int nen = 0; int dung = 0; int tbric = 0; var time = DateTime.Now;
-                    bool islcc = false;
+                    int soloi = 0; int soloimang = 0; int socanhbao = 0; int sodangphat = 0; int sostringloi = 0; var time = DateTime.Now;
+                    bool isLoiDaChon = false;
                     foreach (var itemlog in item)
                     {
                         // Non-meter records add Pac to the group total, while meter records add
@@ -3348,93 +3348,93 @@ namespace testxamarin
                             // Pac has been counted, so it ends up at the first producing record.
                             // If no record produces, it is the last non-meter record. If the group
                             // holds only meter records, time stays at the current time.
-                            if (dung == 0)
+                            if (sodangphat == 0)
                             {
                                 time = itemlog.Datetime.Value;
                             }
-                            allA = allA + itemlog.Pac.Value;
+                            groupPac = groupPac + itemlog.Pac.Value;
                             if (itemlog.Fault_code > 0 && itemlog.Fault_code != 0xffff)
                             {
-                                den++;
+                                soloi++;
                             }
                             if (itemlog.Status > 0 && itemlog.Status != 0xffff)
                             {
-                                nen++;
+                                socanhbao++;
                             }
                             if (itemlog.Pac > 0)
                             {
-                                dung++;
+                                sodangphat++;
                             }
                             if (itemlog.StringLoi > 0)
                             {
-                                tbric = tbric + itemlog.StringLoi.Value;
+                                sostringloi = sostringloi + itemlog.StringLoi.Value;
                             }
                             if (itemlog.Fault_code == 0xffff)
                             {
-                                xam++;
+                                soloimang++;
                             }
                             if (SNLuachon != null && itemlog.SN == SNLuachon && itemlog.Fault_code == FaultLuachon)
                             {
-                                islcc = true;
+                                isLoiDaChon = true;
                             }
                         }
                         else
                         {
-                            allA = allA + itemlog.IS14.Value;
+                            groupPac = groupPac + itemlog.IS14.Value;
                         }
                     }
-                    if (allA > maxP) maxP = allA;
-                    if (den == 0)
+                    if (groupPac > maxP) maxP = groupPac;
+                    if (soloi == 0)
                     {
-                        ggbd.Points.Add(new DataPoint(time.TimeOfDay.TotalHours, 0));
+                        seriesLoi.Points.Add(new DataPoint(time.TimeOfDay.TotalHours, 0));
                     }
                     else
                     {
                         // The area height is the average power per producing device times the
-                        // number of faulting devices. For example, allA 30000, dung 3 and den 1
+                        // number of faulting devices. For example, groupPac 30000, sodangphat 3 and soloi 1
                         // give 10000. With no producing device the height is 0.
-                        ggbd.Points.Add(new DataPoint(time.TimeOfDay.TotalHours, (dung == 0 ? 0 : allA / dung) * den));
+                        seriesLoi.Points.Add(new DataPoint(time.TimeOfDay.TotalHours, (sodangphat == 0 ? 0 : groupPac / sodangphat) * soloi));
                     }
-                    if (nen == 0)
+                    if (socanhbao == 0)
                     {
-                        ebd.Points.Add(new DataPoint(time.TimeOfDay.TotalHours, 0));
+                        seriesCanhBao.Points.Add(new DataPoint(time.TimeOfDay.TotalHours, 0));
                     }
                     else
                     {
-                        ebd.Points.Add(new DataPoint(time.TimeOfDay.TotalHours, (dung == 0 ? 0 : allA / dung) * nen));
+                        seriesCanhBao.Points.Add(new DataPoint(time.TimeOfDay.TotalHours, (sodangphat == 0 ? 0 : groupPac / sodangphat) * socanhbao));
                     }
-                    if (xam == 0)
+                    if (soloimang == 0)
                     {
-                        fbd.Points.Add(new DataPoint(time.TimeOfDay.TotalHours, 0));
+                        seriesLoiMang.Points.Add(new DataPoint(time.TimeOfDay.TotalHours, 0));
                     }
                     else
                     {
-                        fbd.Points.Add(new DataPoint(time.TimeOfDay.TotalHours, (dung == 0 ? 0 : allA / dung) * xam));
+                        seriesLoiMang.Points.Add(new DataPoint(time.TimeOfDay.TotalHours, (sodangphat == 0 ? 0 : groupPac / sodangphat) * soloimang));
                     }
-                    if (islcc)
+                    if (isLoiDaChon)
                     {
                         // The marker sits at half the group total so it stays inside the area.
-                        xbd.Points.Add(new DataPoint(time.TimeOfDay.TotalHours, allA / 2));
+                        seriesViTriLoi.Points.Add(new DataPoint(time.TimeOfDay.TotalHours, groupPac / 2));
                     }
-                    var cdss = new DataPoint(time.TimeOfDay.TotalHours, (allA));
-                    bd.Points.Add(cdss);
+                    var point = new DataPoint(time.TimeOfDay.TotalHours, (groupPac));
+                    seriesTong.Points.Add(point);
                 }
                 DateTime dt = DateTime.Now;
                 dt = dt.Date;
                 DateTime startOfData = dt.Subtract(TimeSpan.FromDays(1));
                 string formatString = "H:mm";
-                // Although the parameter is named milliseconds, the axis value is in hours. Only
+                // The axis value is in hours. Only
                 // the time of day is formatted, so 3 shows as "3:00" and 13.5 as "13:30".
-                Func<double, string> add = (milliseconds) =>
+                Func<double, string> labelFormatter = (hours) =>
                 {
-                    return startOfData.Add(TimeSpan.FromHours(milliseconds)).ToString(formatString);
+                    return startOfData.Add(TimeSpan.FromHours(hours)).ToString(formatString);
                 };
                 plotDoThiTong = new PlotModel();
                 // The time axis always spans the full day, 0 to 24 hours, with a label every 3
                 // hours.
                 plotDoThiTong.Axes.Add(new OxyPlot.Axes.LinearAxis
                 {
-                    LabelFormatter = add,
+                    LabelFormatter = labelFormatter,
                     IsZoomEnabled = true,
                     Position = AxisPosition.Bottom,
                     Maximum = (24),
@@ -3451,12 +3451,12 @@ namespace testxamarin
                     MajorGridlineColor = OxyColor.FromArgb(50, 0, 0, 0),
                     TextColor = OxyColors.Black
                 });
-                // The power axis runs from minV to the largest group total, with ten major steps.
+                // The power axis runs from minP to the largest group total, with ten major steps.
                 plotDoThiTong.Axes.Add(new OxyPlot.Axes.LinearAxis
                 {
                     Position = AxisPosition.Left,
                     Maximum = maxP,
-                    Minimum = minV,
+                    Minimum = minP,
                     AxislineThickness = 2,
                     AxislineColor = OxyColors.DarkGray,
                     MajorStep = maxP / 10,
@@ -3477,10 +3477,10 @@ namespace testxamarin
                 plotDoThiTong.TitleColor = OxyColor.FromArgb(180, 0, 0, 0);
                 // During paging only the total curve (and the fault markers, when a serial is
                 // selected) is on the plot. The other series are added on the final page.
-                plotDoThiTong.Series.Add(bd);
+                plotDoThiTong.Series.Add(seriesTong);
                 if (SNLuachon != null)
                 {
-                    plotDoThiTong.Series.Add(xbd);
+                    plotDoThiTong.Series.Add(seriesViTriLoi);
                 }
 
                 // A full page shows the partial plot right away and requests the next page.
@@ -3501,7 +3501,7 @@ namespace testxamarin
                     LoadBieuDoMaxV(listDevicelog);
                     LoadBieuDoMaxP(listDevicelog);
 
-                    foreach (var item in listgroub)
+                    foreach (var item in listgroup)
                     {
                         int solanvuotngc = 0;
                         if (item.Count() > 5)
@@ -3529,15 +3529,15 @@ namespace testxamarin
                         }
                         catch (Exception err) { }
                     }
-                    CheckListPoint(bd);
-                    CheckListPoint(ggbd);
-                    CheckListPoint(ebd);
+                    CheckListPoint(seriesTong);
+                    CheckListPoint(seriesLoi);
+                    CheckListPoint(seriesCanhBao);
                 }
 
                 double allDCPac = 0.0;
                 // The summary labels use only the last group. Pdc that is null is stored back as 0
                 // before summing.
-                List<DeviceLog> ofLastNumBlock = listgroub.LastOrDefault().ToList();
+                List<DeviceLog> ofLastNumBlock = listgroup.LastOrDefault().ToList();
                 for (int i = 0; i < ofLastNumBlock.Count(); i++)
                 {
                     if (ofLastNumBlock[i].Pdc == null) ofLastNumBlock[i].Pdc = 0;
@@ -3559,63 +3559,63 @@ namespace testxamarin
                     SetBieuDoIorV(1);
                     SetBieuDoIorV(2);
                     // The device list shows the last group's records ordered by IdDevice.
-                    listview.ItemsSource = listgroub[listgroub.Count - 1].OrderBy(p => p.IdDevice).ToList();
+                    listview.ItemsSource = listgroup[listgroup.Count - 1].OrderBy(p => p.IdDevice).ToList();
                     chartSoSanhInverter.Model = CreateBarchartPdc(ofLastNumBlock.OrderBy(p => p.IdDevice).ToList());
                 }
 
-                double doilechtuthu = 0;
+                double minTieuThu = 0;
                 // Each grid point is paired with a total-curve point within 0.15 hours (9
                 // minutes). An earlier or equal total point closer than the best later match wins
                 // and ends the scan. Otherwise the nearest later point found is used. Consumption
                 // is grid plus solar: a grid value of -2000 paired with a total of 5000 gives
                 // 3000.
-                if (listmeter != null && listmeter.Count > 0 && cgszsl != null && cgszsl.Points.Count > 0)
+                if (listmeter != null && listmeter.Count > 0 && seriesLuoi != null && seriesLuoi.Points.Count > 0)
                 {
-                    for (int i = 0; i < cgszsl.Points.Count; i++)
+                    for (int i = 0; i < seriesLuoi.Points.Count; i++)
                     {
-                        var chisotuthu = -1;
-                        var sobd = -1;
+                        var indexSau = -1;
+                        var indexTruoc = -1;
                         var lech = 0.15;
-                        for (int j = 0; j < bd.Points.Count; j++)
+                        for (int j = 0; j < seriesTong.Points.Count; j++)
                         {
-                            if (cgszsl.Points[i].X < bd.Points[j].X)
+                            if (seriesLuoi.Points[i].X < seriesTong.Points[j].X)
                             {
-                                if (bd.Points[j].X - cgszsl.Points[i].X < lech)
+                                if (seriesTong.Points[j].X - seriesLuoi.Points[i].X < lech)
                                 {
-                                    chisotuthu = j;
-                                    lech = bd.Points[j].X - cgszsl.Points[i].X;
+                                    indexSau = j;
+                                    lech = seriesTong.Points[j].X - seriesLuoi.Points[i].X;
                                 }
                             }
-                            if (cgszsl.Points[i].X >= bd.Points[j].X)
+                            if (seriesLuoi.Points[i].X >= seriesTong.Points[j].X)
                             {
-                                if (-bd.Points[j].X + cgszsl.Points[i].X < lech)
+                                if (-seriesTong.Points[j].X + seriesLuoi.Points[i].X < lech)
                                 {
-                                    chisotuthu = -1;
-                                    sobd = j;
+                                    indexSau = -1;
+                                    indexTruoc = j;
                                     break;
                                 }
                             }
                         }
-                        if (sobd > -1)
+                        if (indexTruoc > -1)
                         {
-                            // doilechtuthu starts at 0 and keeps the lowest consumption sum, so it
+                            // minTieuThu starts at 0 and keeps the lowest consumption sum, so it
                             // only changes when a sum is negative.
-                            if (doilechtuthu > cgszsl.Points[i].Y + bd.Points[sobd].Y)
+                            if (minTieuThu > seriesLuoi.Points[i].Y + seriesTong.Points[indexTruoc].Y)
                             {
-                                doilechtuthu = cgszsl.Points[i].Y + bd.Points[sobd].Y;
+                                minTieuThu = seriesLuoi.Points[i].Y + seriesTong.Points[indexTruoc].Y;
                             }
-                            tbszsl.Points.Add(new DataPoint(cgszsl.Points[i].X, (cgszsl.Points[i].Y + bd.Points[sobd].Y)));
+                            seriesTieuThu.Points.Add(new DataPoint(seriesLuoi.Points[i].X, (seriesLuoi.Points[i].Y + seriesTong.Points[indexTruoc].Y)));
                         }
-                        else if (chisotuthu > -1)
+                        else if (indexSau > -1)
                         {
-                            if (doilechtuthu > cgszsl.Points[i].Y + bd.Points[chisotuthu].Y)
+                            if (minTieuThu > seriesLuoi.Points[i].Y + seriesTong.Points[indexSau].Y)
                             {
-                                doilechtuthu = cgszsl.Points[i].Y + bd.Points[chisotuthu].Y;
+                                minTieuThu = seriesLuoi.Points[i].Y + seriesTong.Points[indexSau].Y;
                             }
-                            tbszsl.Points.Add(new DataPoint(cgszsl.Points[i].X, (cgszsl.Points[i].Y + bd.Points[chisotuthu].Y)));
+                            seriesTieuThu.Points.Add(new DataPoint(seriesLuoi.Points[i].X, (seriesLuoi.Points[i].Y + seriesTong.Points[indexSau].Y)));
                         }
                     }
-                    CheckListPoint(tbszsl);
+                    CheckListPoint(seriesTieuThu);
                 }
 
                 tongtg = (DateTime.Now - demthoigian).TotalMilliseconds;
@@ -3625,7 +3625,7 @@ namespace testxamarin
                 plotDoThiInverter = new PlotModel();
                 plotDoThiInverter.Axes.Add(new OxyPlot.Axes.LinearAxis
                 {
-                    LabelFormatter = add,
+                    LabelFormatter = labelFormatter,
                     IsZoomEnabled = true,
                     Position = AxisPosition.Bottom,
                     Maximum = (24),
@@ -3674,11 +3674,11 @@ namespace testxamarin
                     aBusy.IsRunning = false;
                     aBusy.IsVisible = false;
                     datepicker.IsEnabled = true;
-                    plotDoThiTong.Series.Add(ebd);
-                    plotDoThiTong.Series.Add(fbd);
-                    plotDoThiTong.Series.Add(ggbd);
-                    plotDoThiTong.Series.Add(cgszsl);
-                    plotDoThiTong.Series.Add(tbszsl);
+                    plotDoThiTong.Series.Add(seriesCanhBao);
+                    plotDoThiTong.Series.Add(seriesLoiMang);
+                    plotDoThiTong.Series.Add(seriesLoi);
+                    plotDoThiTong.Series.Add(seriesLuoi);
+                    plotDoThiTong.Series.Add(seriesTieuThu);
                     oxyplot.Model = plotDoThiTong;
                     islock = false;
                 }
@@ -3686,17 +3686,17 @@ namespace testxamarin
         }
 
         /// <summary>
-        /// Returns the Y of the series point nearest to x, and puts that point's X in xasis. Only
+        /// Returns the Y of the series point nearest to x, and puts that point's X in xaxis. Only
         /// points less than half a major step of the first axis from x count. On a tie the
-        /// right-hand point wins. When no point is in range, both the result and xasis are 0.
+        /// right-hand point wins. When no point is in range, both the result and xaxis are 0.
         /// </summary>
-        private double FindPoinNearXAxis(LineSeries s,double x,out double xasis)
+        private double FindPointNearXAxis(LineSeries s,double x,out double xaxis)
         {
             
-            double val2 = 0;
+            double yleft = 0;
             // The value 1000000 marks that no left-hand point has been found yet.
-            double xdis = 1000000;
-            xasis = 0;
+            double xleft = 1000000;
+            xaxis = 0;
             for (int i = 0; i < s.Points.Count(); i++)
             {               
                 // Points at or left of x keep overwriting the candidate, so the last one within
@@ -3706,8 +3706,8 @@ namespace testxamarin
                     if(x - s.Points[i].X < oxyplot.Model.Axes[0].MajorStep / 2)
                     {
                       
-                        xdis = s.Points[i].X;
-                        val2 = s.Points[i].Y;
+                        xleft = s.Points[i].X;
+                        yleft = s.Points[i].Y;
                     }
                 }
 
@@ -3718,19 +3718,19 @@ namespace testxamarin
                 {
                     if (s.Points[i].X - x < oxyplot.Model.Axes[0].MajorStep / 2)
                     {
-                        if (xdis != 1000000)
+                        if (xleft != 1000000)
                         {
                             // Example with a half step of 1.5 and x = 10: a left point at 9
                             // (distance 1) beats a right point at 10.5 (distance 0.5) only if 1 <
                             // 0.5. It doesn't, so 10.5 is returned.
-                            if ((x - xdis) < (s.Points[i].X - x))
+                            if ((x - xleft) < (s.Points[i].X - x))
                             {
-                                xasis = xdis;
-                                return val2;
+                                xaxis = xleft;
+                                return yleft;
                             }
                         }
 
-                        xasis = s.Points[i].X;
+                        xaxis = s.Points[i].X;
                         return s.Points[i].Y;
                     }
                 }
@@ -3738,10 +3738,10 @@ namespace testxamarin
 
             }
             // No right-hand point was in range, so a left-hand candidate is used if there is one.
-            if (xdis != 1000000)
+            if (xleft != 1000000)
             {
-                xasis = xdis;
-                return val2;
+                xaxis = xleft;
+                return yleft;
             }
             return 0;
         }
@@ -3829,10 +3829,10 @@ namespace testxamarin
                             MarkerFill = OxyColors.SkyBlue,
                             MarkerStrokeThickness = 5,
                         };
-                        double xasis = SetValue(x);
-                        // If xasis is 0, the line goes at the tapped x; otherwise it goes at
-                        // xasis.
-                        if (xasis == 0)
+                        double xaxis = SetValue(x);
+                        // If xaxis is 0, the line goes at the tapped x; otherwise it goes at
+                        // xaxis.
+                        if (xaxis == 0)
                         {
                             selectLine.Points.Add(new DataPoint(x, 0));
                             selectLine.Points.Add(new DataPoint(x, 10));
@@ -3841,8 +3841,8 @@ namespace testxamarin
                         }
                         else
                         {
-                            selectLine.Points.Add(new DataPoint(xasis, 0));
-                            selectLine.Points.Add(new DataPoint(xasis, 10));
+                            selectLine.Points.Add(new DataPoint(xaxis, 0));
+                            selectLine.Points.Add(new DataPoint(xaxis, 10));
                             oxyplot.Model.Series.Add(selectLine);
                             oxyplot.Model.InvalidatePlot(true);
                         }
@@ -3901,16 +3901,16 @@ namespace testxamarin
             var pm = new PlotModel();
                      
             pm.Title = Resx.AppResources.sanluongin;
-            var xvalue = new List<int>();            
+            var listIdDevice = new List<int>();            
             listbarPdc = new List<BarItem>();
             // The list is walked in reverse. The left category axis fills from the bottom, so this
             // puts list[0] at the top. Categories and bars are added in the same loop, so their
             // indexes match.
             for (int i = list.Count - 1; i >= 0; i--)
             {
-                xvalue.Add(list[i].IdDevice.Value);
-                var barItem1 = new BarItem { Value = list[i].E_today.Value, Color = OxyColor.Parse("#5E838D") };
-                listbarPdc.Add(barItem1);
+                listIdDevice.Add(list[i].IdDevice.Value);
+                var barItem = new BarItem { Value = list[i].E_today.Value, Color = OxyColor.Parse("#5E838D") };
+                listbarPdc.Add(barItem);
             }
             pm.PlotAreaBorderColor = OxyColors.Transparent;
             
@@ -3928,7 +3928,7 @@ namespace testxamarin
                 MinorGridlineStyle = LineStyle.Solid,
                 Position = AxisPosition.Left,
                 Key = "IdDevice",
-                ItemsSource = xvalue
+                ItemsSource = listIdDevice
             });
             // Lets add a bar series to the plot...
             var barSeries = new BarSeries()
@@ -3954,9 +3954,9 @@ namespace testxamarin
             // The difference is taken relative to the mean. For st1 = 10 and st2 = 8: 2 × 2 / 18 ≈
             // 0.222, which is not below 0.2, so the result is false. With st2 = 9: 2 / 19 ≈ 0.105,
             // so the result is true.
-            double kq1 = Math.Abs(st1 - st2) * 2.0 / (st1 + st2);
-            double kq2 = 0.2;
-            if (kq1 < kq2)
+            double dolech = Math.Abs(st1 - st2) * 2.0 / (st1 + st2);
+            double nguong = 0.2;
+            if (dolech < nguong)
                 return true;
             else return false;
         }
@@ -4255,35 +4255,35 @@ namespace testxamarin
         /// Colours the bar by the value itself. The checks run from mild to severe, so the last
         /// match wins: -18 first turns Gray, then DarkOrange, and -25 ends Red.
         /// </summary>
-        private Entry CreateBar(double dou, string lb)
+        private Entry CreateBar(double value, string lb)
         {
             // A zero is nudged to 0.0001. Its label still reads 0.0, and the value fails every
             // negative check, so the bar stays DarkSeaGreen.
-            if (dou == 0)
+            if (value == 0)
             {
-                dou = 0.0001;
+                value = 0.0001;
             }
             var color = SKColors.DarkSeaGreen;
-            if (dou < 0)
+            if (value < 0)
             {
                 color = SKColors.Gray;
             }
-            if (dou < -15)
+            if (value < -15)
             {
                 color = SKColors.DarkOrange;
             }
-            if (dou < -20)
+            if (value < -20)
             {
                 color = SKColors.Red;
             }
             var stt = lb;
             var colortext = SKColors.Black.WithAlpha(205);
-            return new Entry((float)dou)
+            return new Entry((float)value)
             {
                 TextColor = colortext,
                 Label = stt,
                 Color = color.WithAlpha(250),
-                ValueLabel = dou.ToString("F1")
+                ValueLabel = value.ToString("F1")
             };
         }
         /// <summary>
@@ -4292,11 +4292,11 @@ namespace testxamarin
         /// default arguments. A tile below -0.15 gives DarkOrange and one below -0.2 gives Red, and
         /// either overrides the green base colour.
         /// </summary>
-        private Entry CreateBar(double dou, string lb, bool chan = false, double tile = 0,bool colorchu=true)
+        private Entry CreateBar(double value, string lb, bool chan = false, double tile = 0,bool colorchu=true)
         {
-            if (dou == 0)
+            if (value == 0)
             {
-                dou = 0.0001;
+                value = 0.0001;
             }
             var color = SKColors.DarkSeaGreen;
             if (chan)
@@ -4316,27 +4316,27 @@ namespace testxamarin
             // Every call in this file passes true or leaves the default, so the text stays
             // semi-opaque black in those calls.
             if (!colorchu) colortext = SKColors.Red;
-            return new Entry((float)dou)
+            return new Entry((float)value)
             {
                 TextColor = colortext,
                 Label = stt,
                 Color = color.WithAlpha(250),
-                ValueLabel = dou.ToString("F1")
+                ValueLabel = value.ToString("F1")
             };
         }
         /// <summary>
         /// Makes a daily production entry labelled with the day number, and its value label is
         /// rounded to a whole number by the F0 format.
         /// </summary>
-        private Entry CreateEntry(ProjectSanLuongNgayThangModel ride)
+        private Entry CreateEntry(ProjectSanLuongNgayThangModel item)
         {
-            var stt = ride.Day.ToString();
+            var stt = item.Day.ToString();
 
             var color = SKColors.DarkCyan;
             var colortext = SKColors.DarkCyan.WithAlpha(200);
-            return new Entry((float)ride.SanLuong)
+            return new Entry((float)item.SanLuong)
             {
-                ValueLabel = ride.SanLuong.ToString("F0"),
+                ValueLabel = item.SanLuong.ToString("F0"),
                 TextColor = colortext,
                 Label = stt,
                 Color = color.WithAlpha(250)
@@ -4345,15 +4345,15 @@ namespace testxamarin
         /// <summary>
         /// Same as CreateEntry, but the label is the month number, for monthly totals.
         /// </summary>
-        private Entry CreateEntryThang(ProjectSanLuongNgayThangModel ride)
+        private Entry CreateEntryThang(ProjectSanLuongNgayThangModel item)
         {
-            var stt = ride.Month.ToString();
+            var stt = item.Month.ToString();
 
             var color = SKColors.DarkCyan;
             var colortext = SKColors.DarkCyan.WithAlpha(200);
-            return new Entry((float)ride.SanLuong)
+            return new Entry((float)item.SanLuong)
             {
-                ValueLabel = ride.SanLuong.ToString("F0"),
+                ValueLabel = item.SanLuong.ToString("F0"),
                 TextColor = colortext,
                 Label = stt,
                 Color = color.WithAlpha(250)
@@ -4363,8 +4363,8 @@ namespace testxamarin
         {
             // The curtailment page gets a one-item collection holding the current project.
             // IdProject.Value throws InvalidOperationException if IdProject is null.
-            var my = new ViewLichCatGiam(new ObservableCollection<ProjectSanLuongModel> { project }, project.IdProject.Value);
-            await Navigation.PushAsync(my);
+            var page = new ViewLichCatGiam(new ObservableCollection<ProjectSanLuongModel> { project }, project.IdProject.Value);
+            await Navigation.PushAsync(page);
         }
         private void chartView_Touch(object sender, SKTouchEventArgs e)
         {
@@ -4393,18 +4393,18 @@ namespace testxamarin
 
         /// <summary>
         /// Builds the fault list only when the picker shows today's date; for any other date
-        /// LoiPage receives an empty list. Only the last group in listgroub is scanned. A positive
+        /// LoiPage receives an empty list. Only the last group in listgroup is scanned. A positive
         /// Fault_code takes priority and gives a Type 2 entry from GetMaLoi. Otherwise a positive
         /// Status gives a Type 1 entry from GetStatus. Devices with neither are skipped.
         /// </summary>
         private async void bt5_Clicked(object sender, EventArgs e)
         {
-            List<BangMaLoi> listc = new List<BangMaLoi>();
+            List<BangMaLoi> listloi = new List<BangMaLoi>();
             if (datepicker.Date == DateTime.Now.Date)
             {
-                if (listgroub != null && listgroub.Count > 0)
+                if (listgroup != null && listgroup.Count > 0)
                 {
-                    foreach (var devicetuhientai in listgroub.Last())
+                    foreach (var devicetuhientai in listgroup.Last())
                     {
                         if (devicetuhientai.Fault_code > 0)
                         {
@@ -4416,7 +4416,7 @@ namespace testxamarin
                             maloi.Datetime = devicetuhientai.Datetime.Value.ToString("yyyy-MM-dd HH:mm:ss");
                             maloi.SN = devicetuhientai.SN;
                             maloi.project = project;
-                            listc.Add(maloi);
+                            listloi.Add(maloi);
                         }
                         else if (devicetuhientai.Status > 0)
                         {
@@ -4426,13 +4426,13 @@ namespace testxamarin
                             maloi.Type = 1;
                             maloi.Datetime = devicetuhientai.Datetime.Value.ToString("yyyy-MM-dd HH:mm:ss");
                             maloi.SN = devicetuhientai.SN;
-                            listc.Add(maloi);
+                            listloi.Add(maloi);
                         }
                     }
                 }
             }
-            LoiPage my = new LoiPage(listc,null,project.IdProjectString,project.TenDuAn,-1);
-            await Navigation.PushAsync(my);
+            LoiPage page = new LoiPage(listloi,null,project.IdProjectString,project.TenDuAn,-1);
+            await Navigation.PushAsync(page);
         }
 
         /// <summary>
@@ -4504,17 +4504,17 @@ namespace testxamarin
         }
 
         /// <summary>
-        /// After MyPage is pushed, menu1 and menu2 are removed if the toolbar has more than one
+        /// After MyPage is pushed, menuLuuCauHinh and menuCongSuat are removed if the toolbar has more than one
         /// item, which collapses the menu that ToolbarItem_Clicked_1 opens.
         /// </summary>
         private async void ToolbarItem_Clicked(object sender, EventArgs e)
         {
-            MyPage my = new MyPage(project);
-            await Navigation.PushAsync(my);
+            MyPage page = new MyPage(project);
+            await Navigation.PushAsync(page);
             if(contenPageMain.ToolbarItems.Count>1)
             {
-                contenPageMain.ToolbarItems.Remove(menu1);
-                contenPageMain.ToolbarItems.Remove(menu2);
+                contenPageMain.ToolbarItems.Remove(menuLuuCauHinh);
+                contenPageMain.ToolbarItems.Remove(menuCongSuat);
             }
         }
         /// <summary>
@@ -4569,28 +4569,28 @@ namespace testxamarin
             {
                 // The rows bound to listview are reused. If the first row has no IS1 value, the
                 // user is told there is no data and nothing is saved.
-                var kk2 = listview.ItemsSource as List<DeviceLog>;
-                if (kk2.Count == 0 || kk2[0].IS1== null)
+                var rows = listview.ItemsSource as List<DeviceLog>;
+                if (rows.Count == 0 || rows[0].IS1== null)
                 {
                     await DisplayAlert("system Message", Resx.AppResources.dulieukhongco, "Yes");
                     return;
                 }
-                for (int i = 0; i < kk2.Count(); i++)
+                for (int i = 0; i < rows.Count(); i++)
                 {
                     var thongsoforinverter = new ThongSoDauNoiInverter();
-                    thongsoforinverter.IdProjectString = kk2[i].IdProject;
-                    thongsoforinverter.SN = kk2[i].SN;
+                    thongsoforinverter.IdProjectString = rows[i].IdProject;
+                    thongsoforinverter.SN = rows[i].SN;
                     thongsoforinverter.Type = 1;
                     // Only non-null strings are written. A reading above 1 is kept, so 6.2 saves
                     // as 6.2, while anything at or below 1 saves as 0.0, so 0.8 becomes 0. A null
                     // string leaves its SoKwTam slot unset.
                     for (int j = 1; j <= 24; j++)
                     {
-                        if (kk2[i]["IS" + j] != null)
+                        if (rows[i]["IS" + j] != null)
                         {
-                            if ((((double?)kk2[i]["IS" + j]) ?? 0) > 1)
+                            if ((((double?)rows[i]["IS" + j]) ?? 0) > 1)
                             {
-                                thongsoforinverter["SoKwTam" + j] = (double)kk2[i]["IS" + j];
+                                thongsoforinverter["SoKwTam" + j] = (double)rows[i]["IS" + j];
                             }
                             else
                             {
@@ -4600,30 +4600,30 @@ namespace testxamarin
                     }
                     // Each Vdc value fills two consecutive SoTam slots: Vdc k goes to SoTam 2k-1
                     // and 2k, so Vdc3 fills SoTam5 and SoTam6.
-                    thongsoforinverter.SoTam1 = kk2[i].Vdc1;
-                    thongsoforinverter.SoTam2 = kk2[i].Vdc1;
-                    thongsoforinverter.SoTam3 = kk2[i].Vdc2;
-                    thongsoforinverter.SoTam4 = kk2[i].Vdc2;
-                    thongsoforinverter.SoTam5 = kk2[i].Vdc3;
-                    thongsoforinverter.SoTam6 = kk2[i].Vdc3;
-                    thongsoforinverter.SoTam7 = kk2[i].Vdc4;
-                    thongsoforinverter.SoTam8 = kk2[i].Vdc4;
-                    thongsoforinverter.SoTam9 = kk2[i].Vdc5;
-                    thongsoforinverter.SoTam10 = kk2[i].Vdc5;
-                    thongsoforinverter.SoTam11 = kk2[i].Vdc6;
-                    thongsoforinverter.SoTam12 = kk2[i].Vdc6;
-                    thongsoforinverter.SoTam13 = kk2[i].Vdc7;
-                    thongsoforinverter.SoTam14 = kk2[i].Vdc7;
-                    thongsoforinverter.SoTam15 = kk2[i].Vdc8;
-                    thongsoforinverter.SoTam16 = kk2[i].Vdc8;
-                    thongsoforinverter.SoTam17 = kk2[i].Vdc9;
-                    thongsoforinverter.SoTam18 = kk2[i].Vdc9;
-                    thongsoforinverter.SoTam19 = kk2[i].Vdc10;
-                    thongsoforinverter.SoTam20 = kk2[i].Vdc10;
-                    thongsoforinverter.SoTam21 = kk2[i].Vdc11;
-                    thongsoforinverter.SoTam22 = kk2[i].Vdc11;
-                    thongsoforinverter.SoTam23 = kk2[i].Vdc12;
-                    thongsoforinverter.SoTam24 = kk2[i].Vdc12;
+                    thongsoforinverter.SoTam1 = rows[i].Vdc1;
+                    thongsoforinverter.SoTam2 = rows[i].Vdc1;
+                    thongsoforinverter.SoTam3 = rows[i].Vdc2;
+                    thongsoforinverter.SoTam4 = rows[i].Vdc2;
+                    thongsoforinverter.SoTam5 = rows[i].Vdc3;
+                    thongsoforinverter.SoTam6 = rows[i].Vdc3;
+                    thongsoforinverter.SoTam7 = rows[i].Vdc4;
+                    thongsoforinverter.SoTam8 = rows[i].Vdc4;
+                    thongsoforinverter.SoTam9 = rows[i].Vdc5;
+                    thongsoforinverter.SoTam10 = rows[i].Vdc5;
+                    thongsoforinverter.SoTam11 = rows[i].Vdc6;
+                    thongsoforinverter.SoTam12 = rows[i].Vdc6;
+                    thongsoforinverter.SoTam13 = rows[i].Vdc7;
+                    thongsoforinverter.SoTam14 = rows[i].Vdc7;
+                    thongsoforinverter.SoTam15 = rows[i].Vdc8;
+                    thongsoforinverter.SoTam16 = rows[i].Vdc8;
+                    thongsoforinverter.SoTam17 = rows[i].Vdc9;
+                    thongsoforinverter.SoTam18 = rows[i].Vdc9;
+                    thongsoforinverter.SoTam19 = rows[i].Vdc10;
+                    thongsoforinverter.SoTam20 = rows[i].Vdc10;
+                    thongsoforinverter.SoTam21 = rows[i].Vdc11;
+                    thongsoforinverter.SoTam22 = rows[i].Vdc11;
+                    thongsoforinverter.SoTam23 = rows[i].Vdc12;
+                    thongsoforinverter.SoTam24 = rows[i].Vdc12;
                     listthongsosauluu.Add(thongsoforinverter);
                 }
                 GetDataApiService.LuuCauHinh(listthongsosauluu);
@@ -4632,27 +4632,27 @@ namespace testxamarin
                 // ToolbarItem_Clicked.
                 if (contenPageMain.ToolbarItems.Count > 1)
                 {
-                    contenPageMain.ToolbarItems.Remove(menu1);
-                    contenPageMain.ToolbarItems.Remove(menu2);
+                    contenPageMain.ToolbarItems.Remove(menuLuuCauHinh);
+                    contenPageMain.ToolbarItems.Remove(menuCongSuat);
                 }
             }
         }
 
         /// <summary>
-        /// Toggles menu1 and menu2. When the toolbar has more than one item, the code treats the
+        /// Toggles menuLuuCauHinh and menuCongSuat. When the toolbar has more than one item, the code treats the
         /// two as shown and removes them; otherwise it adds them.
         /// </summary>
         private void ToolbarItem_Clicked_1(object sender, EventArgs e)
         {
             if (contenPageMain.ToolbarItems.Count > 1)
             {
-                contenPageMain.ToolbarItems.Remove(menu1);
-                contenPageMain.ToolbarItems.Remove(menu2);
+                contenPageMain.ToolbarItems.Remove(menuLuuCauHinh);
+                contenPageMain.ToolbarItems.Remove(menuCongSuat);
             }
             else
             {
-                contenPageMain.ToolbarItems.Add(menu1);
-                contenPageMain.ToolbarItems.Add(menu2);
+                contenPageMain.ToolbarItems.Add(menuLuuCauHinh);
+                contenPageMain.ToolbarItems.Add(menuCongSuat);
             }
         }
 
