@@ -415,15 +415,15 @@ namespace testxamarin
                 LoadData(true);
             }
 
-            var fileip = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "config");
-            if (!File.Exists(fileip))
+            var configPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "config");
+            if (!File.Exists(configPath))
             {
                 ToolbarItem_Clicked(null, null);
             }
             else
             {
-                string ip = File.ReadAllText(fileip);
-                if (ip.Length >= 1 && ip.Length <= 2)
+                string config = File.ReadAllText(configPath);
+                if (config.Length >= 1 && config.Length <= 2)
                 {
                     ToolbarItem_Clicked(null, null);
                 }
@@ -484,19 +484,19 @@ namespace testxamarin
 			GC.Collect();
 		}
 		
-		int chonLoadInverer = 1;
+		int chonLoadInverter = 1;
 		/// <summary>
 		/// Task.Run moves the blocking GetBucXa call onto a thread-pool thread so the UI thread
-		/// isn't held up. vitri and mont are passed through unchanged.
+		/// isn't held up. vitri and month are passed through unchanged.
 		/// </summary>
-		async Task<double> MakeRequestBucXaAsync(string vitri,int mont)
+		async Task<double> MakeRequestBucXaAsync(string vitri,int month)
 		{
 			return await Task.Run(
 				() =>
 				{
 					try
 					{
-						return GetDataApiService.GetBucXa(vitri, mont);
+						return GetDataApiService.GetBucXa(vitri, month);
 					}
 					catch (Exception e)
 					{
@@ -537,26 +537,26 @@ namespace testxamarin
                 listsanluongngay = new List<WpfApplication1.GetDataApi.ProjectSanLuongNgayThangModel>();
             }
 
-            // h counts the days in the span that had a real record, and it is the divisor for
+            // songay counts the days in the span that had a real record, and it is the divisor for
             // average sun hours below.
-            int h = 0;
+            int songay = 0;
             // The span runs from the picked date to the same day next month, so 15 Mar covers 15
             // Mar to 14 Apr, which is 31 days.
-            for (DateTime l = datepicker.Date; l < datepicker.Date.AddMonths(1); l = l.AddDays(1))
+            for (DateTime date = datepicker.Date; date < datepicker.Date.AddMonths(1); date = date.AddDays(1))
             {
-                if (listsanluongngay.Where(p => p.Year == l.Date.Year && p.Month == l.Date.Month && p.Day == l.Date.Day).Count() == 0)
+                if (listsanluongngay.Where(p => p.Year == date.Date.Year && p.Month == date.Date.Month && p.Day == date.Date.Day).Count() == 0)
                 {
-                    WpfApplication1.GetDataApi.ProjectSanLuongNgayThangModel x = new WpfApplication1.GetDataApi.ProjectSanLuongNgayThangModel();
+                    WpfApplication1.GetDataApi.ProjectSanLuongNgayThangModel point = new WpfApplication1.GetDataApi.ProjectSanLuongNgayThangModel();
                     // Each missing day gets a near-zero entry, so every day of the span has a bar
                     // and the day counts as empty.
-                    x.SanLuong = 0.000001d;
-                    x.Day = l.Day;
-                    x.Month = l.Month;
-                    x.Year = l.Year;
-                    listsanluongngay.Add(x);
+                    point.SanLuong = 0.000001d;
+                    point.Day = date.Day;
+                    point.Month = date.Month;
+                    point.Year = date.Year;
+                    listsanluongngay.Add(point);
                 }
                 else
-                    h++;
+                    songay++;
             }
 
             // The sort key keeps the days in calendar order across a year end, because 31 Dec
@@ -572,34 +572,34 @@ namespace testxamarin
             chartView.Chart = chart;
 
             double sanluong = listsanluongngay.Sum(p => p.SanLuong);
-            double dientich = 0;
-            // If lbSoDuAn does not parse as a number, dientich stays 0 and the sun-hours label is
+            double congxuatpin = 0;
+            // If lbSoDuAn does not parse as a number, congxuatpin stays 0 and the sun-hours label is
             // left unchanged.
-            double.TryParse(lbSoDuAn.Text, out dientich);
+            double.TryParse(lbSoDuAn.Text, out congxuatpin);
 
             lbP.Text = Resx.AppResources.tongsl + " = " + sanluong.ToString("N0") + " kWh";
             // The money value is total kWh times the app-wide price giadienEvn.
             lbH.Text = Resx.AppResources.tien + " = " + (sanluong * ((Application.Current) as App).giadienEvn).ToString("N0") + " NVND";
-            if (dientich > 0)
+            if (congxuatpin > 0)
             {
-                // Average sun hours is total output divided by dientich, then by the days with
-                // data: 3000 kWh, dientich 100 and h 30 give 1.0 h per day; a month without data
+                // Average sun hours is total output divided by congxuatpin, then by the days with
+                // data: 3000 kWh, congxuatpin 100 and songay 30 give 1.0 h per day; a month without data
                 // gives 0.
-                lbTL.Text = Resx.AppResources.sohnangtb + " = " + ((sanluong / dientich) / Math.Max(h, 1)).ToString("N1") + "h/Ngày";
+                lbTL.Text = Resx.AppResources.sohnangtb + " = " + ((sanluong / congxuatpin) / Math.Max(songay, 1)).ToString("N1") + "h/Ngày";
             }
             aBusy.IsRunning = false;
             aBusy.IsVisible = false;
             datepicker.IsEnabled = true;
         }
-        private Microcharts.Entry CreateEntry(WpfApplication1.GetDataApi.ProjectSanLuongNgayThangModel ride)
+        private Microcharts.Entry CreateEntry(WpfApplication1.GetDataApi.ProjectSanLuongNgayThangModel item)
         {
-            string label = ride.Day.ToString();
+            string label = item.Day.ToString();
             var color = SKColors.DarkCyan;
             var colortext = SKColors.DarkCyan.WithAlpha(200);
 
-            return new Microcharts.Entry((float)ride.SanLuong)
+            return new Microcharts.Entry((float)item.SanLuong)
             {
-                ValueLabel = ride.SanLuong.ToString("F0"),
+                ValueLabel = item.SanLuong.ToString("F0"),
                 TextColor = colortext,
                 Label = label,
                 Color = color.WithAlpha(250)
@@ -610,44 +610,44 @@ namespace testxamarin
         /// reading is over 15 minutes old, then red for a fault, then orange for a nonzero status,
         /// and otherwise dark cyan.
         /// </summary>
-        private Microcharts.Entry CreateEntry(WebApi.Entities.DataHienHanh ride)
+        private Microcharts.Entry CreateEntry(WebApi.Entities.DataHienHanh item)
         {
             string label = "■";
             var color = SKColors.DarkCyan;
-            if (ride.Fault_Code == 65535 || ride.Status == 65535 || (DateTime.Now - ride.Datetime.Value).TotalMinutes > 15)
+            if (item.Fault_Code == 65535 || item.Status == 65535 || (DateTime.Now - item.Datetime.Value).TotalMinutes > 15)
             {
                 color = SKColors.DarkGray;
             }
-            else if (ride.Fault_Code > 0)
+            else if (item.Fault_Code > 0)
             {
                 color = SKColors.Red;
             }
-            else if (ride.Status > 0)
+            else if (item.Status > 0)
             {
                 color = SKColors.Orange;
             }
-            var colortext = SKColor.Parse(ride.ColorID.ToHex());
+            var colortext = SKColor.Parse(item.ColorID.ToHex());
             // A zero Pac is replaced with 0.1 in the passed object itself, and the bar is drawn in
             // thousandths, so a Pac of 2500 gives 2.5.
-            if (ride.Pac == 0)
-                ride.Pac = 0.1;
-            return new Microcharts.Entry((float)ride.Pac.Value / 1000)
+            if (item.Pac == 0)
+                item.Pac = 0.1;
+            return new Microcharts.Entry((float)item.Pac.Value / 1000)
             {
                 TextColor = colortext,
                 Label = label,
                 Color = color.WithAlpha(255)
             };
         }
-        private Microcharts.Entry CreateEntryChiTiet(WpfApplication1.GetDataApi.ProjectSanLuongModel ride)
+        private Microcharts.Entry CreateEntryChiTiet(WpfApplication1.GetDataApi.ProjectSanLuongModel item)
         {
             string label = "■";
-            var color = SKColor.Parse(ride.ColorID.ToHex());
-            var colortext = SKColor.Parse(ride.ColorID.ToHex());
+            var color = SKColor.Parse(item.ColorID.ToHex());
+            var colortext = SKColor.Parse(item.ColorID.ToHex());
 
             // A zero output is raised to 0.1 on the model itself before the bar is built.
-            if (ride.SanLuong == 0)
-                ride.SanLuong = 0.1d;
-            return new Microcharts.Entry((float)ride.SanLuong)
+            if (item.SanLuong == 0)
+                item.SanLuong = 0.1d;
+            return new Microcharts.Entry((float)item.SanLuong)
             {
                 TextColor = colortext,
                 Label = label,
@@ -737,28 +737,28 @@ namespace testxamarin
                     if (idproject != listgroup[i].IdProjectString)
                     {
                         idproject = listgroup[i].IdProjectString;
-                        WebApi.Entities.DataHienHanh g = new WebApi.Entities.DataHienHanh();
+                        WebApi.Entities.DataHienHanh header = new WebApi.Entities.DataHienHanh();
                         // A project in list with no matching entry in listchitiet gets a header
                         // without name and colour.
                         item = listchitiet.Where(p => p.IdProjectString == idproject).FirstOrDefault();
                         if (item != null)
                         {
-                            g.TenDuAn = item.TenDuAn;
-                            g.ColorID = item.ColorID;
+                            header.TenDuAn = item.TenDuAn;
+                            header.ColorID = item.ColorID;
                         }
-                        g.IdProjectString = idproject;
+                        header.IdProjectString = idproject;
 
                         // After the insert, index i holds the header row, and the next pass
                         // reaches the moved device row, which then takes the project color in the
                         // else branch.
-                        listgroup.Insert(i, g);
+                        listgroup.Insert(i, header);
                     }
                     else
                     if (item != null)
                         listgroup[i].ColorID = item.ColorID;
 
                     var sostring = 0;
-                    double sum = 0, sum0 = 0;
+                    double sum = 0, count = 0;
                     // String currents are read as IS1 to IS24, stopping at the first null; the
                     // average uses only currents above 0.3, while the maximum uses every current.
                     for (int j = 1; j <= 24; j++)
@@ -769,7 +769,7 @@ namespace testxamarin
                         if ((double)listgroup[i]["IS" + j.ToString()] > 0.3)
                         {
                             sum += (double)listgroup[i]["IS" + j.ToString()];
-                            sum0++;
+                            count++;
                         }
 
                         if ((double)listgroup[i]["IS" + j.ToString()] > dongmax)
@@ -778,8 +778,8 @@ namespace testxamarin
                     }
                     // For IS1=5.2, IS2=0.1, IS3=6.0 and IS4 null, SoString is 3 and DongTrungBinh
                     // is (5.2+6.0)/2 = 5.6.
-                    if (sum0 > 0)
-                        listgroup[i].DongTrungBinh = sum / sum0;
+                    if (count > 0)
+                        listgroup[i].DongTrungBinh = sum / count;
 
                     listgroup[i].SoString = sostring;
                 }
@@ -822,20 +822,20 @@ namespace testxamarin
             {
                 return;
             }
-            var skylinearbg = new LinearGradientBrush();
-            skylinearbg.StartPoint = new Point(0, 0);
-            skylinearbg.EndPoint = new Point(1, 0);
-            skylinearbg.GradientStops.Add(new GradientStop(SKColor.Parse("#E45E26").ToFormsColor(), 0));
-            skylinearbg.GradientStops.Add(new GradientStop(SKColor.Parse("#E45E26").ToFormsColor(), 1));
+            var brush = new LinearGradientBrush();
+            brush.StartPoint = new Point(0, 0);
+            brush.EndPoint = new Point(1, 0);
+            brush.GradientStops.Add(new GradientStop(SKColor.Parse("#E45E26").ToFormsColor(), 0));
+            brush.GradientStops.Add(new GradientStop(SKColor.Parse("#E45E26").ToFormsColor(), 1));
             // The offset is read before the decrement below, so the current call draws at the old
             // demmau value.
-            skylinearbg.GradientStops.Add(new GradientStop(SKColor.Parse("#FC821F").ToFormsColor(), demmau));
+            brush.GradientStops.Add(new GradientStop(SKColor.Parse("#FC821F").ToFormsColor(), demmau));
             demmau = demmau - 0.1f;
             if (demmau < 0f)
             {
                 demmau = 1f;
             }
-            bvNang.Background = skylinearbg;
+            bvNang.Background = brush;
         }
 
         private void OnTapGestureRecognizerTapped(object sender, EventArgs args)
@@ -985,10 +985,10 @@ namespace testxamarin
             else
             {
                 var item = e.Item as DataHienHanh;
-                var s = loaddatahientai.Where(p=>p.IdProjectString==item.IdProjectString).FirstOrDefault();
-                if (s != null)
+                var project = loaddatahientai.Where(p=>p.IdProjectString==item.IdProjectString).FirstOrDefault();
+                if (project != null)
                 {
-                    MainPage page = new MainPage(s, datepicker.Date, null, null);
+                    MainPage page = new MainPage(project, datepicker.Date, null, null);
                     await Navigation.PushAsync(page);
                     ((ListView)sender).SelectedItem = null;
                 }
@@ -1024,7 +1024,7 @@ namespace testxamarin
             if (i == 3)
             {
                 listview.RowHeight = 11;
-                SetButtonInverterChon(chonLoadInverer);
+                SetButtonInverterChon(chonLoadInverter);
                 bt3.BackgroundColor = Xamarin.Forms.Color.FromHex("#E7E8ED");
                 scInverter.IsVisible = true;
             }
@@ -1126,7 +1126,7 @@ namespace testxamarin
  * the picked date from GetDataApiService, pass them through ConvertDevicelogToDataHienHanh and
  * then LoadListInverter, and bind the result to listview. The conversion gates each of 24 string
  * values on a paired reading above 15, divides by that reading unless the device is type 4, and
- * shifts the timestamp by a number of hours chosen by TypeDevice. The page state chonLoadInverer,
+ * shifts the timestamp by a number of hours chosen by TypeDevice. The page state chonLoadInverter,
  * listInverter and loaddatahientai is read or written along the way.
  */
         /// <summary>
@@ -1144,7 +1144,7 @@ namespace testxamarin
             {
                 return null;
             }
-            var dt = new List<DataHienHanh>();
+            var rows = new List<DataHienHanh>();
             for (int i = 0; i < list.Count; i++)
             {
                 var temp = new DataHienHanh();
@@ -1738,9 +1738,9 @@ namespace testxamarin
                 temp.SN = list[i].SN;
                 // The row is added even when all IS fields were skipped as null, so the output
                 // count always matches the input count.
-                dt.Add(temp);
+                rows.Add(temp);
             }
-            return dt;
+            return rows;
         }
         /// <summary>
         /// Switches the list to inverter number i, where the buttons pass 1 to 5. Because the
@@ -1752,7 +1752,7 @@ namespace testxamarin
         {
             // The selection is recorded before any await, so it is already updated while the fetch
             // is still in progress.
-            chonLoadInverer = i;
+            chonLoadInverter = i;
             // All five buttons are cleared first, so only the one set in the final if chain ends
             // up LightBlue.
             btIn1.BackgroundColor = Color.WhiteSmoke;
@@ -1770,7 +1770,7 @@ namespace testxamarin
                 // click.
                 List<WebApi.Entities.DeviceLog> deviceLogs = await GetDataApiService.GetLogHieuXuat(datepicker.Date, i - 1);
                 // A fetch that returns after another inverter or view was chosen is dropped.
-                if (chonLoadInverer != i || luachon != 3)
+                if (chonLoadInverter != i || luachon != 3)
                     return;
                 // If the fetch returns null, the conversion returns null, and that null is what
                 // LoadListInverter receives.
@@ -1824,7 +1824,7 @@ namespace testxamarin
         }
 
         /// <summary>
-        /// Traced: pressing btIn2 sets chonLoadInverer to 2, calls GetLogHieuXuat with the picked
+        /// Traced: pressing btIn2 sets chonLoadInverter to 2, calls GetLogHieuXuat with the picked
         /// date and 1, binds the converted rows, and then turns btIn2 LightBlue.
         /// </summary>
         private void btIn2_Clicked(object sender, EventArgs e)
@@ -2002,14 +2002,14 @@ namespace testxamarin
 					return;
 				lissanluongChiTiet = listdatadetail.Where(h => h.SN.Contains("??") == false).OrderBy(p => p.IdProject).ToList();
 				var listgroup = lissanluongChiTiet.GroupBy(p => p.IdProject);
-				int demloi = 0;
+				int index = 0;
 				// Only SanLuong is summed over the group; every other summary field is copied from
 				// the group's first row. DemLoi is the zero-based position of the group.
 				foreach (var item in listgroup)
 				{
 					ProjectSanLuongModel pr = new ProjectSanLuongModel();
 					pr.IdProject = item.First().IdProject;
-					pr.DemLoi = demloi;
+					pr.DemLoi = index;
 					pr.SanLuong = item.Sum(h => h.SanLuong);
 
 					pr.ViTri = item.First().ViTri;
@@ -2025,7 +2025,7 @@ namespace testxamarin
 					pr.IdProjectString = item.First().IdProjectString;
 					// Colours repeat every 28 projects, so the 29th project (index 28) reuses the
 					// first colour.
-					pr.ColorID = App.AlistColor[(demloi) % 28];
+					pr.ColorID = App.AlistColor[(index) % 28];
 					pr.MaEVN = item.First().MaEVN;
 					pr.LinkEvn = item.First().LinkEvn;
 					pr.SoInLoi = item.First().SoInLoi;
@@ -2034,11 +2034,11 @@ namespace testxamarin
 					// bars in the yield chart match the project's colour.
 					foreach (var it in item)
 					{
-						it.DemLoi = demloi;
+						it.DemLoi = index;
 						it.ColorID = pr.ColorID;
 					}
 					lissanluong.Add(pr);
-					demloi++;
+					index++;
 				}
 				// Hands the new summaries to LoadBucXa. The same objects are then updated in place
 				// by the live-data pass below.
@@ -2065,46 +2065,46 @@ namespace testxamarin
 			double PInverter = 0;
 
 			List<WebApi.Entities.DataHienHanh> listHienThi = new List<WebApi.Entities.DataHienHanh>();
-			List<WebApi.Entities.DataHienHanh> s;
+			List<WebApi.Entities.DataHienHanh> listHienHanh;
 			// If this call returns null, every counter below stays at zero, and the gauges and
 			// power bar use those zeros.
-			s = await GetDataApiService.GetListDataHienHanh();
+			listHienHanh = await GetDataApiService.GetListDataHienHanh();
 
 			double maxPac = 1;
 			Bangloihientai = new List<WebApi.Entities.BangMaLoi>();
-			int soinveter = 0;
+			int soinverter = 0;
 			int soloi = 0;
 			int sostatus = 0;
-			int loimorong = 0;
-			if (s != null)
+			int soloimang = 0;
+			if (listHienHanh != null)
 			{
 
 				// LoadListInverter gets the readings in the order the service returned them,
 				// before they are sorted by IdDevice.
-				listInverter = LoadListInverter(s, lissanluongChiTiet);
-				s = s.OrderBy(p => p.IdDevice).ToList();
+				listInverter = LoadListInverter(listHienHanh, lissanluongChiTiet);
+				listHienHanh = listHienHanh.OrderBy(p => p.IdDevice).ToList();
 
-				var listIdProject = s.GroupBy(p => p.IdProjectString).ToList();
+				var listIdProject = listHienHanh.GroupBy(p => p.IdProjectString).ToList();
 
 				int idduan = 0;
 				// maxPac is the best Pac-to-CongSuatIn ratio among readings stamped after today's
 				// midnight, or 100 when there are none. It is used later to dim each healthy
 				// inverter's colour relative to the best one.
-				var pacMaxNo = s.Where(p => p.Datetime > DateTime.Now.Date);
-				if (pacMaxNo == null || pacMaxNo.Count() == 0)
+				var listHomNay = listHienHanh.Where(p => p.Datetime > DateTime.Now.Date);
+				if (listHomNay == null || listHomNay.Count() == 0)
 				{
 					maxPac = 100;
 				}
 				else
 				{
-					maxPac = pacMaxNo.Max(p => p.Pac.Value / p.CongSuatIn);
+					maxPac = listHomNay.Max(p => p.Pac.Value / p.CongSuatIn);
 				}
-				foreach (var tam in listIdProject)
+				foreach (var readings in listIdProject)
 				{
 					// Live readings are grouped by IdProjectString and matched to summaries by
 					// that key. A project with no live readings keeps whatever Fault_code and slot
 					// values it already had.
-					var listIt = lissanluong.Where(p => p.IdProjectString == tam.Key);
+					var listIt = lissanluong.Where(p => p.IdProjectString == readings.Key);
 					foreach (var pr in listIt)
 					{
 						double congsuatinverter = 0;
@@ -2122,53 +2122,53 @@ namespace testxamarin
                             pr.listSN = await GetDataApiService.GetSNByIdProject(pr.IdProject.Value, pr.listIdDevice);
 							if (pr.listSN != null)
 							{
-								soinveter += pr.listSN.Count;
+								soinverter += pr.listSN.Count;
 								for (int i = 0; i < pr.listSN.Count; i++)
 								{
 									// An SN with no reading leaves its slot untouched. Only the
 									// first reading with a matching SN is used.
-									var tammm = tam.Where(p => p.SN == pr.listSN[i]);
+									var matches = readings.Where(p => p.SN == pr.listSN[i]);
 
-									if (tammm != null && tammm.Count() > 0)
+									if (matches != null && matches.Count() > 0)
 									{
-										var itt = tammm.First();
-										listHienThi.Add(itt);
+										var reading = matches.First();
+										listHienThi.Add(reading);
 										// Readings not stamped today are still listed, but they
 										// set no slot values and add nothing to PAC or PInverter.
-										if (itt.Datetime.Value.Date == DateTime.Now.Date)
+										if (reading.Datetime.Value.Date == DateTime.Now.Date)
 										{
 											// Name_dv above 1000 carries a capacity in its last
 											// three digits, so 1050 adds 50. Any reading without
 											// that form clears iscapnhat, which stops the
 											// project's CongXuatInverter from being replaced.
-											if (itt.Name_dv != null && itt.Name_dv > 1000)
+											if (reading.Name_dv != null && reading.Name_dv > 1000)
 											{
-												congsuatinverter += itt.Name_dv.Value % 1000;
+												congsuatinverter += reading.Name_dv.Value % 1000;
 											}
 											else
 											{
 												iscapnhat = false;
 											}
-											PInverter += itt.CongSuatIn;
-											PAC += itt.Pac.Value;
+											PInverter += reading.CongSuatIn;
+											PAC += reading.Pac.Value;
 											// The slot percentage is Pac / 10 / CongSuatIn, capped
 											// at 99. For example, Pac 5000 with CongSuatIn 50
 											// gives 10.
-											double rdom = itt.Pac.Value / 10 / itt.CongSuatIn;
-											if (rdom > 99)
+											double percent = reading.Pac.Value / 10 / reading.CongSuatIn;
+											if (percent > 99)
 											{
-												rdom = 99;
+												percent = 99;
 											}
 											// The summary is written through a string indexer, so
 											// slot n uses keys such as "Pac1", "id1" and "CX1" for
 											// n = 1.
-											pr["Pac" + (i + 1).ToString()] = rdom;
-											if (itt.Temp > pr.Temp)
+											pr["Pac" + (i + 1).ToString()] = percent;
+											if (reading.Temp > pr.Temp)
 											{
-												pr.Temp = itt.Temp.Value;
+												pr.Temp = reading.Temp.Value;
 											}
-											pr["id" + (i + 1).ToString()] = itt.IdDevice.Value;
-											pr["CX" + (i + 1).ToString()] = itt.CongSuatIn;
+											pr["id" + (i + 1).ToString()] = reading.IdDevice.Value;
+											pr["CX" + (i + 1).ToString()] = reading.CongSuatIn;
 
 											// The checks run in this order, and the first match
 											// sets the slot: a reading older than 10 minutes
@@ -2176,57 +2176,57 @@ namespace testxamarin
 											// (inverter link lost, gray), any other positive fault
 											// (red, looked up through GetMaLoi), a positive status
 											// (warning, Dark, Type 1), and otherwise normal.
-											var tgstamp = itt.Datetime.Value - DateTime.Now;
-											if (tgstamp.TotalMinutes < -10)
+											var lechgio = reading.Datetime.Value - DateTime.Now;
+											if (lechgio.TotalMinutes < -10)
 											{
 												// Only the first slot adds a network-loss entry, so
 												// a project whose whole group is stale yields one
 												// list entry and not one per inverter.
 												if (i == 0)
 												{
-													var ggg = new WebApi.Entities.BangMaLoi();
-													ggg.TenLoiTT = "Mất kết nối mạng";
-													ggg.MoTa = "Kiểm tra lại kết nối internet, kiểm tra lại hệ thống có bị ngắt điện, kiểm tra lại dây nối và thiết bị truyền thông";
-													ggg.MaLoiTT = 11111111;
-													ggg.project = pr;
-													ggg.pac = 0;
-													ggg.Type = 2;
-													ggg.data = itt;
-													ggg.IdDevice = itt.IdDevice.Value;
-													ggg.ColorError = Xamarin.Forms.Color.LightGray;
-													ggg.date = itt.Datetime.Value;
-													Bangloihientai.Add(ggg);
+													var maLoi = new WebApi.Entities.BangMaLoi();
+													maLoi.TenLoiTT = "Mất kết nối mạng";
+													maLoi.MoTa = "Kiểm tra lại kết nối internet, kiểm tra lại hệ thống có bị ngắt điện, kiểm tra lại dây nối và thiết bị truyền thông";
+													maLoi.MaLoiTT = 11111111;
+													maLoi.project = pr;
+													maLoi.pac = 0;
+													maLoi.Type = 2;
+													maLoi.data = reading;
+													maLoi.IdDevice = reading.IdDevice.Value;
+													maLoi.ColorError = Xamarin.Forms.Color.LightGray;
+													maLoi.date = reading.Datetime.Value;
+													Bangloihientai.Add(maLoi);
 												}
 
 												pr["color" + (i + 1).ToString()] = Xamarin.Forms.Color.LightGray;
 												pr["IN" + (i + 1).ToString()] = true;
 												pr["F" + (i + 1).ToString()] = true;
 
-												pr["TextF" + (i + 1).ToString()] = itt.IdDevice + " ➔ Mất kết nối mạng";
+												pr["TextF" + (i + 1).ToString()] = reading.IdDevice + " ➔ Mất kết nối mạng";
 											}
 											else
 											{
-												if (itt.Fault_Code == 65535)
+												if (reading.Fault_Code == 65535)
 												{
 
 
-													var ggg = new WebApi.Entities.BangMaLoi();
-													ggg.TenLoiTT = "Mất kết nối Inverter";
-													ggg.MoTa = "Kiểm tra lại dây nối và thiết bị truyền thông với Inverter";
-													ggg.MaLoiTT = 65535;
-													ggg.project = pr;
-													ggg.pac = 0;
-													ggg.Type = 2;
-													ggg.data = itt;
-													ggg.IdDevice = itt.IdDevice.Value;
-													ggg.ColorError = Xamarin.Forms.Color.Gray;
-													ggg.date = itt.Datetime.Value;
-													Bangloihientai.Add(ggg);
+													var maLoi = new WebApi.Entities.BangMaLoi();
+													maLoi.TenLoiTT = "Mất kết nối Inverter";
+													maLoi.MoTa = "Kiểm tra lại dây nối và thiết bị truyền thông với Inverter";
+													maLoi.MaLoiTT = 65535;
+													maLoi.project = pr;
+													maLoi.pac = 0;
+													maLoi.Type = 2;
+													maLoi.data = reading;
+													maLoi.IdDevice = reading.IdDevice.Value;
+													maLoi.ColorError = Xamarin.Forms.Color.Gray;
+													maLoi.date = reading.Datetime.Value;
+													Bangloihientai.Add(maLoi);
 													pr["color" + (i + 1).ToString()] = Xamarin.Forms.Color.Gray;
 													pr["IN" + (i + 1).ToString()] = true;
 													pr["F" + (i + 1).ToString()] = true;
 
-													pr["TextF" + (i + 1).ToString()] = itt.IdDevice + " ➔ Mất kết nối Inverter";
+													pr["TextF" + (i + 1).ToString()] = reading.IdDevice + " ➔ Mất kết nối Inverter";
 
 												}
 												else
@@ -2235,36 +2235,36 @@ namespace testxamarin
 													// GetStatus, and both are then given the project,
 													// the reading and its time. Faults are marked Type
 													// 2, warnings Type 1.
-													if (itt.Fault_Code > 0)
+													if (reading.Fault_Code > 0)
 													{
-														var maLoi = GetDataApiService.GetMaLoi(itt.Fault_Code.Value);
+														var maLoi = GetDataApiService.GetMaLoi(reading.Fault_Code.Value);
 														maLoi.ColorError = Xamarin.Forms.Color.Red;
-														maLoi.pac = itt.Pac;
+														maLoi.pac = reading.Pac;
 														maLoi.project = pr;
-														maLoi.data = itt;
+														maLoi.data = reading;
 														maLoi.Type = 2;
-														maLoi.date = itt.Datetime.Value;
-														maLoi.IdDevice = itt.IdDevice.Value;
+														maLoi.date = reading.Datetime.Value;
+														maLoi.IdDevice = reading.IdDevice.Value;
 														Bangloihientai.Add(maLoi);
 
 														pr["color" + (i + 1).ToString()] = Xamarin.Forms.Color.Red;
 														pr["IN" + (i + 1).ToString()] = true;
 														pr["F" + (i + 1).ToString()] = true;
 
-														pr["TextF" + (i + 1).ToString()] = itt.IdDevice + " ➔ " + itt.GetMaLoi().TenLoiTT;
+														pr["TextF" + (i + 1).ToString()] = reading.IdDevice + " ➔ " + reading.GetMaLoi().TenLoiTT;
 													}
 													else
 													{
-														if (itt.Status > 0)
+														if (reading.Status > 0)
 														{
-															var trangThai = GetDataApiService.GetStatus(itt.Status.Value);
+															var trangThai = GetDataApiService.GetStatus(reading.Status.Value);
 															trangThai.ColorError = (Xamarin.Forms.Color)Xamarin.Forms.Application.Current.Resources["Dark"];
 															trangThai.Type = 1;
-															trangThai.date = itt.Datetime.Value;
+															trangThai.date = reading.Datetime.Value;
 															trangThai.project = pr;
-															trangThai.data = itt;
-															trangThai.pac = itt.Pac;
-															trangThai.IdDevice = itt.IdDevice.Value;
+															trangThai.data = reading;
+															trangThai.pac = reading.Pac;
+															trangThai.IdDevice = reading.IdDevice.Value;
 															Bangloihientai.Add(trangThai);
 
 
@@ -2272,7 +2272,7 @@ namespace testxamarin
 															pr["IN" + (i + 1).ToString()] = true;
 															pr["F" + (i + 1).ToString()] = true;
 
-															pr["TextF" + (i + 1).ToString()] = itt.IdDevice + " ➔ " + itt.GetStatus().TenLoiTT;
+															pr["TextF" + (i + 1).ToString()] = reading.IdDevice + " ➔ " + reading.GetStatus().TenLoiTT;
 														}
 														else
 														{
@@ -2295,12 +2295,12 @@ namespace testxamarin
 											// maxPac, with 0.1 as the floor. For example, a ratio
 											// 0.5 of maxPac halves the alpha, and 0.05 becomes
 											// 0.1.
-											if (itt.Fault_Code == 0 && (Color)pr["color" + (i + 1).ToString()] != Xamarin.Forms.Color.LightGray)
+											if (reading.Fault_Code == 0 && (Color)pr["color" + (i + 1).ToString()] != Xamarin.Forms.Color.LightGray)
 											{
 
-												if (itt.Pac.Value / itt.CongSuatIn / maxPac > 0.1)
+												if (reading.Pac.Value / reading.CongSuatIn / maxPac > 0.1)
 												{
-													pr["color" + (i + 1).ToString()] = ((Color)pr["color" + (i + 1).ToString()]).MultiplyAlpha(itt.Pac.Value / itt.CongSuatIn / maxPac);
+													pr["color" + (i + 1).ToString()] = ((Color)pr["color" + (i + 1).ToString()]).MultiplyAlpha(reading.Pac.Value / reading.CongSuatIn / maxPac);
 												}
 												else
 												{
@@ -2318,128 +2318,128 @@ namespace testxamarin
 							// count advances only for readings stamped today, so slots stay packed
 							// with no gaps from older readings.
 							int count = 0;
-							foreach (var itt in tam)
+							foreach (var reading in readings)
 							{
-								soinveter += 1;
+								soinverter += 1;
 								{
 
 
-									listHienThi.Add(itt);
+									listHienThi.Add(reading);
 									// Same per-reading logic as the SN-list path above. Slot
 									// numbers come from count, and here the network-loss entry is
 									// added for the first of today's readings.
-									if (itt.Datetime.Value.Date == DateTime.Now.Date)
+									if (reading.Datetime.Value.Date == DateTime.Now.Date)
 									{
-										if (itt.Name_dv != null && itt.Name_dv > 1000)
+										if (reading.Name_dv != null && reading.Name_dv > 1000)
 										{
-											congsuatinverter += itt.Name_dv.Value % 1000;
+											congsuatinverter += reading.Name_dv.Value % 1000;
 										}
 										else
 										{
 											iscapnhat = false;
 										}
-										PAC += itt.Pac.Value;
-										PInverter += itt.CongSuatIn;
-										double rdom = itt.Pac.Value / 10 / itt.CongSuatIn;
-										if (rdom > 99)
+										PAC += reading.Pac.Value;
+										PInverter += reading.CongSuatIn;
+										double percent = reading.Pac.Value / 10 / reading.CongSuatIn;
+										if (percent > 99)
 										{
-											rdom = 99;
+											percent = 99;
 										}
-										pr["Pac" + (count + 1).ToString()] = rdom;
-										if (itt.Temp > pr.Temp)
+										pr["Pac" + (count + 1).ToString()] = percent;
+										if (reading.Temp > pr.Temp)
 										{
-											pr.Temp = itt.Temp.Value;
+											pr.Temp = reading.Temp.Value;
 										}
-										pr["id" + (count + 1).ToString()] = itt.IdDevice.Value;
-										pr["CX" + (count + 1).ToString()] = itt.CongSuatIn;
+										pr["id" + (count + 1).ToString()] = reading.IdDevice.Value;
+										pr["CX" + (count + 1).ToString()] = reading.CongSuatIn;
 
-										var tgstamp = itt.Datetime.Value - DateTime.Now;
-										if (tgstamp.TotalMinutes < -10)
+										var lechgio = reading.Datetime.Value - DateTime.Now;
+										if (lechgio.TotalMinutes < -10)
 										{
 											if (count == 0)
 											{
 
-												var ggg = new WebApi.Entities.BangMaLoi();
-												ggg.TenLoiTT = "Mất kết nối mạng";
-												ggg.MoTa = "Kiểm tra lại kết nối internet, kiểm tra lại hệ thống có bị ngắt điện, kiểm tra lại dây nối và thiết bị truyền thông";
-												ggg.MaLoiTT = 11111111;
-												ggg.pac = 0;
-												ggg.Type = 2;
-												ggg.date = itt.Datetime.Value;
-												ggg.IdDevice = itt.IdDevice.Value;
-												ggg.project = pr;
-												ggg.data = itt;
-												ggg.ColorError = Xamarin.Forms.Color.LightGray;
-												Bangloihientai.Add(ggg);
+												var maLoi = new WebApi.Entities.BangMaLoi();
+												maLoi.TenLoiTT = "Mất kết nối mạng";
+												maLoi.MoTa = "Kiểm tra lại kết nối internet, kiểm tra lại hệ thống có bị ngắt điện, kiểm tra lại dây nối và thiết bị truyền thông";
+												maLoi.MaLoiTT = 11111111;
+												maLoi.pac = 0;
+												maLoi.Type = 2;
+												maLoi.date = reading.Datetime.Value;
+												maLoi.IdDevice = reading.IdDevice.Value;
+												maLoi.project = pr;
+												maLoi.data = reading;
+												maLoi.ColorError = Xamarin.Forms.Color.LightGray;
+												Bangloihientai.Add(maLoi);
 											}
 											pr["color" + (count + 1).ToString()] = Xamarin.Forms.Color.LightGray;
 											pr["IN" + (count + 1).ToString()] = true;
 											pr["F" + (count + 1).ToString()] = true;
 
-											pr["TextF" + (count + 1).ToString()] = itt.IdDevice + " ➔ Mất kết nối mạng";
+											pr["TextF" + (count + 1).ToString()] = reading.IdDevice + " ➔ Mất kết nối mạng";
 										}
 										else
 										{
-											if (itt.Fault_Code == 65535)
+											if (reading.Fault_Code == 65535)
 											{
 
 
-												var ggg = new WebApi.Entities.BangMaLoi();
-												ggg.TenLoiTT = "Mất kết nối inverter";
-												ggg.MoTa = "Kiểm tra lại dây nối và thiết bị truyền thông với Inverter";
-												ggg.MaLoiTT = 65535;
-												ggg.pac = 0;
-												ggg.Type = 2;
-												ggg.date = itt.Datetime.Value;
-												ggg.project = pr;
-												ggg.data = itt;
-												ggg.IdDevice = itt.IdDevice.Value;
-												ggg.ColorError = Xamarin.Forms.Color.Gray;
-												Bangloihientai.Add(ggg);
+												var maLoi = new WebApi.Entities.BangMaLoi();
+												maLoi.TenLoiTT = "Mất kết nối inverter";
+												maLoi.MoTa = "Kiểm tra lại dây nối và thiết bị truyền thông với Inverter";
+												maLoi.MaLoiTT = 65535;
+												maLoi.pac = 0;
+												maLoi.Type = 2;
+												maLoi.date = reading.Datetime.Value;
+												maLoi.project = pr;
+												maLoi.data = reading;
+												maLoi.IdDevice = reading.IdDevice.Value;
+												maLoi.ColorError = Xamarin.Forms.Color.Gray;
+												Bangloihientai.Add(maLoi);
 												pr["color" + (count + 1).ToString()] = Xamarin.Forms.Color.Gray;
 												pr["IN" + (count + 1).ToString()] = true;
 												pr["F" + (count + 1).ToString()] = true;
 
-												pr["TextF" + (count + 1).ToString()] = itt.IdDevice + " ➔ Mất kết nối Inverter";
+												pr["TextF" + (count + 1).ToString()] = reading.IdDevice + " ➔ Mất kết nối Inverter";
 
 											}
 											else
 											{
-												if (itt.Fault_Code > 0)
+												if (reading.Fault_Code > 0)
 												{
-													var maLoi = GetDataApiService.GetMaLoi(itt.Fault_Code.Value);
+													var maLoi = GetDataApiService.GetMaLoi(reading.Fault_Code.Value);
 													maLoi.ColorError = Xamarin.Forms.Color.Red;
 													maLoi.Type = 2;
 													maLoi.project = pr;
-													maLoi.data = itt;
-													maLoi.date = itt.Datetime.Value;
-													maLoi.IdDevice = itt.IdDevice.Value;
-													maLoi.pac = itt.Pac;
+													maLoi.data = reading;
+													maLoi.date = reading.Datetime.Value;
+													maLoi.IdDevice = reading.IdDevice.Value;
+													maLoi.pac = reading.Pac;
 													Bangloihientai.Add(maLoi);
 													pr["color" + (count + 1).ToString()] = Xamarin.Forms.Color.Red;
 													pr["IN" + (count + 1).ToString()] = true;
 													pr["F" + (count + 1).ToString()] = true;
 
-													pr["TextF" + (count + 1).ToString()] = itt.IdDevice + " ➔ " + itt.GetMaLoi().TenLoiTT;
+													pr["TextF" + (count + 1).ToString()] = reading.IdDevice + " ➔ " + reading.GetMaLoi().TenLoiTT;
 												}
 												else
 												{
-													if (itt.Status > 0)
+													if (reading.Status > 0)
 													{
-														var trangThai = GetDataApiService.GetStatus(itt.Status.Value);
+														var trangThai = GetDataApiService.GetStatus(reading.Status.Value);
 														trangThai.ColorError = (Xamarin.Forms.Color)Xamarin.Forms.Application.Current.Resources["Dark"];
 														trangThai.Type = 1;
 														trangThai.project = pr;
-														trangThai.data = itt;
-														trangThai.date = itt.Datetime.Value;
-														trangThai.IdDevice = itt.IdDevice.Value;
-														trangThai.pac = itt.Pac;
+														trangThai.data = reading;
+														trangThai.date = reading.Datetime.Value;
+														trangThai.IdDevice = reading.IdDevice.Value;
+														trangThai.pac = reading.Pac;
 														Bangloihientai.Add(trangThai);
 														pr["color" + (count + 1).ToString()] = (Xamarin.Forms.Color)Xamarin.Forms.Application.Current.Resources["Dark"];
 														pr["IN" + (count + 1).ToString()] = true;
 														pr["F" + (count + 1).ToString()] = true;
 
-														pr["TextF" + (count + 1).ToString()] = itt.IdDevice + " ➔ " + itt.GetStatus().TenLoiTT;
+														pr["TextF" + (count + 1).ToString()] = reading.IdDevice + " ➔ " + reading.GetStatus().TenLoiTT;
 													}
 													else
 													{
@@ -2450,11 +2450,11 @@ namespace testxamarin
 												}
 											}
 										}
-										if (itt.Fault_Code == 0 && (Color)pr["color" + (count + 1).ToString()] != Xamarin.Forms.Color.LightGray)
+										if (reading.Fault_Code == 0 && (Color)pr["color" + (count + 1).ToString()] != Xamarin.Forms.Color.LightGray)
 										{
-											if (itt.Pac.Value / itt.CongSuatIn / maxPac > 0.1)
+											if (reading.Pac.Value / reading.CongSuatIn / maxPac > 0.1)
 											{
-												pr["color" + (count + 1).ToString()] = ((Color)pr["color" + (count + 1).ToString()]).MultiplyAlpha(itt.Pac.Value / itt.CongSuatIn / maxPac);
+												pr["color" + (count + 1).ToString()] = ((Color)pr["color" + (count + 1).ToString()]).MultiplyAlpha(reading.Pac.Value / reading.CongSuatIn / maxPac);
 											}
 											else
 											{
@@ -2480,19 +2480,19 @@ namespace testxamarin
 
 						// The project's status comes from its newest reading. If even that is more
 						// than 10 minutes old, the whole project counts as a network loss
-						// (Fault_code 2), and the readings are added to loimorong, filtered by
+						// (Fault_code 2), and the readings are added to soloimang, filtered by
 						// listSN when that list exists.
-						var tgs = tam.Max(p => p.Datetime.Value);
-						var tgst = tgs - DateTime.Now;
-						if (tgst.TotalMinutes < -10)
+						var newest = readings.Max(p => p.Datetime.Value);
+						var lechgioduan = newest - DateTime.Now;
+						if (lechgioduan.TotalMinutes < -10)
 						{
 							if (pr.listSN != null)
 							{
-								loimorong += tam.Where(p => pr.listSN.Contains(p.SN)).Count();
+								soloimang += readings.Where(p => pr.listSN.Contains(p.SN)).Count();
 							}
 							else
 							{
-								loimorong += tam.Count();
+								soloimang += readings.Count();
 							}
 							if (pr != null)
 							{
@@ -2500,7 +2500,7 @@ namespace testxamarin
 							}
 							// The age label uses the largest whole unit. For example, 150 minutes
 							// gives hours 2 and "2h", and 3000 minutes gives days 2 and "2d".
-							var timespan = DateTime.Now - tgs;
+							var timespan = DateTime.Now - newest;
 							long minutes = (long)timespan.TotalMinutes;
 							long hours = minutes / 60;
 							long day = hours / 24;
@@ -2524,11 +2524,11 @@ namespace testxamarin
 							{
 								// Fault code 65535 is counted as an inverter link loss, not as a
 								// fault. Status 65535 is excluded from warnings.
-								int loi = tam.Where(p => p.Fault_Code > 0 && p.Fault_Code != 65535 && pr.listSN.Contains(p.SN)).Count();
-								int mangg = tam.Where(p => p.Fault_Code == 65535 && pr.listSN.Contains(p.SN)).Count();
-								int statuss = tam.Where(p => p.Status > 0 && p.Status != 65535 && pr.listSN.Contains(p.SN)).Count();
+								int loi = readings.Where(p => p.Fault_Code > 0 && p.Fault_Code != 65535 && pr.listSN.Contains(p.SN)).Count();
+								int loimang = readings.Where(p => p.Fault_Code == 65535 && pr.listSN.Contains(p.SN)).Count();
+								int canhbao = readings.Where(p => p.Status > 0 && p.Status != 65535 && pr.listSN.Contains(p.SN)).Count();
 								// Priority is fault (1), then inverter link loss (4), then warning
-								// (3), then normal (5). Link losses are still added to loimorong
+								// (3), then normal (5). Link losses are still added to soloimang
 								// when faults are also present, but warnings are then not counted.
 								if (loi > 0)
 								{
@@ -2538,24 +2538,24 @@ namespace testxamarin
 									}
 									soloi += loi;
 
-									loimorong += mangg;
+									soloimang += loimang;
 								}
-								else if (mangg > 0)
+								else if (loimang > 0)
 								{
-									loimorong += mangg;
+									soloimang += loimang;
 									if (pr != null)
 									{
 										pr.Fault_code = 4;
 									}
 								}
-								else if (statuss > 0)
+								else if (canhbao > 0)
 								{
 									// The warning total grows by the number of warning readings.
 									if (pr != null)
 									{
 										pr.Fault_code = 3;
 									}
-									sostatus += statuss;
+									sostatus += canhbao;
 								}
 								else
 								{
@@ -2566,9 +2566,9 @@ namespace testxamarin
 							{
 								// Same classification as above, without filtering by serial
 								// number.
-								int loi = tam.Where(p => p.Fault_Code > 0 && p.Fault_Code != 65535).Count();
-								int mangg = tam.Where(p => p.Fault_Code == 65535).Count();
-								int statuss = tam.Where(p => p.Status > 0 && p.Status != 65535).Count();
+								int loi = readings.Where(p => p.Fault_Code > 0 && p.Fault_Code != 65535).Count();
+								int loimang = readings.Where(p => p.Fault_Code == 65535).Count();
+								int canhbao = readings.Where(p => p.Status > 0 && p.Status != 65535).Count();
 								if (loi > 0)
 								{
 									if (pr != null)
@@ -2577,23 +2577,23 @@ namespace testxamarin
 									}
 									soloi += loi;
 
-									loimorong += mangg;
+									soloimang += loimang;
 								}
-								else if (mangg > 0)
+								else if (loimang > 0)
 								{
-									loimorong += mangg;
+									soloimang += loimang;
 									if (pr != null)
 									{
 										pr.Fault_code = 4;
 									}
 								}
-								else if (statuss > 0)
+								else if (canhbao > 0)
 								{
 									if (pr != null)
 									{
 										pr.Fault_code = 3;
 									}
-									sostatus += statuss;
+									sostatus += canhbao;
 								}
 								else
 								{
@@ -2611,50 +2611,50 @@ namespace testxamarin
 			bvNang.WidthRequest = PInverter > 0 ? (int)(PAC / PInverter / 1000 * 100) : 0;
 			lbPac.Text = (PAC / 1000).ToString("N1");
 
-			var var_Chart = new BarChart();
+			var chartSanLuong = new BarChart();
 			// One bar per detail yield row. The axis top is at least hnangKyVong * 120, so with
 			// hnangKyVong 4 the axis reaches 480 unless some bar is larger.
-			var_Chart.Entries = lissanluongChiTiet.Select(CreateEntryChiTiet);
+			chartSanLuong.Entries = lissanluongChiTiet.Select(CreateEntryChiTiet);
 			if(lissanluongChiTiet!=null && lissanluongChiTiet.Count > 0)
             {
 				var max = lissanluongChiTiet.Max(p => p.SanLuong);
 				if(max< hnangKyVong*120)
                 {
-					var_Chart.MaxValue = (float)hnangKyVong * 120;
+					chartSanLuong.MaxValue = (float)hnangKyVong * 120;
 				}
 				else
                 {
-					var_Chart.MaxValue = (float)max;
+					chartSanLuong.MaxValue = (float)max;
 				}
 			}			
-			var_Chart.BackgroundColor = SKColors.Transparent;
-			var_Chart.Margin = 1;
-			var_Chart.LabelTextSize = 50;
-			oxyplot.Chart = var_Chart;
-			var var_Chart2 = new RadialGaugeChart();
-			var_Chart2.BackgroundColor = SKColor.Empty;
-			var_Chart2.LabelTextSize = 25;
+			chartSanLuong.BackgroundColor = SKColors.Transparent;
+			chartSanLuong.Margin = 1;
+			chartSanLuong.LabelTextSize = 50;
+			oxyplot.Chart = chartSanLuong;
+			var gaugeLoi = new RadialGaugeChart();
+			gaugeLoi.BackgroundColor = SKColor.Empty;
+			gaugeLoi.LabelTextSize = 25;
 			// The fault gauge's full scale is the inverter count gathered above.
-			var_Chart2.MaxValue = soinveter;
+			gaugeLoi.MaxValue = soinverter;
 
 
-			var var_Chart3 = new RadialGaugeChart();
-			var_Chart3.BackgroundColor = SKColor.Empty;
-			var_Chart3.LabelTextSize = 25;
+			var gaugeHNang = new RadialGaugeChart();
+			gaugeHNang.BackgroundColor = SKColor.Empty;
+			gaugeHNang.LabelTextSize = 25;
 			// Actual hours are total yield divided by total panel capacity. For example, 2000 over
 			// 500 gives 4.0h, shown next to the expected hnangKyVong.
-			double pt = (lissanluong.Sum(p => p.SanLuong) / lissanluong.Sum(p => p.CongXuatPin.Value));
-			var entries2 = new List<Entry>();
-			entries2.Add(new Entry((float)hnangKyVong)
+			double hnangThucTe = (lissanluong.Sum(p => p.SanLuong) / lissanluong.Sum(p => p.CongXuatPin.Value));
+			var entriesHNang = new List<Entry>();
+			entriesHNang.Add(new Entry((float)hnangKyVong)
 			{
 				Color = SKColor.Parse(((Xamarin.Forms.Color)Xamarin.Forms.Application.Current.Resources["DarkBackgroundBrush"]).ToHex())
 			});
 			lbkyvong.Text = hnangKyVong.ToString("F1")+"h";
-			entries2.Add(new Entry((float)pt)
+			entriesHNang.Add(new Entry((float)hnangThucTe)
 			{
 				Color = SKColor.Parse("#D8762B")
 			});
-			lbthucte.Text = pt.ToString("F1") + "h";
+			lbthucte.Text = hnangThucTe.ToString("F1") + "h";
 
 			var entries = new List<Entry>();
 			entries.Add(new Entry((float)soloi)
@@ -2664,12 +2664,12 @@ namespace testxamarin
 				Label = AppResources.loitb,
 				ValueLabel = soloi.ToString(),
 			});
-			entries.Add(new Entry((float)loimorong)
+			entries.Add(new Entry((float)soloimang)
 			{
 				Color = SKColor.Parse("#6D6D6D"),
 				TextColor = SKColor.Parse("#6D6D6D"),
 				Label = AppResources.loimang,
-				ValueLabel = loimorong.ToString()
+				ValueLabel = soloimang.ToString()
 			});
 
 			entries.Add(new Entry((float)sostatus)
@@ -2681,7 +2681,7 @@ namespace testxamarin
 			});
 			// Stable inverters are whatever remains of the inverter count after faults, network
 			// and link losses, and warnings.
-			int ondinh = soinveter - sostatus - soloi - loimorong;
+			int ondinh = soinverter - sostatus - soloi - soloimang;
 			entries.Add(new Entry((float)ondinh)
 			{
 				Color = SKColor.Parse(((Xamarin.Forms.Color)Xamarin.Forms.Application.Current.Resources["DarkBackgroundBrush"]).ToHex()),
@@ -2691,12 +2691,12 @@ namespace testxamarin
 			});
 			// The two comparison entries are sorted by value, so their order in the gauge depends
 			// on which one is smaller.
-			entries2 = entries2.OrderBy(p => p.Value).ToList();
-			var_Chart3.Entries = entries2;
-			var_Chart2.Entries = entries;
-			chartloi.Chart = var_Chart2;
+			entriesHNang = entriesHNang.OrderBy(p => p.Value).ToList();
+			gaugeHNang.Entries = entriesHNang;
+			gaugeLoi.Entries = entries;
+			chartloi.Chart = gaugeLoi;
 
-			chartpercent.Chart = var_Chart3;
+			chartpercent.Chart = gaugeHNang;
 
 
 

@@ -932,7 +932,7 @@ namespace testxamarin.Resx {
         /// <summary>
         ///   Looks up a localized string similar to Quản lý thiết bị.
         /// </summary>
-        internal static string qlthieetbi {
+        internal static string qlthietbi {
             get {
                 return ResourceManager.GetString("qlthietbi", resourceCulture);
             }
