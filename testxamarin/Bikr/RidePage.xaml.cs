@@ -20,7 +20,7 @@
  * bottom axis is the time of day in hours (0 to 24) and whose left axis is power. The latest
  * record fills the power, energy and revenue labels and the property list. Touch handling turns
  * the finger's X position back into hours: moving draws a cursor line, releasing snaps it to the
- * nearest record found by GetGroup, and a quick second tap switches between full-day and zoomed
+ * nearest record found by GetNearestLog, and a quick second tap switches between full-day and zoomed
  * views. These handlers share the sorted listdvInverter and identify the cursor line by its
  * "linexoa" tag, while run, cleared when the page disappears, stops image requests.
  */
@@ -32,7 +32,7 @@
  * caching it on the property. It then removes every axis but the first and adds one per distinct
  * unit, or brings back the default power axis and the three default series when nothing is
  * checked. LoadData fetches an inverter bitmap, which OnCanvasViewPaintSurface stretches over the
- * canvas view, then steps the background through images from MakeRequestMonthAsync.
+ * canvas view, then steps the background through images from MakeRequestImageAsync.
  */
 /*
  * Builds the row template for the page's item list in code. Each row is a one-row grid holding a
@@ -118,11 +118,11 @@ namespace Bikr
         /// </summary>
         Dictionary<string, string> nameProperties = new Dictionary<string, string>();
         /// <summary>
-        /// type picks the key, unit and label set. i is the device id, used in the header and by
+        /// type picks the key, unit and label set. id is the device id, used in the header and by
         /// both loads. bangloi and bangstatus feed the fault and status labels. dt is the date the
         /// picker opens on.
         /// </summary>
-        public RidePage(int type,int i, BangMaLoi bangloi, BangMaLoi bangstatus,string ten,string idproject,string sn,DateTime dt,int? fault_code,ProjectSanLuongModel projectmodel)
+        public RidePage(int type,int id, BangMaLoi bangloi, BangMaLoi bangstatus,string ten,string idproject,string sn,DateTime dt,int? fault_code,ProjectSanLuongModel projectmodel)
         {
             // Must run before any named control such as lbTenDuAn or datepicker is used, or those
             // fields are still null.
@@ -290,9 +290,9 @@ namespace Bikr
             Fault_code = fault_code;
             SN = sn;
             tenduan = ten;
-            iddevice = i;
-            // With ten "North" and i 5, the header reads "North | IN:5".
-            lbTenDuAn.Text = ten + " | IN:" + i.ToString();
+            iddevice = id;
+            // With ten "North" and id 5, the header reads "North | IN:5".
+            lbTenDuAn.Text = ten + " | IN:" + id.ToString();
             datepicker.Date = dt;
             // Turns on the busy indicator and disables the date picker before LoadData and
             // LoadInverterPlot start.
@@ -323,8 +323,8 @@ namespace Bikr
                 lbnoidungstatus.IsVisible = false;
             }
             // Both loads receive the same device id. The readings load comes before the plot load.
-            LoadData(i);
-            LoadInverterPlot(i);
+            LoadData(id);
+            LoadInverterPlot(id);
         }
         /// <summary>
         /// Clears all four buttons, stores i in luachon, then highlights the matching button. For a
@@ -408,7 +408,7 @@ namespace Bikr
         /// <summary>
         /// Builds at most one entry and opens the fault list page with it. The list may be empty.
         /// </summary>
-        private async void bt5_Clicked(object sender, EventArgs ex)
+        private async void bt5_Clicked(object sender, EventArgs e)
         {
             List<BangMaLoi> listloi = new List<BangMaLoi>();
             // An entry is only added when the picker is on today's date and there is at least one
@@ -526,11 +526,11 @@ namespace Bikr
         /// "0.##", passed through CheckSum, then followed by the unit: 12.345 with "W" starts as
         /// "12.35", and 3.0 starts as "3".
         /// </summary>
-        private void includethuoctinh(double? ride, string key, string value)
+        private void includethuoctinh(double? reading, string key, string unit)
         {
-            if (listDevicelog.Count > 0 && ride != null)
+            if (listDevicelog.Count > 0 && reading != null)
             {
-                listthuoctinh.Add(new testxamarin.Entities.ThuocTinh(key, ride.Value.ToString("0.##").CheckSum()+value));
+                listthuoctinh.Add(new testxamarin.Entities.ThuocTinh(key, reading.Value.ToString("0.##").CheckSum()+unit));
             }
         }
 
@@ -831,38 +831,38 @@ namespace Bikr
             aBusy.IsVisible = false;
             datepicker.IsEnabled = true;
         }
-        private Entry CreateEntryMonth(ProjectSanLuongNgayThangModel ride)
+        private Entry CreateEntryMonth(ProjectSanLuongNgayThangModel item)
         {
-            var topLabel = ride.Month.ToString();
-            var baorColor = SKColors.DarkCyan;
+            var topLabel = item.Month.ToString();
+            var barColor = SKColors.DarkCyan;
             var topColor = SKColors.DarkCyan.WithAlpha(200);
 
             // The double is cast to float for Microcharts, while ValueLabel formats the original
             // double with no decimals.
-            return new Entry((float)ride.SanLuong)
+            return new Entry((float)item.SanLuong)
             {
-                ValueLabel = ride.SanLuong.ToString("F0"),
+                ValueLabel = item.SanLuong.ToString("F0"),
                 TextColor = topColor,
                 Label = topLabel,
-                Color = baorColor.WithAlpha(250)
+                Color = barColor.WithAlpha(250)
             };
         }
 
         /// <summary>
         /// Same as CreateEntryMonth, but the bar is labelled with the day of the month.
         /// </summary>
-        private Entry CreateEntry(ProjectSanLuongNgayThangModel ride)
+        private Entry CreateEntry(ProjectSanLuongNgayThangModel item)
         {
-            var topLabel = ride.Day.ToString();
-            var baorColor = SKColors.DarkCyan;
+            var topLabel = item.Day.ToString();
+            var barColor = SKColors.DarkCyan;
             var topColor = SKColors.DarkCyan.WithAlpha(200);
 
-            return new Entry((float)ride.SanLuong)
+            return new Entry((float)item.SanLuong)
             {
-                ValueLabel = ride.SanLuong.ToString("F0"),
+                ValueLabel = item.SanLuong.ToString("F0"),
                 TextColor = topColor,
                 Label = topLabel,
-                Color = baorColor.WithAlpha(250)
+                Color = barColor.WithAlpha(250)
             };
         }
 
@@ -899,9 +899,9 @@ namespace Bikr
         var startOfData = DateTime.Now.Date;
         startOfData = startOfData.Subtract(TimeSpan.FromDays(1));
         string FormatString = "H:mm";
-        // The argument is an axis value in hours, not milliseconds; only the time part is
+        // The argument is an axis value in hours; only the time part is
         // formatted, so for example 13.5 becomes startOfData plus 13.5 hours and prints "13:30".
-        Func<double, string> LabelFormatter = milliseconds => startOfData.Add(TimeSpan.FromHours(milliseconds)).ToString(FormatString);
+        Func<double, string> LabelFormatter = hours => startOfData.Add(TimeSpan.FromHours(hours)).ToString(FormatString);
         // The old main series is detached from the current model before the field is cleared, so a
         // later load never leaves it drawn twice.
         if (this.listInverter != null)
@@ -925,7 +925,7 @@ namespace Bikr
                 }
 
                 // Ascending time order is required here: the last element is taken as the latest
-                // reading below, and GetGroup's nearest-record search depends on it.
+                // reading below, and GetNearestLog's nearest-record search depends on it.
                 listdvInverter=listdvInverter.OrderBy(p => p.Datetime).ToList() ;
                 this.lbPower.Text = listdvInverter[listdvInverter.Count - 1].Pac.Value.ToString("N0");
                 this.lbToday.Text = listdvInverter[listdvInverter.Count - 1].E_today.Value.ToString("N0");
@@ -1022,12 +1022,12 @@ namespace Bikr
                 // Keeps the most recent positive Pac seen so far, so a fault record with no output
                 // can still be drawn at the last known power level, or at 0 if none has been seen
                 // yet.
-                double gioloi = 0;
+                double lastPac = 0;
                  for (int i = 0; i < listdvInverter.Count; i++)
                  {
                   if(listdvInverter[i].Pac>0)
                      {
-                        gioloi = listdvInverter[i].Pac.Value;
+                        lastPac = listdvInverter[i].Pac.Value;
                     }
                     // For fault records with output, the fault area is drawn at a quarter of Pac
                     // (4000 gives 1000). Every other non-fault record adds a zero point, so the
@@ -1040,7 +1040,7 @@ namespace Bikr
 
                         else
                      {
-                          listloi.Points.Add(new DataPoint(listdvInverter[i].Datetime.Value.TimeOfDay.TotalHours, gioloi));
+                          listloi.Points.Add(new DataPoint(listdvInverter[i].Datetime.Value.TimeOfDay.TotalHours, lastPac));
                      }
                     else
                      {
@@ -1129,7 +1129,7 @@ namespace Bikr
 
     protected override void OnDisappearing()
     {
-        // Clearing run makes later MakeRequestMonthAsync calls return null at once.
+        // Clearing run makes later MakeRequestImageAsync calls return null at once.
         run = false;
         base.OnDisappearing();
     }
@@ -1140,7 +1140,7 @@ namespace Bikr
     /// goes to the later record, a time before the first record returns the first, and a time after
     /// the last returns the last.
     /// </summary>
-    private DeviceLog GetGroup(double gio)
+    private DeviceLog GetNearestLog(double gio)
     {
         if (listdvInverter == null)
         {
@@ -1173,13 +1173,13 @@ namespace Bikr
     private void LoadBieuDoDong(double truc1)
     {
         
-            var gio = GetGroup(truc1);
-        if (gio != null)
+            var log = GetNearestLog(truc1);
+        if (log != null)
         {
             {
-                LoadLoi(gio);
-                LoadContent(gio);
-                truc1 = gio.Datetime.Value.TimeOfDay.TotalHours;
+                LoadLoi(log);
+                LoadContent(log);
+                truc1 = log.Datetime.Value.TimeOfDay.TotalHours;
 
                 // The index is stepped back after each removal, because the next series shifts
                 // into slot j and would otherwise be skipped.
@@ -1328,7 +1328,7 @@ namespace Bikr
     /// inv and st and, on a pool thread, draws the fetched bitmap onto canvas at the origin. Any
     /// exception is turned into a null result.
     /// </summary>
-    private async Task<ImageSource> MakeRequestMonthAsync(int inv, int st)
+    private async Task<ImageSource> MakeRequestImageAsync(int inv, int st)
     {
         if (run == false)
         {
@@ -1339,10 +1339,10 @@ namespace Bikr
             try
             {
 
-                var test = GetDataApiService.GetImageStream((ImageBase ?? "https://melrevel.blob.core.windows.net") + "/shareimage/SolroTor/SolroTor/IN%20" + inv.ToString() + "/IN%20" + inv.ToString() + "%20(" + st.ToString() + ").png");
-                canvas.DrawBitmap(test, 0, 0, null);
-                byte[] modelImage = test.Encode(SKEncodedImageFormat.Png, 100).ToArray();
-                test.Dispose();
+                var image = GetDataApiService.GetImageStream((ImageBase ?? "https://melrevel.blob.core.windows.net") + "/shareimage/SolroTor/SolroTor/IN%20" + inv.ToString() + "/IN%20" + inv.ToString() + "%20(" + st.ToString() + ").png");
+                canvas.DrawBitmap(image, 0, 0, null);
+                byte[] modelImage = image.Encode(SKEncodedImageFormat.Png, 100).ToArray();
+                image.Dispose();
                 return ImageSource.FromStream(() => new System.IO.MemoryStream(modelImage));
             }
             catch (Exception)
@@ -1361,8 +1361,8 @@ namespace Bikr
         /// </summary>
         private OxyColor GetColorNext()
         {
-           var a= listthuoctinh.Where(p => p.lineoxy != null).Count();
-           return App.AlistColor[a%28].ToOxyColor();
+           var count= listthuoctinh.Where(p => p.lineoxy != null).Count();
+           return App.AlistColor[count%28].ToOxyColor();
         }
 
 
@@ -1377,9 +1377,9 @@ namespace Bikr
             }
         
             int soLuongCheck = 0;
-            // isDelete turns true when any series is removed or added in the loop below, and only
+            // isChanged turns true when any series is removed or added in the loop below, and only
             // then are the axes rebuilt.
-            bool isDelete = false;
+            bool isChanged = false;
             for ( var i = 0; i < listthuoctinh.Count; i++ )
             {
             
@@ -1392,7 +1392,7 @@ namespace Bikr
                     {
                         if ( listthuoctinh[i].IsChecked == false )
                         {
-                            isDelete = true;
+                            isChanged = true;
                             oxyplot.Model.Series.RemoveAt(j);
                             break;
                         }
@@ -1445,20 +1445,20 @@ namespace Bikr
                                 for ( var j = 0; j < listdvInverter.Count; j++ )
                                 {
                                     if ( isParseInt ) {
-                                        var dt = (int)listdvInverter[j][listthuoctinh[i].NamePro];
-                                        if ( dt > listthuoctinh[i].MaxValue ) { listthuoctinh[i].MaxValue = dt; }
-                                        if ( dt < listthuoctinh[i].MinValue ) { listthuoctinh[i].MinValue = dt; }
+                                        var value = (int)listdvInverter[j][listthuoctinh[i].NamePro];
+                                        if ( value > listthuoctinh[i].MaxValue ) { listthuoctinh[i].MaxValue = value; }
+                                        if ( value < listthuoctinh[i].MinValue ) { listthuoctinh[i].MinValue = value; }
 
                                         listthuoctinh[i].lineoxy.Points.Add(
-                                           new DataPoint(listdvInverter[j].Datetime.Value.TimeOfDay.TotalHours, dt));
+                                           new DataPoint(listdvInverter[j].Datetime.Value.TimeOfDay.TotalHours, value));
                                     }
                                     else {
-                                        var dt = (double)listdvInverter[j][listthuoctinh[i].NamePro];
-                                        if ( dt > listthuoctinh[i].MaxValue ) { listthuoctinh[i].MaxValue = dt; }
-                                        if ( dt < listthuoctinh[i].MinValue ) { listthuoctinh[i].MinValue = dt; }
+                                        var value = (double)listdvInverter[j][listthuoctinh[i].NamePro];
+                                        if ( value > listthuoctinh[i].MaxValue ) { listthuoctinh[i].MaxValue = value; }
+                                        if ( value < listthuoctinh[i].MinValue ) { listthuoctinh[i].MinValue = value; }
 
                                         listthuoctinh[i].lineoxy.Points.Add(
-                                            new DataPoint(listdvInverter[j].Datetime.Value.TimeOfDay.TotalHours, dt));
+                                            new DataPoint(listdvInverter[j].Datetime.Value.TimeOfDay.TotalHours, value));
                                     }
                                 }
 
@@ -1469,7 +1469,7 @@ namespace Bikr
                     }
                     }
                     soLuongCheck++;
-                    isDelete = true;
+                    isChanged = true;
                     // Reached for every checked property not yet on the plot, including a line
                     // cached from an earlier toggle; a property without a unit has no line.
                     if (listthuoctinh[i].lineoxy != null)
@@ -1479,7 +1479,7 @@ namespace Bikr
             }
 
 
-            if ( isDelete )
+            if ( isChanged )
             {
                 // isNewCapNhat is raised whenever the set of plotted lines changes.
                 isNewCapNhat = true;
@@ -1673,12 +1673,12 @@ namespace Bikr
         {
             var imageInfo = args.Info;
             SKSurface surface = args.Surface;
-            SKCanvas canvass = surface.Canvas;
+            SKCanvas surfaceCanvas = surface.Canvas;
             // Nothing is drawn until LoadData has set bitmap. The bitmap is stretched over the
             // whole surface rectangle, and the null paint leaves drawing at its defaults.
             if (bitmap != null)
             {
-                canvass.DrawBitmap(bitmap, imageInfo.Rect, null);
+                surfaceCanvas.DrawBitmap(bitmap, imageInfo.Rect, null);
             }
         }
         /// <summary>
@@ -1694,12 +1694,12 @@ namespace Bikr
                 // paint handler draws on the next repaint.
                 bitmap = GetDataApiService.GetImageStream((ImageBase ?? "https://images.example") + "/shareimage/SolroTor/SolroTor/6%20INVERTER/IN%20"+inv+".png");
                 canvas = new SKCanvas(bitmap);
-                // Months 1 through 18 are awaited one after another, and the canvas view is
+                // Images 1 through 18 are awaited one after another, and the canvas view is
                 // invalidated after each so it repaints. An exception anywhere ends the sequence
                 // quietly and leaves the last image that was set in place.
                 for ( int i = 1; i <= 18; i++ )
                 {
-                    background.Source = await MakeRequestMonthAsync(inv, i);
+                    background.Source = await MakeRequestImageAsync(inv, i);
                     canvasView.InvalidateSurface();
                 }
 
