@@ -173,7 +173,7 @@ namespace WpfApplication1.GetDataApi
             }
         }
 
-        public static async Task<List<DeviceLog>> GetDataHienHanh(string idproject, long num, List<int> listSn,DateTime dt,int typedevice)
+        public static async Task<List<DeviceLog>> GetDataHienHanh(string idproject, long num, List<int> listIdDevice,DateTime dt,int typedevice)
         {
             if (userlogin == null || userlogin.token.Length == 0 || idproject.Length == 0) return null;
             var url = ApiBase + "/api/datahienhanh/getdatahienhanhbyidproject/" + idproject;
@@ -189,12 +189,12 @@ namespace WpfApplication1.GetDataApi
                     var list = _serializer.Deserialize<List<DeviceLog>>(reader);
                     if (list != null && list.Count > 0)
                     {
-                        var list1 = new List<DeviceLog>();
+                        var listnew = new List<DeviceLog>();
                         //Xét có bản ghi trùng ngày dt ko
                         bool checkhavetoday = false;
                         for (int i = 0; i < list.Count; i++)
                         {
-                            if (listSn != null && !listSn.Contains(list[i].IdDevice.Value)) continue;
+                            if (listIdDevice != null && !listIdDevice.Contains(list[i].IdDevice.Value)) continue;
                             if (list[i].Datetime.HasValue && list[i].Datetime.Value > dt)
                             {
                                 if (list[i].Datetime.Value.Date == dt.Date)
@@ -208,19 +208,19 @@ namespace WpfApplication1.GetDataApi
                         {
                             //Xet type Device
                             list[i].TypeDevice = typedevice;
-                            if (listSn != null && !listSn.Contains(list[i].IdDevice.Value)) continue;
+                            if (listIdDevice != null && !listIdDevice.Contains(list[i].IdDevice.Value)) continue;
                             if (checkhavetoday)
                             {
                                 if (list[i].Datetime.Value.Date == dt.Date)
                                 {
-                                    var ac = list[i];
-                                    ac.NumBlock = num + 1;
-                                    list1.Add(ac);
+                                    var log = list[i];
+                                    log.NumBlock = num + 1;
+                                    listnew.Add(log);
                                 }
                             }
 
                         }
-                        return list1;
+                        return listnew;
                     }
                     return null;
                 }
@@ -259,9 +259,9 @@ namespace WpfApplication1.GetDataApi
 
             try
             {
-                var conten = new StringContent(requestBody, System.Text.Encoding.UTF8, "application/json");
+                var content = new StringContent(requestBody, System.Text.Encoding.UTF8, "application/json");
 
-                var kq = await httpClient.PostAsync(url, conten);
+                var kq = await httpClient.PostAsync(url, content);
 
                 if (kq.IsSuccessStatusCode)
                 {
@@ -318,12 +318,12 @@ namespace WpfApplication1.GetDataApi
             using (StreamReader Reader = new StreamReader(response.GetResponseStream()))
             using (JsonTextReader reader = new JsonTextReader(Reader))
             {
-                var ListTaixe = _serializer.Deserialize<List<DeviceLog>>(reader);
+                var list = _serializer.Deserialize<List<DeviceLog>>(reader);
 
                 Reader.Dispose();
                 response.Close();
                 response.Dispose();
-                return ListTaixe;
+                return list;
             }
         }
         //Thêm Pin
@@ -335,9 +335,9 @@ namespace WpfApplication1.GetDataApi
             try
             {
                 if(!CreateHeaderHttpClient()) return null;
-                var conten = new StringContent(requestBody, System.Text.Encoding.UTF8, "application/json");
+                var content = new StringContent(requestBody, System.Text.Encoding.UTF8, "application/json");
 
-                var kq = await httpClient.PostAsync(url, conten);
+                var kq = await httpClient.PostAsync(url, content);
 
                 if (kq.IsSuccessStatusCode)
                 {
@@ -352,9 +352,9 @@ namespace WpfApplication1.GetDataApi
                     Stream.Dispose();
                     Reader.Dispose();
                     if (res.ToString().Length < 10) return null;
-                    var pin1 = JsonConvert.DeserializeObject<PinLuu>(res.ToString());
+                    var savedPin = JsonConvert.DeserializeObject<PinLuu>(res.ToString());
                     var dt = DateTime.Now - time; double a = dt.TotalMilliseconds;
-                    return pin1;
+                    return savedPin;
                 }
                 else
                 {
@@ -375,9 +375,9 @@ namespace WpfApplication1.GetDataApi
             try
             {
                 if (!CreateHeaderHttpClient()) return false;
-                var conten = new StringContent(requestBody, System.Text.Encoding.UTF8, "application/json");
+                var content = new StringContent(requestBody, System.Text.Encoding.UTF8, "application/json");
 
-                var kq = await httpClient.PostAsync(url, conten);
+                var kq = await httpClient.PostAsync(url, content);
 
                 if (kq.IsSuccessStatusCode)
                 {
@@ -434,18 +434,18 @@ namespace WpfApplication1.GetDataApi
 
         //Lấy data Device byid
 
-        public static async Task<List<DeviceLog>> GetDeviceLogBySN(DateTime date, string idproject, int page, int numblock, List<int> listsn)
+        public static async Task<List<DeviceLog>> GetDeviceLogBySN(DateTime date, string idproject, int page, int numblock, List<int> listiddevice)
         {
-            if (listsn == null) listsn = new List<int>();
+            if (listiddevice == null) listiddevice = new List<int>();
             string url = ApiBase + "/api/devicelog/GetAllByIdprojectByDatepageIddevice/" + date.ToString("yyyy-MM-dd") + "/" + idproject + "/" + page.ToString() + "/" + numblock.ToString();
             string authInfo = "Bearer " + userlogin.token;
-            string requestBody = Newtonsoft.Json.JsonConvert.SerializeObject(listsn);
+            string requestBody = Newtonsoft.Json.JsonConvert.SerializeObject(listiddevice);
             try
             {
                 if(!CreateHeaderHttpClient()) return null;
-                var conten = new StringContent(requestBody, System.Text.Encoding.UTF8, "application/json");
+                var content = new StringContent(requestBody, System.Text.Encoding.UTF8, "application/json");
 
-                var kq = await httpClient.PostAsync(url, conten);
+                var kq = await httpClient.PostAsync(url, content);
 
                 if (kq.IsSuccessStatusCode)
                 {
@@ -483,126 +483,126 @@ namespace WpfApplication1.GetDataApi
 
             using (var _memoryStream = new MemoryStream(b))
             {
-                BinaryReader writer = new BinaryReader(_memoryStream, encoding);
+                BinaryReader reader = new BinaryReader(_memoryStream, encoding);
                 try
                 {
 
-                    var count = writer.ReadInt32();
+                    var count = reader.ReadInt32();
                     for (int i = 0; i < count; i++)
                     {
                         var devicelog = new DeviceLog();
-                        devicelog.Datetime = new DateTime(writer.ReadInt64());
-                        devicelog.IdProject =  (writer.ReadString());
-                        devicelog.SN = (writer.ReadString());
-                        devicelog.E_today = (writer.ReadDouble());
-                        devicelog.E_total = (writer.ReadDouble());
-                        devicelog.F = (writer.ReadDouble());
-                        devicelog.Fault_code = (writer.ReadInt32());
-                        devicelog.Status = (writer.ReadInt32());
-                        devicelog.IR = (writer.ReadInt32());
-                        devicelog.NumBlock = (writer.ReadInt64());
-                        devicelog.Pac = (writer.ReadDouble());
-                        devicelog.Pdc =   (writer.ReadInt32());
-                        devicelog.Temp = (writer.ReadDouble());
-                        devicelog.IdDevice =  (writer.ReadInt32());
-                        devicelog.Name_dv = (writer.ReadInt32());
-                        devicelog.TypeDevice =  (writer.ReadInt32());
-                        var kq = (double)writer.ReadSingle();
+                        devicelog.Datetime = new DateTime(reader.ReadInt64());
+                        devicelog.IdProject =  (reader.ReadString());
+                        devicelog.SN = (reader.ReadString());
+                        devicelog.E_today = (reader.ReadDouble());
+                        devicelog.E_total = (reader.ReadDouble());
+                        devicelog.F = (reader.ReadDouble());
+                        devicelog.Fault_code = (reader.ReadInt32());
+                        devicelog.Status = (reader.ReadInt32());
+                        devicelog.IR = (reader.ReadInt32());
+                        devicelog.NumBlock = (reader.ReadInt64());
+                        devicelog.Pac = (reader.ReadDouble());
+                        devicelog.Pdc =   (reader.ReadInt32());
+                        devicelog.Temp = (reader.ReadDouble());
+                        devicelog.IdDevice =  (reader.ReadInt32());
+                        devicelog.Name_dv = (reader.ReadInt32());
+                        devicelog.TypeDevice =  (reader.ReadInt32());
+                        var kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.IS1 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.IS2 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.IS3 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.IS4 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.IS5 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.IS6 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.IS7 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.IS8 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.IS9 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.IS10 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.IS11 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.IS12 = (kq); }
 
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.IS13 = (kq); }
 
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.IS14 = (kq); }
 
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.IS15 = (kq); }
 
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.IS16 = (kq); }
 
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.IS17 = (kq); }
 
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.IS18 = (kq); }
 
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.IS19 = (kq); }
 
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.IS20 = (kq); }
 
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.IS21 = (kq); }
 
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.IS22 = (kq); }
 
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.IS23 = (kq); }
 
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.IS24 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.Vac1 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.Vac2 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.Vac3 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.Vdc1 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.Vdc2 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.Vdc3 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.Vdc4 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.Vdc5 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.Vdc6 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.Vdc7 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.Vdc8 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.Vdc9 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.Vdc10 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.Vdc11 = (kq); }
-                        kq = (double)writer.ReadSingle();
+                        kq = (double)reader.ReadSingle();
                         if (kq != 1000) { devicelog.Vdc12 = (kq); }
                         _objectOut.Add(devicelog);
                     }
                 }
                 finally
                 {
-                    writer.Dispose();
+                    reader.Dispose();
                 }
                 return _objectOut;
             }
@@ -636,7 +636,7 @@ namespace WpfApplication1.GetDataApi
                 {
                     var n = list[j].TypeDevice.Value / 1000000 % 100;
                     var m = list[j].TypeDevice.Value / 10000 % 100;
-                    var mop = n * m;
+                    var sostring = n * m;
                     if (m == 1)
                     {
                         list[j].Idc1 = list[j].IS1;
@@ -737,114 +737,114 @@ namespace WpfApplication1.GetDataApi
                         list[j].Vdc12 = null;
                     }
                     //dòng điện
-                    if (mop < 2)
+                    if (sostring < 2)
                     {
                         list[j].IS2 = null;
                     }
-                    if (mop < 3)
+                    if (sostring < 3)
                     {
                         list[j].IS3 = null;
                     }
-                    if (mop < 4)
+                    if (sostring < 4)
                     {
                         list[j].IS4 = null;
                     }
-                    if (mop < 5)
+                    if (sostring < 5)
                     {
                         list[j].IS5 = null;
                     }
-                    if (mop < 6)
+                    if (sostring < 6)
                     {
                         list[j].IS6 = null;
                     }
-                    if (mop < 7)
+                    if (sostring < 7)
                     {
                         list[j].IS7 = null;
                     }
-                    if (mop < 8)
+                    if (sostring < 8)
                     {
                         list[j].IS8 = null;
                     }
-                    if (mop < 9)
+                    if (sostring < 9)
                     {
                         list[j].IS9 = null;
                     }
-                    if (mop < 10)
+                    if (sostring < 10)
                     {
                         list[j].IS10 = null;
                     }
-                    if (mop < 11)
+                    if (sostring < 11)
                     {
                         list[j].IS11 = null;
                     }
-                    if (mop < 12)
+                    if (sostring < 12)
                     {
                         list[j].IS12 = null;
                     }
-                    if (mop < 13)
+                    if (sostring < 13)
                     {
                         list[j].IS13 = null;
                     }
-                    if (mop < 14)
+                    if (sostring < 14)
                     {
                         list[j].IS14 = null;
                     }
-                    if (mop < 15)
+                    if (sostring < 15)
                     {
                         list[j].IS15 = null;
                     }
-                    if (mop < 16)
+                    if (sostring < 16)
                     {
                         list[j].IS16 = null;
                     }
-                    if (mop < 17)
+                    if (sostring < 17)
                     {
                         list[j].IS17 = null;
                     }
-                    if (mop < 18)
+                    if (sostring < 18)
                     {
                         list[j].IS18 = null;
                     }
-                    if (mop < 19)
+                    if (sostring < 19)
                     {
                         list[j].IS19 = null;
                     }
-                    if (mop < 20)
+                    if (sostring < 20)
                     {
                         list[j].IS20 = null;
                     }
-                    if (mop < 21)
+                    if (sostring < 21)
                     {
                         list[j].IS21 = null;
                     }
-                    if (mop < 22)
+                    if (sostring < 22)
                     {
                         list[j].IS22 = null;
                     }
-                    if (mop < 23)
+                    if (sostring < 23)
                     {
                         list[j].IS23 = null;
                     }
-                    if (mop < 24)
+                    if (sostring < 24)
                     {
                         list[j].IS24 = null;
                     }
                 }
             }
         }
-        public static async Task<List<DeviceLog>> GetDeviceLogBySNByte(DateTime date, string idproject, int page, int numblock, List<int> listsn)
+        public static async Task<List<DeviceLog>> GetDeviceLogBySNByte(DateTime date, string idproject, int page, int pagesize, List<int> listiddevice)
         {
             var time = DateTime.Now;
-            if (listsn == null) listsn = new List<int>();
-            string url = ApiBase + "/api/devicelog/GetAllByIdprojectByDatepageIddevicebyteNew/" + date.ToString("yyyy-MM-dd") + "/" + idproject + "/" + page.ToString() + "/" + numblock.ToString();
+            if (listiddevice == null) listiddevice = new List<int>();
+            string url = ApiBase + "/api/devicelog/GetAllByIdprojectByDatepageIddevicebyteNew/" + date.ToString("yyyy-MM-dd") + "/" + idproject + "/" + page.ToString() + "/" + pagesize.ToString();
             string authInfo = "Bearer " + userlogin.token;
-            string requestBody = Newtonsoft.Json.JsonConvert.SerializeObject(listsn);
+            string requestBody = Newtonsoft.Json.JsonConvert.SerializeObject(listiddevice);
             try
             {
                 if (!CreateHeaderHttpClient()) return null;
-                var conten = new StringContent(requestBody, System.Text.Encoding.UTF8, "application/json");
+                var content = new StringContent(requestBody, System.Text.Encoding.UTF8, "application/json");
 
-                var kq = await httpClient.PostAsync(url, conten);
+                var kq = await httpClient.PostAsync(url, content);
 
                 if (kq.IsSuccessStatusCode)
                 {
@@ -881,9 +881,9 @@ namespace WpfApplication1.GetDataApi
             try
             {
                 if (!CreateHeaderHttpClient()) return null;
-                var conten = new StringContent(requestBody, System.Text.Encoding.UTF8, "application/json");
+                var content = new StringContent(requestBody, System.Text.Encoding.UTF8, "application/json");
 
-                var kq = await httpClient.PostAsync(url, conten);
+                var kq = await httpClient.PostAsync(url, content);
 
                 if (kq.IsSuccessStatusCode)
                 {
@@ -927,11 +927,11 @@ namespace WpfApplication1.GetDataApi
             }
         }
 
-        public static string PostLichCatGiam(string idProject, DateTime tungay,DateTime dengnay,int pmax,int phantram, int? inverter)
+        public static string PostLichCatGiam(string idProject, DateTime tungay,DateTime denngay,int pmax,int phantram, int? inverter)
         {
             if (userlogin == null || userlogin.token.Length == 0||idProject.Length ==0) return null;
             var request = (HttpWebRequest)WebRequest.Create(ApiBase + "/api/lichcatgiam/UploadLich");
-            var json = new LichCatGiamInputModel(idProject, tungay, dengnay, pmax, phantram, inverter);
+            var json = new LichCatGiamInputModel(idProject, tungay, denngay, pmax, phantram, inverter);
             string requestbody = JsonConvert.SerializeObject(json);
             var data = Encoding.ASCII.GetBytes(requestbody);
             string authInfo = "Bearer " + userlogin.token;
@@ -1024,12 +1024,12 @@ namespace WpfApplication1.GetDataApi
         public static bool CreateHeaderHttpClient()
         {
             if (userlogin == null || userlogin.token.Length == 0) return false;
-            string authInfoPerson = "Bearer " + userlogin.token;
+            string authInfo = "Bearer " + userlogin.token;
             lock (httpClient)
             {
                 // The header follows the latest login's token, so a later login acts as its own user.
-                if (httpClient.DefaultRequestHeaders.Authorization?.ToString() != authInfoPerson)
-                    httpClient.DefaultRequestHeaders.Authorization = AuthenticationHeaderValue.Parse(authInfoPerson);
+                if (httpClient.DefaultRequestHeaders.Authorization?.ToString() != authInfo)
+                    httpClient.DefaultRequestHeaders.Authorization = AuthenticationHeaderValue.Parse(authInfo);
                 if (isCreated) return true;
                 httpClient.DefaultRequestHeaders.Add("cache-control", "no-cache");
                 httpClient.DefaultRequestHeaders.AcceptEncoding.Add(new StringWithQualityHeaderValue("gzip"));
@@ -1062,7 +1062,7 @@ namespace WpfApplication1.GetDataApi
             catch { return null; }
 
         }
-       public static async Task<List<DeviceLog>> GetLogProjectByPageAsynAsync(DateTime date, string idproject, int page)
+       public static async Task<List<DeviceLog>> GetLogProjectByPageAsync(DateTime date, string idproject, int page)
         {
             if (userlogin == null || userlogin.token.Length == 0 || idproject.Length == 0) return null;
             var url = ApiBase + "/api/devicelog/GetAllByIdprojectByDatePage/" + date.ToString("yyyy-MM-dd") + "/" + idproject + "/" + page.ToString();
@@ -1096,16 +1096,16 @@ namespace WpfApplication1.GetDataApi
                 using (JsonTextReader reader = new JsonTextReader(Reader))
                 {
                     var kq = _serializer.Deserialize<List<WebApi.Entities.Device>>(reader);
-                    var  kq1 = new List<string>();
+                    var  listsn = new List<string>();
                     if (kq != null)
                     {
                         for(int i = 0; i < kq.Count; i++)
                         {
-                            kq1.Add(kq[i].SN);
+                            listsn.Add(kq[i].SN);
                             if (listIddeviceOut != null) listIddeviceOut.Add(kq[i].IdLocal.Value);
                         }
                     }
-                    return kq1;
+                    return listsn;
                 }
             }
             catch (Exception ex)
@@ -1133,11 +1133,11 @@ namespace WpfApplication1.GetDataApi
 
 
         }
-        public static async Task<List<testxamarin.Entities.Loi>> GetLoi(DateTime datest,DateTime dateen,string idproject,int sn)
+        public static async Task<List<testxamarin.Entities.Loi>> GetLoi(DateTime datest,DateTime dateen,string idproject,int iddevice)
         {
             if (userlogin == null || userlogin.token.Length == 0) return null;
             if (idproject == null || idproject.Length == 0) idproject = "*";
-            var url = ApiBase + "/api/devicelog/getloibydateiddevice/" + userlogin.Id.ToString() + "/" + datest.ToString("yyyy-MM-dd") + "/" + dateen.ToString("yyyy-MM-ddTHH:mm") + "/" + idproject+"/"+sn.ToString();
+            var url = ApiBase + "/api/devicelog/getloibydateiddevice/" + userlogin.Id.ToString() + "/" + datest.ToString("yyyy-MM-dd") + "/" + dateen.ToString("yyyy-MM-ddTHH:mm") + "/" + idproject+"/"+iddevice.ToString();
             string authInfo = "Bearer " + userlogin.token;
             try
             {
@@ -1386,9 +1386,9 @@ namespace WpfApplication1.GetDataApi
                 if (!CreateHeaderHttpClient()) return null;
                 if (listSN != null && listSN.Count > 0)
                 {
-                    var conten = new StringContent(JsonConvert.SerializeObject(listSN), System.Text.Encoding.UTF8, "application/json");
+                    var content = new StringContent(JsonConvert.SerializeObject(listSN), System.Text.Encoding.UTF8, "application/json");
 
-                    var kq = await httpClient.PostAsync(url, conten);
+                    var kq = await httpClient.PostAsync(url, content);
 
                     if (kq.IsSuccessStatusCode)
                     {
@@ -1459,9 +1459,9 @@ namespace WpfApplication1.GetDataApi
                 if (!CreateHeaderHttpClient()) return null;
                 if (listSN != null && listSN.Count > 0)
                 {
-                    var conten = new StringContent(JsonConvert.SerializeObject(listSN), System.Text.Encoding.UTF8, "application/json");
+                    var content = new StringContent(JsonConvert.SerializeObject(listSN), System.Text.Encoding.UTF8, "application/json");
 
-                    var kq = await httpClient.PostAsync(url, conten);
+                    var kq = await httpClient.PostAsync(url, content);
 
                     if (kq.IsSuccessStatusCode)
                     {
@@ -1509,9 +1509,9 @@ namespace WpfApplication1.GetDataApi
                 response.Close();
                 response.Dispose();
 
-                JObject test = (JObject)JsonConvert.DeserializeObject(jsonResult.ToString());
-                var hourly = test["hourly"].ToObject<List<Hourly>>();
-                var current = test["current"].ToObject<Hourly>();
+                JObject json = (JObject)JsonConvert.DeserializeObject(jsonResult.ToString());
+                var hourly = json["hourly"].ToObject<List<Hourly>>();
+                var current = json["current"].ToObject<Hourly>();
                 hourly.Add(current);
                 return hourly;
             }
@@ -1582,8 +1582,8 @@ namespace WpfApplication1.GetDataApi
             if (!File.Exists(filePath))
             {
                 var request = (HttpWebRequest)WebRequest.Create(AtlasBase + "/data/pvcalc?loc=" + toado);
-                var json1 = "{\"type\":\"rooftopSmall\",\"systemSize\":{\"type\":\"capacity\",\"value\":1},\"orientation\":{\"azimuth\":180,\"tilt\":10}}";
-                var data = Encoding.ASCII.GetBytes(json1);
+                var json = "{\"type\":\"rooftopSmall\",\"systemSize\":{\"type\":\"capacity\",\"value\":1},\"orientation\":{\"azimuth\":180,\"tilt\":10}}";
+                var data = Encoding.ASCII.GetBytes(json);
                 request.Method = "POST";
                 request.Headers.Add("cache-control", "no-cache");
                 request.ContentType = "application/json";
@@ -1629,8 +1629,8 @@ namespace WpfApplication1.GetDataApi
             if (!File.Exists(filePath))
             {
                 var request = (HttpWebRequest)WebRequest.Create(AtlasBase + "/data/pvcalc?loc=" + toado);
-                var json1 = "{\"type\":\"rooftopSmall\",\"systemSize\":{\"type\":\"capacity\",\"value\":1},\"orientation\":{\"azimuth\":180,\"tilt\":10}}";
-                var data = Encoding.ASCII.GetBytes(json1);
+                var json = "{\"type\":\"rooftopSmall\",\"systemSize\":{\"type\":\"capacity\",\"value\":1},\"orientation\":{\"azimuth\":180,\"tilt\":10}}";
+                var data = Encoding.ASCII.GetBytes(json);
                 request.Method = "POST";
                 request.Headers.Add("cache-control", "no-cache");
                 request.ContentType = "application/json";
@@ -1687,73 +1687,73 @@ namespace WpfApplication1.GetDataApi
                 response.Dispose();
 
                 var rs = new ObservableCollection<LichCatGiam>();
-                char[] m = { ',', '\n' };
-                string [] rs1 = jsonResult.Split(m);
-                if(rs1!=null && rs1.Length > 8)
+                char[] separators = { ',', '\n' };
+                string [] fields = jsonResult.Split(separators);
+                if(fields!=null && fields.Length > 8)
                 {
                     LichCatGiam ds = new LichCatGiam();
-                    int NamBD=0, ThangBD=0, NgayBD=0, GioBD=0, PhutBD=0, GiaNPhutBD=0, Nam=0, Thang=0, Ngay=0, Gio=0, Phut=0, GiaPhut;
-                    for(int i = 0; i < rs1.Length-1; i++)
+                    int NamBD=0, ThangBD=0, NgayBD=0, GioBD=0, PhutBD=0, GiayBD=0, Nam=0, Thang=0, Ngay=0, Gio=0, Phut=0, Giay;
+                    for(int i = 0; i < fields.Length-1; i++)
                     {
                         if (i % 14 == 0)
                         {
                             ds = new LichCatGiam();
                             rs.Add(ds);
-                            ds.Id = int.Parse(rs1[i]);
+                            ds.Id = int.Parse(fields[i]);
                         }
                         else if (i% 14 == 1)
                         {
-                            NamBD = int.Parse(rs1[i]);
+                            NamBD = int.Parse(fields[i]);
                         }
                         else if (i % 14 == 2)
                         {
-                            ThangBD = int.Parse(rs1[i]);
+                            ThangBD = int.Parse(fields[i]);
                         }
                         else if (i % 14 == 3)
                         {
-                            NgayBD = int.Parse(rs1[i]);
+                            NgayBD = int.Parse(fields[i]);
                         }
                         else if (i % 14 == 4)
                         {
-                            GioBD = int.Parse(rs1[i]);
+                            GioBD = int.Parse(fields[i]);
                         }
                         else if (i % 14 == 5)
                         {
-                            PhutBD = int.Parse(rs1[i]);
+                            PhutBD = int.Parse(fields[i]);
                         }
                        else if (i % 14 == 6)
                         {
-                            GiaNPhutBD = int.Parse(rs1[i]);
-                            ds.ThoiGianBatDau = new DateTime(NamBD, ThangBD, NgayBD, GioBD, PhutBD, GiaNPhutBD);
+                            GiayBD = int.Parse(fields[i]);
+                            ds.ThoiGianBatDau = new DateTime(NamBD, ThangBD, NgayBD, GioBD, PhutBD, GiayBD);
                         }
                         else if (i % 14 == 7)
                         {
-                            Nam = int.Parse(rs1[i]);
+                            Nam = int.Parse(fields[i]);
                         }
                         else if (i % 14 == 8)
                         {
-                            Thang = int.Parse(rs1[i]);
+                            Thang = int.Parse(fields[i]);
                         }
                         else if (i % 14 == 9)
                         {
-                            Ngay = int.Parse(rs1[i]);
+                            Ngay = int.Parse(fields[i]);
                         }
                         else if (i % 14 == 10)
                         {
-                            Gio = int.Parse(rs1[i]);
+                            Gio = int.Parse(fields[i]);
                         }
                         else if (i % 14 == 11)
                         {
-                            Phut = int.Parse(rs1[i]);
+                            Phut = int.Parse(fields[i]);
                         }
                         else if (i % 14 == 12)
                         {
-                            GiaPhut = int.Parse(rs1[i]);
-                            ds.ThoiGianKetThuc= new DateTime(Nam, Thang, Ngay, Gio, Phut, GiaPhut);
+                            Giay = int.Parse(fields[i]);
+                            ds.ThoiGianKetThuc= new DateTime(Nam, Thang, Ngay, Gio, Phut, Giay);
                         }
                         else if (i % 14 == 13)
                         {
-                            ds.MaxP = double.Parse(rs1[i]);
+                            ds.MaxP = double.Parse(fields[i]);
                         }
                     }
                 }
@@ -1782,78 +1782,78 @@ namespace WpfApplication1.GetDataApi
                 response.Dispose();
 
                 var rs = new List<LichCatGiam>();
-                char[] m = { ',', '\n' };
-                string[] rs1 = jsonResult.Split(m);
-                if (rs1 != null && rs1.Length > 8)
+                char[] separators = { ',', '\n' };
+                string[] fields = jsonResult.Split(separators);
+                if (fields != null && fields.Length > 8)
                 {
                     LichCatGiam ds = new LichCatGiam();
-                    int NamBD = 0, ThangBD = 0, NgayBD = 0, GioBD = 0, PhutBD = 0, GiaNPhutBD = 0, Nam = 0, Thang = 0, Ngay = 0, Gio = 0, Phut = 0, GiaPhut;
-                    for (int i = 0; i < rs1.Length - 1; i++)
+                    int NamBD = 0, ThangBD = 0, NgayBD = 0, GioBD = 0, PhutBD = 0, GiayBD = 0, Nam = 0, Thang = 0, Ngay = 0, Gio = 0, Phut = 0, Giay;
+                    for (int i = 0; i < fields.Length - 1; i++)
                     {
                         if (i % 15 == 0)
                         {
                             ds = new LichCatGiam();
                             rs.Add(ds);
-                            ds.Id = int.Parse(rs1[i]);
+                            ds.Id = int.Parse(fields[i]);
                         }
                         else if (i % 15 == 1)
                         {
-                            NamBD = int.Parse(rs1[i]);
+                            NamBD = int.Parse(fields[i]);
                         }
                         else if (i % 15 == 2)
                         {
-                            ThangBD = int.Parse(rs1[i]);
+                            ThangBD = int.Parse(fields[i]);
                         }
                         else if (i % 15 == 3)
                         {
-                            NgayBD = int.Parse(rs1[i]);
+                            NgayBD = int.Parse(fields[i]);
                         }
                         else if (i % 15 == 4)
                         {
-                            GioBD = int.Parse(rs1[i]);
+                            GioBD = int.Parse(fields[i]);
                         }
                         else if (i % 15 == 5)
                         {
-                            PhutBD = int.Parse(rs1[i]);
+                            PhutBD = int.Parse(fields[i]);
                         }
                         else if (i % 15 == 6)
                         {
-                            GiaNPhutBD = int.Parse(rs1[i]);
-                            ds.ThoiGianBatDau = new DateTime(NamBD, ThangBD, NgayBD, GioBD, PhutBD, GiaNPhutBD);
+                            GiayBD = int.Parse(fields[i]);
+                            ds.ThoiGianBatDau = new DateTime(NamBD, ThangBD, NgayBD, GioBD, PhutBD, GiayBD);
                         }
                         else if (i % 15 == 7)
                         {
-                            Nam = int.Parse(rs1[i]);
+                            Nam = int.Parse(fields[i]);
                         }
                         else if (i % 15 == 8)
                         {
-                            Thang = int.Parse(rs1[i]);
+                            Thang = int.Parse(fields[i]);
                         }
                         else if (i % 15 == 9)
                         {
-                            Ngay = int.Parse(rs1[i]);
+                            Ngay = int.Parse(fields[i]);
                         }
                         else if (i % 15 == 10)
                         {
-                            Gio = int.Parse(rs1[i]);
+                            Gio = int.Parse(fields[i]);
                         }
                         else if (i % 15 == 11)
                         {
-                            Phut = int.Parse(rs1[i]);
+                            Phut = int.Parse(fields[i]);
                         }
                         else if (i % 15 == 12)
                         {
-                            GiaPhut = int.Parse(rs1[i]);
-                            ds.ThoiGianKetThuc = new DateTime(Nam, Thang, Ngay, Gio, Phut, GiaPhut);
+                            Giay = int.Parse(fields[i]);
+                            ds.ThoiGianKetThuc = new DateTime(Nam, Thang, Ngay, Gio, Phut, Giay);
                         }
                         else if (i % 15 == 13)
                         {
-                            ds.MaxP = double.Parse(rs1[i]);
+                            ds.MaxP = double.Parse(fields[i]);
                         }
                         else if (i % 15 == 14)
                         {
-                            GiaPhut = int.Parse(rs1[i]);
-                            ds.status= int.Parse(rs1[i]);
+                            Giay = int.Parse(fields[i]);
+                            ds.status= int.Parse(fields[i]);
                         }
                         
                     }
