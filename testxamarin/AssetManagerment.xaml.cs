@@ -98,10 +98,10 @@ namespace testxamarin
 			// bound device; that device is then taken out of listthietbi and the list rebound.
 			if (mi != null)
 			{
-				var user = mi.CommandParameter as WebApi.Entities.QuanLyThietBi;
-				if (user != null)
+				var thietbi = mi.CommandParameter as WebApi.Entities.QuanLyThietBi;
+				if (thietbi != null)
 				{
-					listthietbi.Remove(user);
+					listthietbi.Remove(thietbi);
 					listview.ItemsSource = null;
 					listview.ItemsSource = listthietbi;
 				}

@@ -19,8 +19,8 @@ namespace testxamarin
             if (value != null)
             {
                 Color color = (Color)Application.Current.Resources["DarkBackgroundBrush"];
-                var appp = Application.Current as App;
-                var dongmax = appp.dongmax;
+                var app = Application.Current as App;
+                var dongmax = app.dongmax;
 
                 WebApi.Entities.DataHienHanh dt = (WebApi.Entities.DataHienHanh)value;
 

@@ -21,9 +21,9 @@ namespace testxamarin
         }
         async void Login()
         {
-            string xxx =await GetDataApiService.GetTokenLogin("demo_user", "PASSWORD_PLACEHOLDER");           
+            string token =await GetDataApiService.GetTokenLogin("demo_user", "PASSWORD_PLACEHOLDER");           
             // A null or empty token skips loading, leaving the list empty.
-            if(xxx!=null&&xxx.Length > 0)
+            if(token!=null&&token.Length > 0)
             {
                 Load();
             }
@@ -38,8 +38,8 @@ namespace testxamarin
             User selectedItem = e.Item as User;
             if(selectedItem!=null)
             {
-                MyView tmp = new MyView(selectedItem.username,"PASSWORD_PLACEHOLDER");
-                Navigation.PushAsync(tmp);
+                MyView page = new MyView(selectedItem.username,"PASSWORD_PLACEHOLDER");
+                Navigation.PushAsync(page);
             }
         }
     }

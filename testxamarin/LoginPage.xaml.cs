@@ -12,7 +12,7 @@ namespace testxamarin
     public partial class LoginPage : ContentPage
     {
         // The saved login's key in the device's secure storage.
-        String FileName = "cahepass";
+        String StorageKey = "cahepass";
         public LoginPage()
         {
             InitializeComponent();
@@ -21,11 +21,11 @@ namespace testxamarin
             {
                 try
                 {
-                    String saved = await SecureStorage.GetAsync(FileName);
+                    String saved = await SecureStorage.GetAsync(StorageKey);
                     if (saved == null) return;
-                    List<String> arrr = JsonConvert.DeserializeObject<List<String>>(saved);
-                    String email = arrr[0], passs = arrr[1];
-                    Login(email, passs);
+                    List<String> arr = JsonConvert.DeserializeObject<List<String>>(saved);
+                    String email = arr[0], pass = arr[1];
+                    Login(email, pass);
                 }
                 catch (Exception ex)
                 {
@@ -34,35 +34,35 @@ namespace testxamarin
             });
         }
 
-        async void Login(String email,String passs)
+        async void Login(String email,String pass)
         {
             btlogin.IsEnabled = false;
             Email.Text = email;
-            Password.Text = passs;
-            String data = await WpfApplication1.GetDataApi.GetDataApiService.GetTokenLogin(email, passs);
+            Password.Text = pass;
+            String data = await WpfApplication1.GetDataApi.GetDataApiService.GetTokenLogin(email, pass);
             if (data != null && data.Length > 0)
             {
                 List<String> arr = new List<string>();
                 arr.Add(email);
-                arr.Add(passs);
+                arr.Add(pass);
                 try
                 {
 
                     String text = JsonConvert.SerializeObject(arr);
-                    await SecureStorage.SetAsync(FileName, text);
+                    await SecureStorage.SetAsync(StorageKey, text);
                 }
                 catch
                 {
                 }
                 if (email != "demouser")
                 {
-                    MyView sanLuongPage = new MyView(email, passs);
+                    MyView sanLuongPage = new MyView(email, pass);
                     await Navigation.PushAsync(sanLuongPage);
                 }
                 else
                 {
-                    DangNhap sanLuongPage = new DangNhap();
-                    await Navigation.PushAsync(sanLuongPage);
+                    DangNhap dangNhapPage = new DangNhap();
+                    await Navigation.PushAsync(dangNhapPage);
                 }
             }
             else

@@ -28,7 +28,7 @@ namespace testxamarin
         /// History list built by LoadData in mode 2; Filter reads it while it stays null until
         /// history has loaded.
         /// </summary>
-        private List<BangMaLoi> listlischsu;
+        private List<BangMaLoi> listlichsu;
         /// <summary>
         /// Current-fault list, first taken from the constructor argument and later rebuilt by
         /// LoadData for a single project or serial number.
@@ -69,7 +69,7 @@ namespace testxamarin
                 lissanluong.Add(project);
             }
             // The "all" entry goes at index 0, and Filter treats index 0 as no filtering.
-            var prothea = new ProjectSanLuongModel()
+            var tatca = new ProjectSanLuongModel()
             {
                 TenDuAn = AppResources.tatca,
                 IdProjectString = ""
@@ -77,7 +77,7 @@ namespace testxamarin
             // The picker holds these same objects, so Filter and LoadData can compare projects by
             // reference.
             Lissanluong = lissanluong.ToList();
-            Lissanluong.Insert(0, prothea);
+            Lissanluong.Insert(0, tatca);
             pickerBieudo.ItemsSource = Lissanluong;
             pickerBieudo.SelectedIndex = 0;
 
@@ -177,7 +177,7 @@ namespace testxamarin
                         bangma.project = Project;
                         lis.Add(bangma);
                     }
-                    listlischsu = lis;
+                    listlichsu = lis;
                     listview.ItemsSource = lis;
                 }
             }
@@ -311,13 +311,13 @@ namespace testxamarin
             {
                 if (pickerBieudo.SelectedIndex == 0)
                 {
-                    listview.ItemsSource = listlischsu;
+                    listview.ItemsSource = listlichsu;
                 }
                 else
                 {
-                    if (listlischsu != null)
+                    if (listlichsu != null)
                     {
-                        listview.ItemsSource = listlischsu.Where(p => p.project == pickerBieudo.SelectedItem);
+                        listview.ItemsSource = listlichsu.Where(p => p.project == pickerBieudo.SelectedItem);
                     }
                     else
                     {

@@ -59,13 +59,13 @@ namespace testxamarin
                 if (vitri != null && vitri.Length == 2)
                 {
                     Position position = new Position(double.Parse(vitri[0], provider), double.Parse(vitri[1], provider));
-                    Pin apin = new Pin()
+                    Pin pin = new Pin()
                     {
                         Position = position,
                         Address = list[i].ThanhPho,
                         Label = list[i].TenDuAn
                     };
-                    pins.Add(apin);
+                    pins.Add(pin);
                 }
             }
             if (pins.Count > 0)
@@ -172,8 +172,8 @@ namespace testxamarin
                 Pin pin = (Pin)pinchon;
                 // Example: latitude 10.5 and longitude 106.7 give "10.5,106.7", used both as the
                 // place and as the map centre.
-                string url = pin.Position.Latitude.ToString(provider) + "," + pin.Position.Longitude.ToString(provider);
-                await Launcher.OpenAsync("https://www.google.com/maps/place/+"+ url + "/@"+url);
+                string toado = pin.Position.Latitude.ToString(provider) + "," + pin.Position.Longitude.ToString(provider);
+                await Launcher.OpenAsync("https://www.google.com/maps/place/+"+ toado + "/@"+toado);
             }
         }
 
@@ -215,10 +215,10 @@ namespace testxamarin
                 provider.NumberDecimalSeparator = ".";
 
                 Pin pin = (Pin)pinchon;
-                string hasing = pin.Position.Latitude.ToString(provider) + "," + pin.Position.Longitude.ToString(provider);
+                string toado = pin.Position.Latitude.ToString(provider) + "," + pin.Position.Longitude.ToString(provider);
 
                 // The same coordinate pair fills both the s and c query parameters.
-                var uri = new Uri("https://globalsolaratlas.info/detail?s=" + hasing + "&m=site&c=" + hasing + "&pv=small,180,10,1");
+                var uri = new Uri("https://globalsolaratlas.info/detail?s=" + toado + "&m=site&c=" + toado + "&pv=small,180,10,1");
 
                 try
                 {

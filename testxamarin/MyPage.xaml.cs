@@ -84,14 +84,14 @@ namespace testxamarin
 		void LoadLich()
 		{
 			var listlich = GetDataApiService.GetListLichByIdProject(project.IdProjectString);
-			var l1 = GetDataApiService.GetListLichByIdProjectInverter(project.IdProjectString);
+			var listlichinverter = GetDataApiService.GetListLichByIdProjectInverter(project.IdProjectString);
 			if (listlich == null)
 			{
 				listlich = new System.Collections.ObjectModel.ObservableCollection<LichCatGiam>();
 			}
-			if (l1 != null)
+			if (listlichinverter != null)
 			{
-				foreach (var t in l1)
+				foreach (var t in listlichinverter)
 				{
 					listlich.Add(t);
 				}
@@ -140,10 +140,8 @@ namespace testxamarin
 							await DisplayAlert("system Message", Resx.AppResources.loiloadthongtinduan, "Yes");
 							return;
 						}
-						// Here dtDen holds the tpTu time and dtTu holds the tpDen time. They are
-						// passed in that order, so the posted span still runs from tpTu to tpDen.
-						DateTime? dtDen = new DateTime(dpNgay.Date.Year, dpNgay.Date.Month, dpNgay.Date.Day, tpTu.Time.Hours, tpTu.Time.Minutes, 0);
-						DateTime? dtTu = new DateTime(dpNgay.Date.Year, dpNgay.Date.Month, dpNgay.Date.Day, tpDen.Time.Hours, tpDen.Time.Minutes, 0);
+						DateTime? dtTu = new DateTime(dpNgay.Date.Year, dpNgay.Date.Month, dpNgay.Date.Day, tpTu.Time.Hours, tpTu.Time.Minutes, 0);
+						DateTime? dtDen = new DateTime(dpNgay.Date.Year, dpNgay.Date.Month, dpNgay.Date.Day, tpDen.Time.Hours, tpDen.Time.Minutes, 0);
 
 						double? phantram = double.Parse(eMaxp.Text);
 
@@ -169,7 +167,7 @@ namespace testxamarin
 						{
 							congxuatoff *= (100 - phantram.Value) / 100;
 						}
-						GetDataApiService.PostLichCatGiam(project.IdProjectString, dtDen.Value, dtTu.Value, (int)congxuatoff, (int)project.CongXuatInverter.Value * 1000, null);
+						GetDataApiService.PostLichCatGiam(project.IdProjectString, dtTu.Value, dtDen.Value, (int)congxuatoff, (int)project.CongXuatInverter.Value * 1000, null);
 						LoadLich();
 					}
 				}
@@ -186,13 +184,13 @@ namespace testxamarin
 						DateTime? dtDen = new DateTime(dpNgay.Date.Year, dpNgay.Date.Month, dpNgay.Date.Day, tpDen.Time.Hours, tpDen.Time.Minutes, 0);
 						int? maxp = (int)so;
 						// The picker text is the inverter id taken from a non-zero id slot.
-						var maxinverter = int.Parse(pickchonin.SelectedItem.ToString());
+						var idinverter = int.Parse(pickchonin.SelectedItem.ToString());
 						// The CX capacity slot is the one whose id slot holds the picked id, since
 						// zero id slots are left out of the picker. Capacity is in kW and is
 						// multiplied by 1000 below.
 						int cxin = (int)project["CX" + Enumerable.Range(1, 14).First(i => project["id" + i].ToString() == pickchonin.SelectedItem.ToString())];
 
-						GetDataApiService.PostLichCatGiam(project.IdProjectString, dtTu.Value, dtDen.Value, maxp.Value, cxin * 1000, maxinverter);
+						GetDataApiService.PostLichCatGiam(project.IdProjectString, dtTu.Value, dtDen.Value, maxp.Value, cxin * 1000, idinverter);
 						LoadLich();
 					}
 					else
@@ -259,11 +257,11 @@ namespace testxamarin
 			var menuItem = sender as MenuItem;
 			if (menuItem != null)
 			{
-				var yourTappedObject = menuItem.CommandParameter as LichCatGiam;
-				if (yourTappedObject != null)
+				var lich = menuItem.CommandParameter as LichCatGiam;
+				if (lich != null)
 				{
 					// The list reloads only when the delete call returns non-null.
-					if (GetDataApiService.DeleteLichById(yourTappedObject.Id) != null)
+					if (GetDataApiService.DeleteLichById(lich.Id) != null)
 					{
 						LoadLich();
 					}

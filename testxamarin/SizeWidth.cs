@@ -19,8 +19,8 @@ namespace testxamarin
 
                 if (dt["IS" + parameter.ToString()] != null)
                 {
-                    var appp = Application.Current as App;
-                    var widthList = appp.widthListview;
+                    var app = Application.Current as App;
+                    var widthList = app.widthListview;
                     // For example, width 400 with SoString 10 gives (400 - 41) / 10, while a null
                     // record or a null field gives 0.
                     return (widthList - (dt.SoString + 26 + 5)) / dt.SoString;

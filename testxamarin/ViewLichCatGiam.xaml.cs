@@ -25,11 +25,11 @@ namespace testxamarin
         /// Cached history result for the chosen month, sorted newest start first; Filter and
         /// ThongKe read it.
         /// </summary>
-        List<LichCatGiam> listlischsu;
+        List<LichCatGiam> listlichsu;
         /// <summary>
         /// Cached result for today; it keeps its previous value when a fetch fails.
         /// </summary>
-        List<LichCatGiam> listBangLoiHienTai;
+        List<LichCatGiam> listlichhientai;
         /// <summary>
         /// Picker source; index 0 is the "all" entry with an empty IdProjectString, and the real
         /// projects follow it.
@@ -97,11 +97,11 @@ namespace testxamarin
                 // Schedule ids are trimmed at the end before comparing. A schedule whose project
                 // is not in the picker list, for example when the page was opened for one project,
                 // opens nothing.
-                var lpccp = Lissanluong.Find(p => p.IdProjectString == item.IdProject.TrimEnd());
-                if (lpccp != null)
+                var project = Lissanluong.Find(p => p.IdProjectString == item.IdProject.TrimEnd());
+                if (project != null)
                 {
 
-                    MyPage page = new MyPage(lpccp);
+                    MyPage page = new MyPage(project);
 
                     // Clearing the selection lets the same row be tapped again.
                     await Navigation.PushAsync(page);
@@ -111,38 +111,38 @@ namespace testxamarin
 
             }
         }
-        Microcharts.Entry CreateEntry(ProjectSanLuongNgayThangModel ride)
+        Microcharts.Entry CreateEntry(ProjectSanLuongNgayThangModel item)
         {
-            var label = ride.Day.ToString();
-            var fcolor = SkiaSharp.SKColors.DarkCyan;
-            var fballk = SkiaSharp.SKColors.DarkCyan.WithAlpha(200);
+            var label = item.Day.ToString();
+            var color = SkiaSharp.SKColors.DarkCyan;
+            var colortext = SkiaSharp.SKColors.DarkCyan.WithAlpha(200);
 
             // Bar height is the day's lost energy; the value label is rounded to a whole number.
-            return new Microcharts.Entry((float)ride.SanLuong)
+            return new Microcharts.Entry((float)item.SanLuong)
             {
-                ValueLabel = ride.SanLuong.ToString("F0"),
-                TextColor = fballk,
+                ValueLabel = item.SanLuong.ToString("F0"),
+                TextColor = colortext,
                 Label = label,
 
-                Color = fcolor.WithAlpha(250)
+                Color = color.WithAlpha(250)
 
             };
         }
 
         void ThongKe(List<LichCatGiam> list)
         {
-            List<ProjectSanLuongModel> li1;
+            List<ProjectSanLuongModel> projects;
             // With "all" picked, every picker entry is matched, including the "all" entry itself.
             if (pickerBieudo.SelectedIndex == 0)
             {
-                li1 = Lissanluong;
+                projects = Lissanluong;
             }
             else
             {
-                li1 = Lissanluong.Where(p => p.IdProjectString == ((ProjectSanLuongModel)pickerBieudo.SelectedItem).IdProjectString).ToList();
+                projects = Lissanluong.Where(p => p.IdProjectString == ((ProjectSanLuongModel)pickerBieudo.SelectedItem).IdProjectString).ToList();
 
             }
-            if (list == null || li1 == null || li1.Count == 0)
+            if (list == null || projects == null || projects.Count == 0)
             {
                 return;
             }
@@ -150,11 +150,11 @@ namespace testxamarin
             var listdate = new double[32];
             double tongsohcat = 0;
             double congxuatcat = 0;
-            for (int i = 0; i < li1.Count; i++)
+            for (int i = 0; i < projects.Count; i++)
             {
                 for (int j = 0; j < list.Count; j++)
                 {
-                    if (li1[i].IdProjectString == list[j].IdProject.Trim())
+                    if (projects[i].IdProjectString == list[j].IdProject.Trim())
                     {
                         // Every matched schedule adds its full duration to the total hours,
                         // whether or not it adds any lost energy.
@@ -166,12 +166,12 @@ namespace testxamarin
                             // capacity: for 2 h, an inverter capacity of 50 and a MaxP of 30000
                             // (30 after dividing by 1000), the loss is 2 × (50 − 30) = 40.
                             var MaxP = ((double?)((list[j].MaxP) / 1000));
-                            if (MaxP < li1[i].CongXuatInverter && MaxP != null)
+                            if (MaxP < projects[i].CongXuatInverter && MaxP != null)
                             {
-                                congxuatcat += sohcatthemvao * (li1[i].CongXuatInverter.Value - list[j].MaxP.Value / 1000);
+                                congxuatcat += sohcatthemvao * (projects[i].CongXuatInverter.Value - list[j].MaxP.Value / 1000);
                                 // Each schedule's loss is booked to the day it starts, even if it
                                 // runs past midnight.
-                                listdate[list[j].ThoiGianBatDau.Value.Day] += (sohcatthemvao * (li1[i].CongXuatInverter.Value - list[j].MaxP.Value / 1000));
+                                listdate[list[j].ThoiGianBatDau.Value.Day] += (sohcatthemvao * (projects[i].CongXuatInverter.Value - list[j].MaxP.Value / 1000));
                             }
 
                         }
@@ -200,35 +200,35 @@ namespace testxamarin
             // date a month later.
             while (chontime < dpDate.Date.AddMonths(1))
             {
-                ProjectSanLuongNgayThangModel pcan = new ProjectSanLuongNgayThangModel();
+                ProjectSanLuongNgayThangModel point = new ProjectSanLuongNgayThangModel();
                 if (listdate[chontime.Day] == 0)
                 {
                     // Days with no loss get a tiny positive value instead of zero; the label still
                     // shows "0".
-                    pcan.SanLuong = 0.000001d;
+                    point.SanLuong = 0.000001d;
                 }
                 else
                 {
-                    pcan.SanLuong = listdate[chontime.Day];
+                    point.SanLuong = listdate[chontime.Day];
                 }
-                pcan.Day = chontime.Day;
-                pcan.Month = chontime.Month;
-                pcan.Year = chontime.Year;
-                ketqua.Add(pcan);
+                point.Day = chontime.Day;
+                point.Month = chontime.Month;
+                point.Year = chontime.Year;
+                ketqua.Add(point);
                 chontime = chontime.AddDays(1);
             }
 
             // With no matched hours, the labels show zero and every bar of the chart is empty.
             {
-                var sanluognphat = li1.Where(p => p.CongXuatPin != null).Sum(p => p.CongXuatPin.Value);
+                var congxuatpin = projects.Where(p => p.CongXuatPin != null).Sum(p => p.CongXuatPin.Value);
                 lbDenNgay.Text = AppResources.denngay + dpDate.Date.AddMonths(1).ToString("dd/MM/yyyy");
                 // Hours are lost energy divided by the summed CongXuatPin of the matched projects.
                 // Average power is lost energy divided by total hours: 40 kWh over 2 h gives 20
                 // kW.
-                lbTongH.Text = ": " + (congxuatcat / sanluognphat).ToString("N1") + " h";
+                lbTongH.Text = ": " + (congxuatcat / congxuatpin).ToString("N1") + " h";
                 lbCongSuatTB.Text = ": " + (tongsohcat > 0 ? congxuatcat / tongsohcat : 0).ToString("N1") + " kW";
                 lbThatThoat.Text = ": " + (congxuatcat).ToString("N1") + " kWh";
-                var chart2 = new Microcharts.BarChart()
+                var barchart = new Microcharts.BarChart()
                 {
                     BackgroundColor = SkiaSharp.SKColors.Transparent,
                     Margin = 5,
@@ -236,7 +236,7 @@ namespace testxamarin
                     Entries = ketqua.Select(CreateEntry).ToList()
 
                 };
-                this.chart.Chart = chart2;
+                this.chart.Chart = barchart;
             }
         }
         /// <summary>
@@ -256,8 +256,8 @@ namespace testxamarin
                 }
 
                 list = list.OrderByDescending(p => p.ThoiGianBatDau).ToList();
-                listlischsu = list;
-                this.listview.ItemsSource = listlischsu;
+                listlichsu = list;
+                this.listview.ItemsSource = listlichsu;
                 ThongKe(list);
 
             }
@@ -271,8 +271,8 @@ namespace testxamarin
                     // Rows are ordered by the red channel of ColorText, highest first, and rows of
                     // one color by start time, earliest first.
                     list = list.OrderByDescending(p => p.ColorText.R).ThenBy(p => p.ThoiGianBatDau).ToList();
-                    listBangLoiHienTai = list;
-                    this.listview.ItemsSource = listBangLoiHienTai;
+                    listlichhientai = list;
+                    this.listview.ItemsSource = listlichhientai;
 
 
                 }
@@ -326,12 +326,12 @@ namespace testxamarin
 
                 if (pickerBieudo.SelectedIndex == 0)
                 {
-                    this.listview.ItemsSource = listBangLoiHienTai;
+                    this.listview.ItemsSource = listlichhientai;
                     return;
                 }
-                if (listBangLoiHienTai != null)
+                if (listlichhientai != null)
                 {
-                    this.listview.ItemsSource = listBangLoiHienTai.Where(p => p.project.IdProjectString == ((ProjectSanLuongModel)pickerBieudo.SelectedItem).IdProjectString);
+                    this.listview.ItemsSource = listlichhientai.Where(p => p.project.IdProjectString == ((ProjectSanLuongModel)pickerBieudo.SelectedItem).IdProjectString);
                 }
                 else
                 {
@@ -344,13 +344,13 @@ namespace testxamarin
             {
                 if (pickerBieudo.SelectedIndex == 0)
                 {
-                    this.listview.ItemsSource = listlischsu;
+                    this.listview.ItemsSource = listlichsu;
                 }
                 else
                 {
-                    if (listlischsu != null)
+                    if (listlichsu != null)
                     {
-                        this.listview.ItemsSource = listlischsu.Where(p => p.project.IdProjectString == ((ProjectSanLuongModel)pickerBieudo.SelectedItem).IdProjectString);
+                        this.listview.ItemsSource = listlichsu.Where(p => p.project.IdProjectString == ((ProjectSanLuongModel)pickerBieudo.SelectedItem).IdProjectString);
                     }
                     else
                     {
@@ -360,7 +360,7 @@ namespace testxamarin
                 }
                 // Statistics always take the full history list; ThongKe does its own filtering by
                 // the picked project.
-                ThongKe(listlischsu);
+                ThongKe(listlichsu);
             }
         }
 
