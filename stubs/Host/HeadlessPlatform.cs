@@ -36,7 +36,7 @@ namespace HeadlessHost
         static Thread mainThread;
         static HttpClient http = new HttpClient();
         /// <summary>Subscriber of the dialog messages, held here since MessagingCenter keeps it only weakly.</summary>
-        static readonly object sender = new object();
+        static readonly object subscriber = new object();
 
         /// <summary>Every line the host reports (pages shown, dialogs, addresses opened).</summary>
         public static event Action<string> Output = delegate { };
@@ -87,12 +87,12 @@ namespace HeadlessHost
                 Device.PlatformServices = new PlatformServices();
                 Device.Info = new Info();
                 DependencyService.Register<ISystemResourcesProvider, SystemResources>();
-                MessagingCenter.Subscribe<Page, AlertArguments>(sender, Page.AlertSignalName, (p, a) =>
+                MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (p, a) =>
                     Ask("alert: " + a.Title + " | " + a.Message + " [" + a.Accept + (a.Cancel != null ? "/" + a.Cancel : "") + "]",
                         line => a.SetResult(a.Cancel == null || line == "y" || line == "yes" || line == a.Accept)));
-                MessagingCenter.Subscribe<Page, PromptArguments>(sender, Page.PromptSignalName, (p, a) =>
+                MessagingCenter.Subscribe<Page, PromptArguments>(subscriber, Page.PromptSignalName, (p, a) =>
                     Ask("prompt: " + a.Title + " | " + a.Message, line => a.SetResult(line)));
-                MessagingCenter.Subscribe<Page, ActionSheetArguments>(sender, Page.ActionSheetSignalName, (p, a) =>
+                MessagingCenter.Subscribe<Page, ActionSheetArguments>(subscriber, Page.ActionSheetSignalName, (p, a) =>
                     Ask("action sheet: " + a.Title + " [" + string.Join("/", a.Buttons ?? Enumerable.Empty<string>()) + "]", line => a.SetResult(line)));
             });
             PatchEssentials();
@@ -176,12 +176,12 @@ namespace HeadlessHost
             return aes;
         }
 
-        static bool SecureGetPrefix(string __0, ref Task<string> __result)
+        static bool SecureGetPrefix(string key, ref Task<string> __result)
         {
             string value = null;
-            if (File.Exists(SecureFile(__0)))
+            if (File.Exists(SecureFile(key)))
             {
-                var data = File.ReadAllBytes(SecureFile(__0));
+                var data = File.ReadAllBytes(SecureFile(key));
                 using var aes = SecureKey();
                 value = Encoding.UTF8.GetString(aes.DecryptCbc(data[16..], data[..16]));
             }
@@ -189,10 +189,10 @@ namespace HeadlessHost
             return false;
         }
 
-        static bool SecureSetPrefix(string __0, string __1, ref Task __result)
+        static bool SecureSetPrefix(string key, string data, ref Task __result)
         {
             using var aes = SecureKey();
-            File.WriteAllBytes(SecureFile(__0), aes.IV.Concat(aes.EncryptCbc(Encoding.UTF8.GetBytes(__1), aes.IV)).ToArray());
+            File.WriteAllBytes(SecureFile(key), aes.IV.Concat(aes.EncryptCbc(Encoding.UTF8.GetBytes(data), aes.IV)).ToArray());
             __result = Task.CompletedTask;
             return false;
         }
