@@ -32,7 +32,7 @@ namespace SolarEye.Tests
             Driver.Until(() => page.FindByName<Label>("lbTemp").Text?.EndsWith("°C") == true);
             // The meter's readings become the grid power curve.
             Driver.Until(() => page.FindByName<OxyPlot.Xamarin.Forms.PlotView>("oxyplot").Model?.Series.OfType<OxyPlot.Series.AreaSeries>()
-                .Any(s => s.Title == SchedulesTests.R("congsuatluoi") && s.Points.Count > 0) == true);
+                .Any(s => s.Title == SchedulesTests.ResourceText("congsuatluoi") && s.Points.Count > 0) == true);
 
             // Day view: another date reloads that day's logs.
             var datepicker = Driver.OnMain(() => page.FindByName<DatePicker>("datepicker"));
@@ -134,7 +134,7 @@ namespace SolarEye.Tests
                 Driver.OnMain(() => page.Navigation.PopAsync());
                 Driver.Until(() => Driver.Top(app) == page);
             }
-            void Tap(string resource) => Driver.Click(SchedulesTests.ButtonShowing(page, SchedulesTests.R(resource)));
+            void Tap(string resource) => Driver.Click(SchedulesTests.ButtonShowing(page, SchedulesTests.ResourceText(resource)));
             Opens<LoiPage>(() => Tap("loi"));
             Opens<ViewLichCatGiam>(() => Tap("lichcatgiam"));
             Opens<MapPage>(() => Tap("bando"));
@@ -167,7 +167,7 @@ namespace SolarEye.Tests
                 Rows(page);
                 Assert.Equal("0kW", Driver.OnMain(() => page.FindByName<Label>("lbPac").Text));
                 var box = Driver.OnMain(() => page.FindByName<BoxView>("boxAc"));
-                Driver.Click(SchedulesTests.ButtonShowing(page, SchedulesTests.R("loi")));
+                Driver.Click(SchedulesTests.ButtonShowing(page, SchedulesTests.ResourceText("loi")));
                 Driver.Until(() => Driver.Top(app) is LoiPage);
                 Driver.OnMain(() => box.BackgroundColor = Color.Red);
                 System.Threading.Thread.Sleep(1000);
@@ -248,7 +248,7 @@ namespace SolarEye.Tests
                 }
                 var (app, page, project) = OpenPlant(daysAgo: 1);
                 var plot = Driver.OnMain(() => page.FindByName<OxyPlot.Xamarin.Forms.PlotView>("oxyplot"));
-                OxyPlot.Series.AreaSeries Grid() => plot.Model?.Series.OfType<OxyPlot.Series.AreaSeries>().FirstOrDefault(s => s.Title == SchedulesTests.R("congsuatluoi"));
+                OxyPlot.Series.AreaSeries Grid() => plot.Model?.Series.OfType<OxyPlot.Series.AreaSeries>().FirstOrDefault(s => s.Title == SchedulesTests.ResourceText("congsuatluoi"));
                 Driver.Until(() => Grid() != null);
                 var (model, grid) = Driver.OnMain(() => (plot.Model, Grid()));
                 Assert.Equal(-300000, Driver.OnMain(() => model.Axes[1].Minimum));

@@ -16,7 +16,7 @@ namespace SolarEye.Tests
     {
         /// The dashboard button showing the given resource text.
         static Button DashboardButton(Page page, string resource) =>
-            Driver.OnMain(() => SchedulesTests.ButtonShowing(page, SchedulesTests.R(resource)));
+            Driver.OnMain(() => SchedulesTests.ButtonShowing(page, SchedulesTests.ResourceText(resource)));
 
         [Fact]
         public void PlantsMapShowsOnePinPerProject()

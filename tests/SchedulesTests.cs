@@ -23,7 +23,7 @@ namespace SolarEye.Tests
         }
 
         /// The app's own text for a resource name, as its pages show it.
-        internal static string R(string name) =>
+        internal static string ResourceText(string name) =>
             new System.Resources.ResourceManager("testxamarin.Resx.AppResources", typeof(App).Assembly).GetString(name);
 
         internal static IEnumerable<Element> All(Element e) =>
@@ -45,7 +45,7 @@ namespace SolarEye.Tests
 
         static (App app, MyPage page, ListView list) OpenMyPage()
         {
-            var app = FromDashboard(R("lichcatgiam"));
+            var app = FromDashboard(ResourceText("lichcatgiam"));
             Driver.Until(() => Driver.Top(app) is ViewLichCatGiam);
             var list = Driver.OnMain(() => Driver.Top(app).FindByName<ListView>("listview"));
             Driver.Until(() => Rows(list).Count > 0);
@@ -58,7 +58,7 @@ namespace SolarEye.Tests
         [Fact]
         public void OverviewShowsTodaysSchedulesAndTheHistoryWithItsLoss()
         {
-            var app = FromDashboard(R("lichcatgiam"));
+            var app = FromDashboard(ResourceText("lichcatgiam"));
             Driver.Until(() => Driver.Top(app) is ViewLichCatGiam);
             var page = Driver.OnMain(() => Driver.Top(app));
             var list = Driver.OnMain(() => page.FindByName<ListView>("listview"));
@@ -84,7 +84,7 @@ namespace SolarEye.Tests
             page.FindByName<TimePicker>("tpTu").Time = new TimeSpan(20, 0, 0);
             page.FindByName<TimePicker>("tpDen").Time = new TimeSpan(21, 0, 0);
             page.FindByName<Entry>("eMaxp").Text = maxp;
-            Driver.Click(ButtonShowing((Element)list.Header, R("lenlich")));
+            Driver.Click(ButtonShowing((Element)list.Header, ResourceText("lenlich")));
             return true;
         });
 
@@ -97,16 +97,16 @@ namespace SolarEye.Tests
             void Post(string maxp) => PostSchedule(page, list, maxp);
 
             Post("");
-            Answer(R("banmuonthemlichcatgiam"), "yes");
+            Answer(ResourceText("banmuonthemlichcatgiam"), "yes");
 
             Driver.OnMain(() => page.FindByName<Picker>("pickchonloai").SelectedIndex = 1);
             Post("40000");
-            Answer(R("banmuonthemlichcatgiam"), "yes");
-            Answer(R("vuilongchonin"), "yes");
+            Answer(ResourceText("banmuonthemlichcatgiam"), "yes");
+            Answer(ResourceText("vuilongchonin"), "yes");
 
             Driver.OnMain(() => page.FindByName<Picker>("pickchonloai").SelectedIndex = 0);
             Post("40000");
-            Answer(R("banmuonthemlichcatgiam"), "yes");
+            Answer(ResourceText("banmuonthemlichcatgiam"), "yes");
             // the empty one posted nothing: only this one is new
             Driver.Until(() => Rows(list).Count == before + 1);
             var added = Driver.OnMain(() => Rows(list)).Single(l => l.MaxP == 40000);
@@ -140,7 +140,7 @@ namespace SolarEye.Tests
                 void Post(string maxp) => PostSchedule(page, list, maxp);
                 Driver.OnMain(() => { page.FindByName<Picker>("pickchonloai").SelectedIndex = 1; page.FindByName<Picker>("pickchonin").SelectedIndex = 0; return true; });
                 Post("30000");
-                Answer(R("banmuonthemlichcatgiam"), "yes");
+                Answer(ResourceText("banmuonthemlichcatgiam"), "yes");
                 Driver.Until(() => Rows(list).Any(l => l.Id > last));
                 lock (Driver.Store.Lock)
                 {
@@ -152,10 +152,10 @@ namespace SolarEye.Tests
                 // Text that is no number posts nothing; a decimal limit is posted as whole watts.
                 Driver.OnMain(() => page.FindByName<Picker>("pickchonloai").SelectedIndex = 0);
                 Post("abc");
-                Answer(R("banmuonthemlichcatgiam"), "yes");
+                Answer(ResourceText("banmuonthemlichcatgiam"), "yes");
                 Post(12.5.ToString());
-                Answer(R("banmuonthemlichcatgiam"), "yes");
-                Answer(R("banmuonthaphon1000"), "yes");
+                Answer(ResourceText("banmuonthemlichcatgiam"), "yes");
+                Answer(ResourceText("banmuonthaphon1000"), "yes");
                 Driver.Until(() => Rows(list).Any(l => l.MaxP == 12));
                 Assert.DoesNotContain(shown, l => l.StartsWith("error:"));
             }

@@ -175,18 +175,18 @@ public class Store
         foreach (var f in s.Faults)
         {
             if (f.MinutesAgo is int ago) { f.Start = start.AddMinutes(-ago); if (f.Start < today) f.Start = today; f.End = null; }
-            else { f.Start = today.AddDays(-f.DaysAgo) + HM(f.From); f.End = f.Minutes is int m ? f.Start.AddMinutes(m) : null; }
+            else { f.Start = today.AddDays(-f.DaysAgo) + ParseTime(f.From); f.End = f.Minutes is int m ? f.Start.AddMinutes(m) : null; }
         }
         foreach (var l in s.Lich.Where(l => l.DaysAgo != null))
         {
-            l.ThoiGianBatDau ??= today.AddDays(-l.DaysAgo!.Value) + HM(l.From);
-            l.ThoiGianKetThuc ??= today.AddDays(-l.DaysAgo!.Value) + HM(l.To);
+            l.ThoiGianBatDau ??= today.AddDays(-l.DaysAgo!.Value) + ParseTime(l.From);
+            l.ThoiGianKetThuc ??= today.AddDays(-l.DaysAgo!.Value) + ParseTime(l.To);
             l.DaysAgo = null; l.From = null; l.To = null;
         }
         return s;
     }
 
-    static TimeSpan HM(string? s) => TimeSpan.TryParse(s, out var t) ? t : TimeSpan.Zero;
+    static TimeSpan ParseTime(string? s) => TimeSpan.TryParse(s, out var t) ? t : TimeSpan.Zero;
 
     public UserRec? UserOfToken(string token)
     {
@@ -290,17 +290,17 @@ public class Store
                 r.Etoday = Math.Round(etoday[d.Id], 1);
                 r.Etotal = Math.Round(d.ETotalStart + (date - d.CreatedDate.Date).Days * d.PowerType * dcRatio * 6.5 + r.Etoday, 1);
                 r.Temp = Math.Round(amb + 18 * r.Pac / (d.PowerType * 1000.0), 1);
-                r.F = Math.Round(50 + (Solar.U(d.Id, day, b, 1) - 0.5) * 0.06, 2);
-                r.IR = r.Fault == 65535 ? 0 : 1200 + (int)(Solar.U(d.Id, day, 7) * 600);
+                r.F = Math.Round(50 + (Solar.Uniform(d.Id, day, b, 1) - 0.5) * 0.06, 2);
+                r.IR = r.Fault == 65535 ? 0 : 1200 + (int)(Solar.Uniform(d.Id, day, 7) * 600);
                 if (detail) Strings(r, amb);
                 res.Add(r);
             }
             foreach (var m in devs.Where(d => d.IsMeter))
             {
-                double load = p.LoadKw * 1000 * (0.55 + 0.45 * Math.Max(0, Math.Sin(Math.PI * (t.TimeOfDay.TotalHours - 6) / 14))) * (0.9 + 0.2 * Solar.U(m.Id, day, b));
-                var r = new LogRec { Dev = m, Proj = p, T = t, NumBlock = (long)day * 288 + b + 1, F = Math.Round(50 + (Solar.U(m.Id, day, b, 1) - 0.5) * 0.06, 2) };
+                double load = p.LoadKw * 1000 * (0.55 + 0.45 * Math.Max(0, Math.Sin(Math.PI * (t.TimeOfDay.TotalHours - 6) / 14))) * (0.9 + 0.2 * Solar.Uniform(m.Id, day, b));
+                var r = new LogRec { Dev = m, Proj = p, T = t, NumBlock = (long)day * 288 + b + 1, F = Math.Round(50 + (Solar.Uniform(m.Id, day, b, 1) - 0.5) * 0.06, 2) };
                 r.IS[13] = r.IS[16] = Math.Round(load - pvSum);
-                for (int k = 0; k < 3; k++) r.Vac[k] = Math.Round(229 + 4 * Solar.U(m.Id, day, b, k + 2), 1);
+                for (int k = 0; k < 3; k++) r.Vac[k] = Math.Round(229 + 4 * Solar.Uniform(m.Id, day, b, k + 2), 1);
                 res.Add(r);
             }
         }
@@ -315,11 +315,11 @@ public class Store
         double tcell = amb + 30 * r.Irr;
         r.Vdc = new double[n]; r.Idc = new double[n]; r.PdcK = new int[n];
         var fac = new double[n * m];
-        for (int s = 0; s < n * m; s++) fac[s] = (s + 1 == d.WeakString ? 0.62 : 1) * (0.985 + 0.03 * Solar.U(d.Id, s));
+        for (int s = 0; s < n * m; s++) fac[s] = (s + 1 == d.WeakString ? 0.62 : 1) * (0.985 + 0.03 * Solar.Uniform(d.Id, s));
         double denom = 0;
         for (int k = 0; k < n; k++)
         {
-            r.Vdc[k] = r.Irr <= 0.002 ? 0 : r.Pac > 0 ? 610 * (1 - 0.0035 * (tcell - 25)) * (0.96 + 0.04 * Math.Pow(r.Irr, 0.3)) + 6 * Solar.U(d.Id, day, k) : 700 * (0.9 + 0.1 * Math.Pow(r.Irr, 0.2));
+            r.Vdc[k] = r.Irr <= 0.002 ? 0 : r.Pac > 0 ? 610 * (1 - 0.0035 * (tcell - 25)) * (0.96 + 0.04 * Math.Pow(r.Irr, 0.3)) + 6 * Solar.Uniform(d.Id, day, k) : 700 * (0.9 + 0.1 * Math.Pow(r.Irr, 0.2));
             denom += r.Vdc[k] * Enumerable.Range(k * m, m).Sum(s => fac[s]);
         }
         double c = denom > 0 ? pdc / denom : 0;
@@ -332,7 +332,7 @@ public class Store
             r.PdcK[k] = (int)Math.Round(r.Vdc[k] * r.Idc[k]); total += r.PdcK[k];
         }
         r.Pdc = total;
-        for (int k = 0; k < 3; k++) r.Vac[k] = Math.Round(r.Pac > 0 || r.Irr > 0.002 ? 229 + 4 * Solar.U(d.Id, day, r.NumBlock, k + 2) : 0, 1);
+        for (int k = 0; k < 3; k++) r.Vac[k] = Math.Round(r.Pac > 0 || r.Irr > 0.002 ? 229 + 4 * Solar.Uniform(d.Id, day, r.NumBlock, k + 2) : 0, 1);
         r.Iac = Math.Round(r.Pac / (3 * 230.0), 2);
     }
 
@@ -346,7 +346,7 @@ public class Store
 /// Sun and weather model shared by the logs, the weather service and the atlas.
 public static class Solar
 {
-    public static double U(params long[] xs)
+    public static double Uniform(params long[] xs)
     {
         ulong h = 0x9E3779B97F4A7C15UL;
         foreach (var x in xs) { h ^= (ulong)x + 0x9E3779B97F4A7C15UL + (h << 6) + (h >> 2); h = (h ^ (h >> 30)) * 0xBF58476D1CE4E5B9UL; h = (h ^ (h >> 27)) * 0x94D049BB133111EBUL; h ^= h >> 31; }
@@ -367,14 +367,14 @@ public static class Solar
 
     /// Day clearness 0.45..0.97 drawn per place and date.
     public static double Clearness(double lat, double lon, DateTime date) =>
-        0.45 + 0.52 * Math.Sqrt(U((long)Math.Round(lat * 10), (long)Math.Round(lon * 10), (date.Date - new DateTime(2000, 1, 1)).Days));
+        0.45 + 0.52 * Math.Sqrt(Uniform((long)Math.Round(lat * 10), (long)Math.Round(lon * 10), (date.Date - new DateTime(2000, 1, 1)).Days));
 
     /// Passing-cloud factor for the quarter hour.
     public static double Cloud(double lat, double lon, DateTime t)
     {
         long day = (t.Date - new DateTime(2000, 1, 1)).Days, q = (long)(t.TimeOfDay.TotalMinutes / 15);
         double k = Clearness(lat, lon, t);
-        return U((long)Math.Round(lat * 10), (long)Math.Round(lon * 10), day, q) < (1 - k) * 1.3 ? 0.4 + 0.5 * U(day, q, 3) : 1;
+        return Uniform((long)Math.Round(lat * 10), (long)Math.Round(lon * 10), day, q) < (1 - k) * 1.3 ? 0.4 + 0.5 * Uniform(day, q, 3) : 1;
     }
 
     /// Relative irradiance on the panels (1 = 1000 W/m²).

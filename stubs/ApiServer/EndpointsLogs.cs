@@ -1,5 +1,5 @@
 /*
- * Plant API stand-in, part 2: device readings in the shape DataHienHanh and DeviceLog read, per
+ * Plant API stand-in: device readings in the shape DataHienHanh and DeviceLog read, per
  * project and day (paged, by device, after a time, or in the client's binary layout), the day's
  * string-current figures per inverter, a project's devices and fault events.
  */
@@ -119,12 +119,12 @@ public static class EndpointsLogs
             var ids = await EndpointsPlant.Body<List<int>>(ctx.Request) ?? new();
             return Logs(ctx, idproject, p => Page(After(s, p, Program.Date(date), numblock, ids.Count == 0 ? null : r => ids.Contains(r.Dev.IdLocal)), page));
         });
-        app.MapPost("/api/devicelog/GetAllByIdprojectByDatepageIddevicebyteNew/{date}/{idproject}/{page}/{numblock}", async (HttpContext ctx, string date, string idproject, int page, long numblock) =>
+        app.MapPost("/api/devicelog/GetAllByIdprojectByDatepageIddevicebyteNew/{date}/{idproject}/{page}/{pagesize}", async (HttpContext ctx, string date, string idproject, int page, long pagesize) =>
         {
             var ids = await EndpointsPlant.Body<List<int>>(ctx.Request) ?? new();
             if (s.Project(idproject) is not { } p || !Owns(ctx, s, p)) return Results.NotFound();
             // The plant page sends its page size here (numberrow) and reads a shorter page as the day's last.
-            return Results.Json(Bytes(Page(After(s, p, Program.Date(date), 0, ids.Count == 0 ? null : r => ids.Contains(r.Dev.IdLocal)), page, (int)numblock).ToList()));
+            return Results.Json(Bytes(Page(After(s, p, Program.Date(date), 0, ids.Count == 0 ? null : r => ids.Contains(r.Dev.IdLocal)), page, (int)pagesize).ToList()));
         });
         app.MapPost("/api/devicelog/getallbyidprojectnewplus/{date}/{idproject}", async (HttpContext ctx, string date, string idproject) =>
         {

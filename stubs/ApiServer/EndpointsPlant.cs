@@ -1,5 +1,5 @@
 /*
- * Plant API stand-in, part 1: login and users, yield statistics (LuuThongKe), live values
+ * Plant API stand-in: login and users, yield statistics (LuuThongKe), live values
  * (datahienhanh), the fault-code table, projects, map pins, inverter string configurations and
  * asset devices.
  */

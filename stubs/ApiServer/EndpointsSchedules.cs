@@ -35,11 +35,11 @@ public static class EndpointsSchedules
     {
         var p = s.Project(idproject);
         var sb = new StringBuilder();
-        string T(DateTime? t) => t!.Value.ToString("yyyy,M,d,H,m,s", CultureInfo.InvariantCulture);
+        string Time(DateTime? t) => t!.Value.ToString("yyyy,M,d,H,m,s", CultureInfo.InvariantCulture);
         lock (s.Lock)
             foreach (var l in s.Lich.Where(l => p != null && l.IdProject.Trim().Equals(p.IdProjectString, StringComparison.OrdinalIgnoreCase)
                          && (l.status != null) == inverter && l.ThoiGianKetThuc >= DateTime.Today).OrderBy(l => l.ThoiGianBatDau))
-                sb.Append(l.Id).Append(',').Append(T(l.ThoiGianBatDau)).Append(',').Append(T(l.ThoiGianKetThuc)).Append(',')
+                sb.Append(l.Id).Append(',').Append(Time(l.ThoiGianBatDau)).Append(',').Append(Time(l.ThoiGianKetThuc)).Append(',')
                   .Append(((long)(l.MaxP ?? 0)).ToString(CultureInfo.InvariantCulture))
                   .Append(inverter ? "," + l.status : "").Append('\n');
         return sb.ToString();

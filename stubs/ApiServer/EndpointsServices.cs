@@ -47,9 +47,9 @@ public static class EndpointsServices
                 return new
                 {
                     dt = Unix(h), sunrise = Unix(h.Date.AddHours(rise)), sunset = Unix(h.Date.AddHours(set)), temp, feels_like = Math.Round(temp + 0.1 * (hum - 60), 1),
-                    pressure = 1008 + (int)(6 * Solar.U((long)(lat * 10), h.DayOfYear)), humidity = hum, dew_point = Math.Round(temp - (100 - hum) / 5, 1),
-                    uvi = Math.Round(11 * Solar.Irr(lat, lon, h), 1), clouds, visibility = 10000 - 40 * clouds, wind_speed = Math.Round(1 + 4 * Solar.U((long)(lon * 10), h.DayOfYear, h.Hour), 1),
-                    wind_deg = (int)(360 * Solar.U(h.DayOfYear, h.Hour, 9)), pop = w.Item1 == 500 ? 0.6 : 0,
+                    pressure = 1008 + (int)(6 * Solar.Uniform((long)(lat * 10), h.DayOfYear)), humidity = hum, dew_point = Math.Round(temp - (100 - hum) / 5, 1),
+                    uvi = Math.Round(11 * Solar.Irr(lat, lon, h), 1), clouds, visibility = 10000 - 40 * clouds, wind_speed = Math.Round(1 + 4 * Solar.Uniform((long)(lon * 10), h.DayOfYear, h.Hour), 1),
+                    wind_deg = (int)(360 * Solar.Uniform(h.DayOfYear, h.Hour, 9)), pop = w.Item1 == 500 ? 0.6 : 0,
                     weather = new[] { new { id = w.Item1, main = w.Item2, description = w.Item3, icon = w.Item4 + (day ? "d" : "n") } },
                 };
             }

@@ -45,7 +45,7 @@ public static class Program
             {
                 var auth = ctx.Request.Headers.Authorization.ToString();
                 var token = auth.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase) ? auth[7..].Trim() : "";
-                if (store.UserOfToken(token) == null) { ctx.Response.StatusCode = 401; return; }
+                if (store.UserOfToken(token) == null) { ctx.Response.StatusCode = StatusCodes.Status401Unauthorized; return; }
             }
             await next();
         });
@@ -71,7 +71,7 @@ public static class Program
         var m = System.Text.RegularExpressions.Regex.Match(Uri.UnescapeDataString(s ?? ""),
             @"(\d{4})\D(\d{1,2})\D(\d{1,2})(?:\D+(\d{1,2})\D(\d{1,2})(?:\D(\d{1,3}))?)?");
         if (!m.Success) return DateTime.Today;
-        int G(int i) => m.Groups[i].Success ? int.Parse(m.Groups[i].Value) : 0;
-        return new DateTime(G(1), G(2), G(3)).AddHours(G(4)).AddMinutes(G(5)).AddSeconds(Math.Min(G(6), 59));
+        int Part(int i) => m.Groups[i].Success ? int.Parse(m.Groups[i].Value) : 0;
+        return new DateTime(Part(1), Part(2), Part(3)).AddHours(Part(4)).AddMinutes(Part(5)).AddSeconds(Math.Min(Part(6), 59));
     }
 }
