@@ -38,7 +38,7 @@ namespace SolarEye.Tests
             Driver.Until(() => Driver.Top(app) is AssetManagerment);
             var assets = Driver.OnMain(() => Driver.Top(app));
             var listview = Driver.OnMain(() => assets.FindByName<ListView>("listview"));
-            var rows = Driver.OnMain(() => ((IEnumerable)listview.ItemsSource).Cast<object>().ToList());
+            var rows = Driver.OnMain(() => listview.ItemsSource.Cast<object>().ToList());
             Assert.Equal(8, rows.Count);
 
             // Delete removes the device's row from the list, and no schedule.
@@ -52,7 +52,7 @@ namespace SolarEye.Tests
                 return true;
             });
             lock (Driver.Store.Lock) Assert.Equal(schedules, Driver.Store.Seed.lichcatgiam.Count);
-            var left = Driver.OnMain(() => ((IEnumerable)listview.ItemsSource).Cast<object>().ToList());
+            var left = Driver.OnMain(() => listview.ItemsSource.Cast<object>().ToList());
             Assert.Equal(rows.Skip(1), left);
             var frame = Driver.OnMain(() => assets.FindByName<Frame>("fAdvance"));
             var toggle = Driver.OnMain(() => assets.FindByName<Button>("bAdvance"));

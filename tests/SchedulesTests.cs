@@ -41,7 +41,7 @@ namespace SolarEye.Tests
         }
 
         /// The list's rows; read on the main thread.
-        static List<LichCatGiam> Rows(ListView list) => ((IEnumerable)list.ItemsSource)?.Cast<LichCatGiam>().ToList() ?? new List<LichCatGiam>();
+        static List<LichCatGiam> Rows(ListView list) => list.ItemsSource?.Cast<LichCatGiam>().ToList() ?? new List<LichCatGiam>();
 
         static (App app, MyPage page, ListView list) OpenMyPage()
         {
@@ -146,7 +146,7 @@ namespace SolarEye.Tests
                 {
                     var posted = Driver.Store.Lich.Single(l => l.Id > last);
                     Assert.Equal(2, posted.status);
-                    Assert.Equal((double?)50000, posted.PhanTram);
+                    Assert.Equal(50000, posted.PhanTram);
                 }
 
                 // Text that is no number posts nothing; a decimal limit is posted as whole watts.

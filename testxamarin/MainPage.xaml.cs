@@ -1983,8 +1983,8 @@ namespace testxamarin
                 {
                     if (list[i].BieuDoLechDongTrungBinh != null)
                     {
-                        (list[i].BieuDoLechDongTrungBinh as Chart).MaxValue = (float)maximum;
-                        (list[i].BieuDoLechDongTrungBinh as Chart).MinValue = (float)minimum;
+                        list[i].BieuDoLechDongTrungBinh.MaxValue = (float)maximum;
+                        list[i].BieuDoLechDongTrungBinh.MinValue = (float)minimum;
                     }
                 }
             }
@@ -2625,8 +2625,7 @@ namespace testxamarin
                 }
                 // Finds the largest chart maximum across all summarised devices, so the final pass
                 // can give every chart one common scale.
-                var maxval = (double)0;
-                maxval = listdevice.Max(p => (float?)p.BieuDoLechDongSangChieu.MaxValue) ?? 0;
+                double maxval = listdevice.Max(p => (float?)p.BieuDoLechDongSangChieu.MaxValue) ?? 0;
                 // If every chart peaks at 0, the shared maximum becomes 1 instead, which keeps the
                 // common scale non-zero.
                 if (maxval == 0)
@@ -3437,7 +3436,7 @@ namespace testxamarin
                     LabelFormatter = labelFormatter,
                     IsZoomEnabled = true,
                     Position = AxisPosition.Bottom,
-                    Maximum = (24),
+                    Maximum = 24,
                     Minimum = 0,
                     AxislineThickness = 2,
                     AxislineColor = OxyColors.DarkGray,
@@ -3628,7 +3627,7 @@ namespace testxamarin
                     LabelFormatter = labelFormatter,
                     IsZoomEnabled = true,
                     Position = AxisPosition.Bottom,
-                    Maximum = (24),
+                    Maximum = 24,
                     AxislineThickness = 2,
                     AxislineColor = OxyColors.DarkGray,
                     MajorStep = 3,
@@ -3781,7 +3780,7 @@ namespace testxamarin
                     // previous int tap. The first of those two taps has already drawn a marker.
                     if ((DateTime.Now - lastclick).TotalMilliseconds < 200)
                     {
-                        stepzoom = (int)componentIdentifier;
+                        stepzoom = v;
                         if (zoom == false)
                         {
                             // Zooms in five times around the tapped x and divides the major step
@@ -4236,9 +4235,9 @@ namespace testxamarin
             {
                 if ((device.ISA[i]) != null)
                 {
-                    entries.Add(CreateBar((double)(device.ISA[i] ?? 0), $"{i}"));
+                    entries.Add(CreateBar(device.ISA[i] ?? 0, $"{i}"));
 
-                    if ((double)(device.ISA[i] ?? 0) > maxValue) maxValue = (double)(device.ISA[i] ?? 0);
+                    if ((device.ISA[i] ?? 0) > maxValue) maxValue = device.ISA[i] ?? 0;
                 }
             }
             barchart.Entries = entries;

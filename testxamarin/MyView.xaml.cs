@@ -374,7 +374,7 @@ namespace testxamarin
 				bvLoi.BackgroundColor = (Color)Application.Current.Resources["Dark"];
 			}
 			else
-				bvLoi.BackgroundColor = (Color)Color.DarkGray;
+				bvLoi.BackgroundColor = Color.DarkGray;
 		}
 		int stepzoom=0;
 		bool zoom = false;
@@ -2657,14 +2657,14 @@ namespace testxamarin
 			lbthucte.Text = hnangThucTe.ToString("F1") + "h";
 
 			var entries = new List<Entry>();
-			entries.Add(new Entry((float)soloi)
+			entries.Add(new Entry(soloi)
 			{
 				Color = SKColor.Parse("#EC2629"),
 				TextColor = SKColor.Parse("#EC2629"),
 				Label = AppResources.loitb,
 				ValueLabel = soloi.ToString(),
 			});
-			entries.Add(new Entry((float)soloimang)
+			entries.Add(new Entry(soloimang)
 			{
 				Color = SKColor.Parse("#6D6D6D"),
 				TextColor = SKColor.Parse("#6D6D6D"),
@@ -2672,7 +2672,7 @@ namespace testxamarin
 				ValueLabel = soloimang.ToString()
 			});
 
-			entries.Add(new Entry((float)sostatus)
+			entries.Add(new Entry(sostatus)
 			{
 				Color = SKColor.Parse("#D8762B"),
 				TextColor = SKColor.Parse("#D8762B"),
@@ -2682,7 +2682,7 @@ namespace testxamarin
 			// Stable inverters are whatever remains of the inverter count after faults, network
 			// and link losses, and warnings.
 			int ondinh = soinverter - sostatus - soloi - soloimang;
-			entries.Add(new Entry((float)ondinh)
+			entries.Add(new Entry(ondinh)
 			{
 				Color = SKColor.Parse(((Xamarin.Forms.Color)Xamarin.Forms.Application.Current.Resources["DarkBackgroundBrush"]).ToHex()),
 				TextColor = SKColor.Parse(((Xamarin.Forms.Color)Xamarin.Forms.Application.Current.Resources["DarkBackgroundBrush"]).ToHex()),

@@ -165,7 +165,7 @@ namespace testxamarin
                             // With no status, the loss is measured against the project's inverter
                             // capacity: for 2 h, an inverter capacity of 50 and a MaxP of 30000
                             // (30 after dividing by 1000), the loss is 2 × (50 − 30) = 40.
-                            var MaxP = ((double?)((list[j].MaxP) / 1000));
+                            var MaxP = list[j].MaxP / 1000;
                             if (MaxP < projects[i].CongXuatInverter && MaxP != null)
                             {
                                 congxuatcat += sohcatthemvao * (projects[i].CongXuatInverter.Value - list[j].MaxP.Value / 1000);

@@ -36,7 +36,7 @@ namespace Bikr {
 								random.Next(), 
                                 altitude += random.Next(-10, 10),
                                 time = time + TimeSpan.FromMinutes(random.Next(1, 2)),
-                                distance += (float)random.Next(400, 500)));
+                                distance += random.Next(400, 500)));
 
             return new Ride(id, name, date, point);
         }

@@ -92,7 +92,7 @@ namespace WebApi.Models
 
         private DeviceLogPModel(SerializationInfo info, StreamingContext context)
         {
-            IdProject = (String)info.GetString("IdProject");
+            IdProject = info.GetString("IdProject");
             Datetime = (DateTime?)info.GetValue("Datetime", typeof(DateTime?));
 
         }

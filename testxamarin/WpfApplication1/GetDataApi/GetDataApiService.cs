@@ -351,8 +351,8 @@ namespace WpfApplication1.GetDataApi
                     var time = DateTime.Now;
                     Stream.Dispose();
                     Reader.Dispose();
-                    if (res.ToString().Length < 10) return null;
-                    var savedPin = JsonConvert.DeserializeObject<PinLuu>(res.ToString());
+                    if (res.Length < 10) return null;
+                    var savedPin = JsonConvert.DeserializeObject<PinLuu>(res);
                     var dt = DateTime.Now - time; double a = dt.TotalMilliseconds;
                     return savedPin;
                 }
@@ -459,8 +459,8 @@ namespace WpfApplication1.GetDataApi
                     var time = DateTime.Now;
                     Stream.Dispose();
                     Reader.Dispose();
-                    if (res.ToString().Length < 10) return null;
-                    var list = JsonConvert.DeserializeObject<List<DeviceLog>>(res.ToString());
+                    if (res.Length < 10) return null;
+                    var list = JsonConvert.DeserializeObject<List<DeviceLog>>(res);
                     var dt = DateTime.Now - time; double a = dt.TotalMilliseconds;
                     return list;
                 }
@@ -492,111 +492,111 @@ namespace WpfApplication1.GetDataApi
                     {
                         var devicelog = new DeviceLog();
                         devicelog.Datetime = new DateTime(reader.ReadInt64());
-                        devicelog.IdProject =  (reader.ReadString());
-                        devicelog.SN = (reader.ReadString());
-                        devicelog.E_today = (reader.ReadDouble());
-                        devicelog.E_total = (reader.ReadDouble());
-                        devicelog.F = (reader.ReadDouble());
-                        devicelog.Fault_code = (reader.ReadInt32());
-                        devicelog.Status = (reader.ReadInt32());
-                        devicelog.IR = (reader.ReadInt32());
-                        devicelog.NumBlock = (reader.ReadInt64());
-                        devicelog.Pac = (reader.ReadDouble());
-                        devicelog.Pdc =   (reader.ReadInt32());
-                        devicelog.Temp = (reader.ReadDouble());
-                        devicelog.IdDevice =  (reader.ReadInt32());
-                        devicelog.Name_dv = (reader.ReadInt32());
-                        devicelog.TypeDevice =  (reader.ReadInt32());
-                        var kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.IS1 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.IS2 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.IS3 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.IS4 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.IS5 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.IS6 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.IS7 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.IS8 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.IS9 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.IS10 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.IS11 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.IS12 = (kq); }
+                        devicelog.IdProject = reader.ReadString();
+                        devicelog.SN = reader.ReadString();
+                        devicelog.E_today = reader.ReadDouble();
+                        devicelog.E_total = reader.ReadDouble();
+                        devicelog.F = reader.ReadDouble();
+                        devicelog.Fault_code = reader.ReadInt32();
+                        devicelog.Status = reader.ReadInt32();
+                        devicelog.IR = reader.ReadInt32();
+                        devicelog.NumBlock = reader.ReadInt64();
+                        devicelog.Pac = reader.ReadDouble();
+                        devicelog.Pdc = reader.ReadInt32();
+                        devicelog.Temp = reader.ReadDouble();
+                        devicelog.IdDevice = reader.ReadInt32();
+                        devicelog.Name_dv = reader.ReadInt32();
+                        devicelog.TypeDevice = reader.ReadInt32();
+                        double kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.IS1 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.IS2 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.IS3 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.IS4 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.IS5 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.IS6 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.IS7 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.IS8 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.IS9 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.IS10 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.IS11 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.IS12 = kq; }
 
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.IS13 = (kq); }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.IS13 = kq; }
 
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.IS14 = (kq); }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.IS14 = kq; }
 
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.IS15 = (kq); }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.IS15 = kq; }
 
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.IS16 = (kq); }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.IS16 = kq; }
 
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.IS17 = (kq); }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.IS17 = kq; }
 
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.IS18 = (kq); }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.IS18 = kq; }
 
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.IS19 = (kq); }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.IS19 = kq; }
 
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.IS20 = (kq); }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.IS20 = kq; }
 
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.IS21 = (kq); }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.IS21 = kq; }
 
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.IS22 = (kq); }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.IS22 = kq; }
 
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.IS23 = (kq); }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.IS23 = kq; }
 
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.IS24 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.Vac1 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.Vac2 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.Vac3 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.Vdc1 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.Vdc2 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.Vdc3 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.Vdc4 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.Vdc5 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.Vdc6 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.Vdc7 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.Vdc8 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.Vdc9 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.Vdc10 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.Vdc11 = (kq); }
-                        kq = (double)reader.ReadSingle();
-                        if (kq != 1000) { devicelog.Vdc12 = (kq); }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.IS24 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.Vac1 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.Vac2 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.Vac3 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.Vdc1 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.Vdc2 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.Vdc3 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.Vdc4 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.Vdc5 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.Vdc6 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.Vdc7 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.Vdc8 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.Vdc9 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.Vdc10 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.Vdc11 = kq; }
+                        kq = reader.ReadSingle();
+                        if (kq != 1000) { devicelog.Vdc12 = kq; }
                         _objectOut.Add(devicelog);
                     }
                 }
@@ -951,7 +951,7 @@ namespace WpfApplication1.GetDataApi
             string jsonResult = new StreamReader(response.GetResponseStream()).ReadToEnd();
             response.Close();
             response.Dispose();
-            return jsonResult.ToString();
+            return jsonResult;
         } 
         public static string LuuCauHinh(List<ThongSoDauNoiInverter> list)
         {
@@ -977,7 +977,7 @@ namespace WpfApplication1.GetDataApi
             string jsonResult = new StreamReader(response.GetResponseStream()).ReadToEnd();
             response.Close();
             response.Dispose();
-            return jsonResult.ToString();
+            return jsonResult;
         }
 
         public static string DeleteLichById(long id)
@@ -996,7 +996,7 @@ namespace WpfApplication1.GetDataApi
                 string jsonResult = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 response.Close();
                 response.Dispose();
-                return jsonResult.ToString();
+                return jsonResult;
             }
             catch { return null; }
         }
@@ -1015,8 +1015,8 @@ namespace WpfApplication1.GetDataApi
                 string jsonResult = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 response.Close();
                 response.Dispose();
-                if (jsonResult.ToString().Length < 10) return null;
-                return JsonConvert.DeserializeObject<List<DeviceLog>>(jsonResult.ToString());
+                if (jsonResult.Length < 10) return null;
+                return JsonConvert.DeserializeObject<List<DeviceLog>>(jsonResult);
             }
             catch { return null; }
 
@@ -1056,8 +1056,8 @@ namespace WpfApplication1.GetDataApi
                 string jsonResult = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 response.Close();
                 response.Dispose();
-                 if (jsonResult.ToString().Length < 10) return null;
-                return JsonConvert.DeserializeObject<List<DeviceLog>>(jsonResult.ToString());
+                 if (jsonResult.Length < 10) return null;
+                return JsonConvert.DeserializeObject<List<DeviceLog>>(jsonResult);
             }
             catch { return null; }
 
@@ -1368,7 +1368,7 @@ namespace WpfApplication1.GetDataApi
                 string jsonResult = new StreamReader(response.GetResponseStream()).ReadToEnd();
                 response.Close();
                 response.Dispose();
-                return JsonConvert.DeserializeObject<List<ProjectSanLuongNgayThangModel>>(jsonResult.ToString());
+                return JsonConvert.DeserializeObject<List<ProjectSanLuongNgayThangModel>>(jsonResult);
             }
             catch
             {
@@ -1509,7 +1509,7 @@ namespace WpfApplication1.GetDataApi
                 response.Close();
                 response.Dispose();
 
-                JObject json = (JObject)JsonConvert.DeserializeObject(jsonResult.ToString());
+                JObject json = (JObject)JsonConvert.DeserializeObject(jsonResult);
                 var hourly = json["hourly"].ToObject<List<Hourly>>();
                 var current = json["current"].ToObject<Hourly>();
                 hourly.Add(current);
@@ -1598,7 +1598,7 @@ namespace WpfApplication1.GetDataApi
 
                     var response = (HttpWebResponse)request.GetResponse();
                     string jsonResult = new StreamReader(response.GetResponseStream()).ReadToEnd();
-                    var rs = ((JObject)JsonConvert.DeserializeObject(jsonResult.ToString()))["monthly"]["data"]["PVOUT_specific"].ToObject<List<double>>();
+                    var rs = ((JObject)JsonConvert.DeserializeObject(jsonResult))["monthly"]["data"]["PVOUT_specific"].ToObject<List<double>>();
                     System.IO.File.WriteAllText(filePath, jsonResult);
                     response.Close();
                     response.Dispose();
@@ -1645,7 +1645,7 @@ namespace WpfApplication1.GetDataApi
 
                     var response = (HttpWebResponse)request.GetResponse();
                     string jsonResult = new StreamReader(response.GetResponseStream()).ReadToEnd();
-                    var rs = ((JObject)JsonConvert.DeserializeObject(jsonResult.ToString()))["monthly-hourly"]["data"]["PVOUT_specific"].ToObject<List<double[]>>();
+                    var rs = ((JObject)JsonConvert.DeserializeObject(jsonResult))["monthly-hourly"]["data"]["PVOUT_specific"].ToObject<List<double[]>>();
                     System.IO.File.WriteAllText(filePath, jsonResult);
                     response.Close();
                     response.Dispose();
@@ -1883,7 +1883,7 @@ namespace WpfApplication1.GetDataApi
                 response.Close();
                 response.Dispose();
 
-                return JsonConvert.DeserializeObject<List<Project>>(jsonResult.ToString());
+                return JsonConvert.DeserializeObject<List<Project>>(jsonResult);
             }
             catch
             {

@@ -55,8 +55,8 @@ namespace WpfApplication1.GetDataApi
                         // For example, a capacity of 100 and a MaxP of 60000 give (100 - 60) * 100
                         // / 100, shown as "40.0%".
                         double p1 = (double)(project.CongXuatInverter - (this.MaxP / 1000));
-                        double p2 = (double)(px * p1);
-                        double p3 = (double)(p2 / (double)project.CongXuatInverter);
+                        double p2 = px * p1;
+                        double p3 = p2 / (double)project.CongXuatInverter;
                         return p3.ToString("N1") + "%";
                     }
                     else
@@ -95,8 +95,8 @@ namespace WpfApplication1.GetDataApi
                     {
                         double px = 100;
                         double p1 = (double)(project.CongXuatInverter - (this.MaxP / 1000));
-                        double p2 = (double)(px * p1);
-                        double p3 = (double)(p2 / (double)project.CongXuatInverter);
+                        double p2 = px * p1;
+                        double p3 = p2 / (double)project.CongXuatInverter;
                         return p3.ToString("N1") + "%";
                     }
                     else
@@ -111,8 +111,8 @@ namespace WpfApplication1.GetDataApi
                     {
                         double px =100;
                         double p1 = (double)(this.PhanTram - this.MaxP);
-                        double p2 = (double)(px * p1);
-                        double p3 = (double)(p2 / (double)this.PhanTram);
+                        double p2 = px * p1;
+                        double p3 = p2 / (double)this.PhanTram;
                         return p3.ToString("N1") + "%";
                     }
                     else
@@ -125,7 +125,7 @@ namespace WpfApplication1.GetDataApi
             {
                 // Both times must be set. For example, 08:00 to 11:30 gives "3.5h", and an end
                 // before the start gives a negative figure.
-                double result=(double)(this.ThoiGianKetThuc - this.ThoiGianBatDau).Value.TotalHours;
+                double result = (this.ThoiGianKetThuc - this.ThoiGianBatDau).Value.TotalHours;
                 return result.ToString("N1")+"h";
             }
             set { }
