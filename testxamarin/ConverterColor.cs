@@ -56,8 +56,7 @@ namespace testxamarin
                         }
                         else
                         {
-                            var cl = Color.DarkGray;
-                            return cl.MultiplyAlpha(.5d);
+                            return Color.DarkGray.MultiplyAlpha(.5d);
                         }
                     }
 

@@ -1194,8 +1194,7 @@ namespace testxamarin
             {
                 try
                 {
-                    var dv = GetDataApiService.GetBucXa(vitri, month);
-                    return dv;
+                    return GetDataApiService.GetBucXa(vitri, month);
                 }
                 catch (Exception e)
                 {
@@ -1214,8 +1213,7 @@ namespace testxamarin
             {
                 try
                 {
-                    var dv = GetDataApiService.GetWeather(datepicker.Date, project.ViTri);
-                    return dv;
+                    return GetDataApiService.GetWeather(datepicker.Date, project.ViTri);
                 }
                 catch (Exception e)
                 {
@@ -1646,8 +1644,7 @@ namespace testxamarin
 				}
 				// The highest per-device maximum becomes the shared scale. An all-zero result is
 				// raised to 1 to keep the scale positive.
-				double maxValue = 0;
-				maxValue = listDataChart.Max(p => (float?)p.BieuDoLechDong.MaxValue) ?? 0;
+				double maxValue = listDataChart.Max(p => (float?)p.BieuDoLechDong.MaxValue) ?? 0;
 				if (maxValue == 0)
 				{
 					maxValue = 1;
@@ -3021,7 +3018,6 @@ namespace testxamarin
         /// </summary>
         private async void LoadData(int page)
         {
-            DateTime demthoigian = DateTime.Now;
             int sodong = 0;
             // While isrun is false the method does nothing at all, not even hiding the busy
             // indicator.
@@ -3176,7 +3172,6 @@ namespace testxamarin
                 }
             }
 
-            var tongtg = (DateTime.Now - demthoigian).TotalMilliseconds;
             // With no data the busy indicator is cleared and the date picker re-enabled before
             // returning, so the user can pick another day.
             if (listDevicelog == null || listDevicelog.Count <= 0)
@@ -3186,7 +3181,6 @@ namespace testxamarin
                 datepicker.IsEnabled = true;
                 return;
             }
-            var timetb = DateTime.Now;
             // Per-record charts are cached on the record and built only when missing. Later pages
             // therefore only build charts for records they added. A record without TypeDevice
             // takes the first record's type.
@@ -3199,7 +3193,6 @@ namespace testxamarin
                     try { listDevicelog[i].BieuDoPdc = CreateBarchartPdc(listDevicelog[i]); }
                     catch { }
             }
-            tongtg = (DateTime.Now - demthoigian).TotalMilliseconds;
             // Each NumBlock group collects the records of all devices that share that block
             // number.
             listgroup = listDevicelog.GroupBy(p => p.NumBlock).ToList();
@@ -3415,12 +3408,9 @@ namespace testxamarin
                         // The marker sits at half the group total so it stays inside the area.
                         seriesViTriLoi.Points.Add(new DataPoint(time.TimeOfDay.TotalHours, groupPac / 2));
                     }
-                    var point = new DataPoint(time.TimeOfDay.TotalHours, (groupPac));
-                    seriesTong.Points.Add(point);
+                    seriesTong.Points.Add(new DataPoint(time.TimeOfDay.TotalHours, groupPac));
                 }
-                DateTime dt = DateTime.Now;
-                dt = dt.Date;
-                DateTime startOfData = dt.Subtract(TimeSpan.FromDays(1));
+                DateTime startOfData = DateTime.Now.Date.Subtract(TimeSpan.FromDays(1));
                 string formatString = "H:mm";
                 // The axis value is in hours. Only
                 // the time of day is formatted, so 3 shows as "3:00" and 13.5 as "13:30".
@@ -3502,11 +3492,6 @@ namespace testxamarin
 
                     foreach (var item in listgroup)
                     {
-                        int solanvuotngc = 0;
-                        if (item.Count() > 5)
-                        {
-                            solanvuotngc++;
-                        }
                         try
                         {
                             // All records in a group share the largest Idc, Vdc and Pdc chart
@@ -3616,8 +3601,6 @@ namespace testxamarin
                     }
                     CheckListPoint(seriesTieuThu);
                 }
-
-                tongtg = (DateTime.Now - demthoigian).TotalMilliseconds;
 
                 // The per-inverter plot gets the same time axis and a power axis up to the largest
                 // single-record Pac, with ten major steps.
@@ -3961,10 +3944,6 @@ namespace testxamarin
         }
         BarChart CreateBarchartVdc(DeviceLog device)
         {
-            if (device.TypeDevice / 100000000 == 2)
-            {
-                device.TypeDevice = device.TypeDevice;
-            }
             var chart = new BarChart();
         
             var Loai = 3;
@@ -4167,8 +4146,6 @@ namespace testxamarin
             // the chart keeps its own default scale.
             if (maxValue > 0)
                 barchart.MaxValue = (float)maxValue;
-            else
-                maxValue = 1;
             barchart.LabelTextSize = 25;
             return barchart;
         }
@@ -4214,8 +4191,6 @@ namespace testxamarin
             barchart.Margin = 5;
             if (maxValue > 0)
                 barchart.MaxValue = (float)maxValue;
-            else
-                maxValue = 1;
             barchart.LabelTextSize = 25;
             return barchart;
         }
@@ -4245,8 +4220,6 @@ namespace testxamarin
             barchart.Margin = 5;
             if (maxValue > 0)
                 barchart.MaxValue = (float)maxValue;
-            else
-                maxValue = 1;
             barchart.LabelTextSize = 25;
             return barchart;
         }
@@ -4275,12 +4248,11 @@ namespace testxamarin
             {
                 color = SKColors.Red;
             }
-            var stt = lb;
             var colortext = SKColors.Black.WithAlpha(205);
             return new Entry((float)value)
             {
                 TextColor = colortext,
-                Label = stt,
+                Label = lb,
                 Color = color.WithAlpha(250),
                 ValueLabel = value.ToString("F1")
             };
@@ -4310,7 +4282,6 @@ namespace testxamarin
             {
                 color = SKColors.Red;
             }
-            var stt = lb;
             var colortext = SKColors.Black.WithAlpha(205);
             // Every call in this file passes true or leaves the default, so the text stays
             // semi-opaque black in those calls.
@@ -4318,7 +4289,7 @@ namespace testxamarin
             return new Entry((float)value)
             {
                 TextColor = colortext,
-                Label = stt,
+                Label = lb,
                 Color = color.WithAlpha(250),
                 ValueLabel = value.ToString("F1")
             };
@@ -4329,7 +4300,7 @@ namespace testxamarin
         /// </summary>
         private Entry CreateEntry(ProjectSanLuongNgayThangModel item)
         {
-            var stt = item.Day.ToString();
+            var label = item.Day.ToString();
 
             var color = SKColors.DarkCyan;
             var colortext = SKColors.DarkCyan.WithAlpha(200);
@@ -4337,7 +4308,7 @@ namespace testxamarin
             {
                 ValueLabel = item.SanLuong.ToString("F0"),
                 TextColor = colortext,
-                Label = stt,
+                Label = label,
                 Color = color.WithAlpha(250)
             };
         }
@@ -4346,7 +4317,7 @@ namespace testxamarin
         /// </summary>
         private Entry CreateEntryThang(ProjectSanLuongNgayThangModel item)
         {
-            var stt = item.Month.ToString();
+            var label = item.Month.ToString();
 
             var color = SKColors.DarkCyan;
             var colortext = SKColors.DarkCyan.WithAlpha(200);
@@ -4354,7 +4325,7 @@ namespace testxamarin
             {
                 ValueLabel = item.SanLuong.ToString("F0"),
                 TextColor = colortext,
-                Label = stt,
+                Label = label,
                 Color = color.WithAlpha(250)
             };
         }
@@ -4367,7 +4338,6 @@ namespace testxamarin
         }
         private void chartView_Touch(object sender, SKTouchEventArgs e)
         {
-            var d = SKColors.White;
         }
 
         private void datepicker_DateSelected(object sender, DateChangedEventArgs e)
@@ -4543,7 +4513,6 @@ namespace testxamarin
         }
         private void PlotView_BindingContextChanged(object sender, EventArgs e)
         {
-            var plotView = (PlotView)sender;
         }
         /// <summary>
         /// The save runs only when the first chart type is selected in pickerBieudo and the entered

@@ -148,16 +148,6 @@ namespace testxamarin
 						
 
 					});
-			_ = new AreaSeries
-			{
-				Fill = OxyColors.SkyBlue,
-				StrokeThickness = 1,
-				MarkerSize = 1,
-				MarkerType = MarkerType.None,
-				MarkerStroke = OxyColors.SkyBlue,
-				MarkerFill = OxyColors.Yellow,
-				MarkerStrokeThickness = 1
-			};
 			// Series attach to these value axes through YAxisKey, so the keys "p", "v" and "i"
 			// must match the ones set on the line series below.
 			model.Axes.Add(
@@ -302,8 +292,6 @@ namespace testxamarin
 			amperline.Points.Add(new DataPoint(6, 0.2));
 			amperline.Points.Add(new DataPoint(8.9, 0.9));
 
-			new List<ContentView>();
-			
 			aBusy.IsRunning = false;
 			datepicker.IsEnabled = true;
 			
@@ -525,8 +513,7 @@ namespace testxamarin
             chartView.IsVisible = true;
             oxyplot.IsVisible = false;
 
-            var listsanluong = await GetDataApiService.GetProjectMonthSanLuongIdUser(new DateTime(datepicker.Date.Year, datepicker.Date.Month, datepicker.Date.Day));
-            listsanluongngay = listsanluong;
+            listsanluongngay = await GetDataApiService.GetProjectMonthSanLuongIdUser(new DateTime(datepicker.Date.Year, datepicker.Date.Month, datepicker.Date.Day));
             // On a null or empty result the busy indicator is cleared at once and an empty list is
             // used, so the chart still shows one bar per day.
             if (listsanluongngay == null || listsanluongngay.Count == 0)
@@ -878,7 +865,6 @@ namespace testxamarin
 
         private void chartView_Touch(object sender, SKTouchEventArgs e)
         {
-            var aa = SKColors.White;
         }
 
         private void datepicker_DateSelected(object sender, DateChangedEventArgs e)
@@ -2065,10 +2051,9 @@ namespace testxamarin
 			double PInverter = 0;
 
 			List<WebApi.Entities.DataHienHanh> listHienThi = new List<WebApi.Entities.DataHienHanh>();
-			List<WebApi.Entities.DataHienHanh> listHienHanh;
 			// If this call returns null, every counter below stays at zero, and the gauges and
 			// power bar use those zeros.
-			listHienHanh = await GetDataApiService.GetListDataHienHanh();
+			List<WebApi.Entities.DataHienHanh> listHienHanh = await GetDataApiService.GetListDataHienHanh();
 
 			double maxPac = 1;
 			Bangloihientai = new List<WebApi.Entities.BangMaLoi>();
@@ -2086,7 +2071,6 @@ namespace testxamarin
 
 				var listIdProject = listHienHanh.GroupBy(p => p.IdProjectString).ToList();
 
-				int idduan = 0;
 				// maxPac is the best Pac-to-CongSuatIn ratio among readings stamped after today's
 				// midnight, or 100 when there are none. It is used later to dim each healthy
 				// inverter's colour relative to the best one.
@@ -2109,7 +2093,6 @@ namespace testxamarin
 					{
 						double congsuatinverter = 0;
 						bool iscapnhat = true;
-						idduan++;
 						// When SoInThayStatus is 1, slots follow the project's SN list from the
 						// service: slot i+1 is the reading whose SN is the i-th serial, and the
 						// inverter count is the list length. Otherwise every reading in the group

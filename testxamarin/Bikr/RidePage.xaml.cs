@@ -825,7 +825,6 @@ namespace Bikr
             chart.Margin = 5;
             chart.LabelTextSize = 25;
             chartView.Chart = chart;
-            double sanluong = listsanluongngay.Sum(p => p.SanLuong);
 
             aBusy.IsRunning = false;
             aBusy.IsVisible = false;

@@ -234,7 +234,6 @@ namespace WpfApplication1.GetDataApi
         {
             if (userlogin == null || userlogin.token.Length == 0) return null;
             var url = ApiBase + "/api/Bangmaloi/GetAll";
-            string authInfo = "Bearer " + userlogin.token;
             try
             {
                 JsonSerializer _serializer = new JsonSerializer();
@@ -341,19 +340,16 @@ namespace WpfApplication1.GetDataApi
 
                 if (kq.IsSuccessStatusCode)
                 {
-                    JsonSerializer _serializer = new JsonSerializer();
                     Stream Stream;
                     StreamReader Reader;
                     Stream = await kq.Content.ReadAsStreamAsync();
                     Reader = new StreamReader(Stream);
                     var res = Reader.ReadToEnd();
 
-                    var time = DateTime.Now;
                     Stream.Dispose();
                     Reader.Dispose();
                     if (res.Length < 10) return null;
                     var savedPin = JsonConvert.DeserializeObject<PinLuu>(res);
-                    var dt = DateTime.Now - time; double a = dt.TotalMilliseconds;
                     return savedPin;
                 }
                 else
@@ -396,7 +392,6 @@ namespace WpfApplication1.GetDataApi
             string url = ApiBase + "/api/project/UpdateCongSuatInverter/"+idproject+"/"+congsuat.ToString("N0");
             try
             {
-                JsonSerializer _serializer = new JsonSerializer();
                 if (!CreateHeaderHttpClient()) return;
 
                 var kq = await httpClient.GetStreamAsync(url);
@@ -449,19 +444,16 @@ namespace WpfApplication1.GetDataApi
 
                 if (kq.IsSuccessStatusCode)
                 {
-                    JsonSerializer _serializer = new JsonSerializer();
                     Stream Stream;
                     StreamReader Reader;
                     Stream = await kq.Content.ReadAsStreamAsync();
                     Reader = new StreamReader(Stream);
                     var res = Reader.ReadToEnd();
                
-                    var time = DateTime.Now;
                     Stream.Dispose();
                     Reader.Dispose();
                     if (res.Length < 10) return null;
                     var list = JsonConvert.DeserializeObject<List<DeviceLog>>(res);
-                    var dt = DateTime.Now - time; double a = dt.TotalMilliseconds;
                     return list;
                 }
                 else
@@ -834,7 +826,6 @@ namespace WpfApplication1.GetDataApi
         }
         public static async Task<List<DeviceLog>> GetDeviceLogBySNByte(DateTime date, string idproject, int page, int pagesize, List<int> listiddevice)
         {
-            var time = DateTime.Now;
             if (listiddevice == null) listiddevice = new List<int>();
             string url = ApiBase + "/api/devicelog/GetAllByIdprojectByDatepageIddevicebyteNew/" + date.ToString("yyyy-MM-dd") + "/" + idproject + "/" + page.ToString() + "/" + pagesize.ToString();
             string authInfo = "Bearer " + userlogin.token;
@@ -857,7 +848,6 @@ namespace WpfApplication1.GetDataApi
                         Reader.Dispose();
                         Stream.Dispose();
                         var list = ByteToObject(obj);
-                        var dt = DateTime.Now - time; double a = dt.TotalMilliseconds;
                         XuLyDeviceLog(list);
                         return list;
                     }
@@ -957,8 +947,7 @@ namespace WpfApplication1.GetDataApi
         {
             if (userlogin == null || userlogin.token.Length == 0||list==null||list.Count==0) return "that bai";
             var request = (HttpWebRequest)WebRequest.Create(ApiBase + "/api/thongtindaunoiinverter/uploaddatadaunoi");
-            var json = list;
-            string requestbody = JsonConvert.SerializeObject(json);
+            string requestbody = JsonConvert.SerializeObject(list);
             var data = Encoding.ASCII.GetBytes(requestbody);
             string authInfo = "Bearer " + userlogin.token;
             request.Method = "POST";
@@ -1066,7 +1055,6 @@ namespace WpfApplication1.GetDataApi
         {
             if (userlogin == null || userlogin.token.Length == 0 || idproject.Length == 0) return null;
             var url = ApiBase + "/api/devicelog/GetAllByIdprojectByDatePage/" + date.ToString("yyyy-MM-dd") + "/" + idproject + "/" + page.ToString();
-            string authInfo = "Bearer " + userlogin.token;
             try
             {
                 JsonSerializer _serializer = new JsonSerializer();
@@ -1138,7 +1126,6 @@ namespace WpfApplication1.GetDataApi
             if (userlogin == null || userlogin.token.Length == 0) return null;
             if (idproject == null || idproject.Length == 0) idproject = "*";
             var url = ApiBase + "/api/devicelog/getloibydateiddevice/" + userlogin.Id.ToString() + "/" + datest.ToString("yyyy-MM-dd") + "/" + dateen.ToString("yyyy-MM-ddTHH:mm") + "/" + idproject+"/"+iddevice.ToString();
-            string authInfo = "Bearer " + userlogin.token;
             try
             {
                 JsonSerializer _serializer = new JsonSerializer();
@@ -1160,7 +1147,6 @@ namespace WpfApplication1.GetDataApi
         {
             if (userlogin == null || userlogin.token.Length == 0) return null;
             var url = ApiBase + "/api/project/GetPin/" + idproject.ToString();
-            string authInfo = "Bearer " + userlogin.token;
             try
             {
 
@@ -1182,12 +1168,10 @@ namespace WpfApplication1.GetDataApi
                 return -1;
             }
             string url = ApiBase + "/api/project/DeletePin/" + id.ToString();
-            string authInfo = "Bearer " + userlogin.token;
             try
             {
 
                
-                JsonSerializer _serializer = new JsonSerializer();
                 if (!CreateHeaderHttpClient()) return -1;
 
                 using (StreamReader Reader = new StreamReader(await httpClient.GetStreamAsync(url)))
@@ -1205,7 +1189,6 @@ namespace WpfApplication1.GetDataApi
                 return null;
             }
             string url = ApiBase + "/api/LuuThongKe/GetLuuThongKeByIdUserPlus/" + userlogin.Id.ToString() + "/" + date.ToString("yyyy-MM-dd");
-            string authInfo = "Bearer " + userlogin.token;
             try
             {
                
@@ -1230,7 +1213,6 @@ namespace WpfApplication1.GetDataApi
                 return null;
             }
             var url = ApiBase + "/api/lichcatgiam/GetLichByIdUser/" + userlogin.Id.ToString()+"/"+date.ToString("yyyy-MM-dd");
-            string authInfo = "Bearer " + userlogin.token;
             try
             {
                
@@ -1255,7 +1237,6 @@ namespace WpfApplication1.GetDataApi
                 return null;
             }
             string url = ApiBase + "/api/lichcatgiam/GetLichByIdUserByDate/" + userlogin.Id.ToString() + "/" + datest.ToString("yyyy-MM-dd") + "/" + dateen.ToString("yyyy-MM-dd");
-            string authInfo = "Bearer " + userlogin.token;
             try
             {
               
@@ -1280,7 +1261,6 @@ namespace WpfApplication1.GetDataApi
                 return null;
             }
             var url = ApiBase + "/api/LuuThongKe/GetLuuThongKeByIdUserPlusChiTiet/" + userlogin.Id.ToString() + "/" + date.ToString("yyyy-MM-dd");
-            string authInfo = "Bearer " + userlogin.token;
             try
             {
               
@@ -1305,7 +1285,6 @@ namespace WpfApplication1.GetDataApi
                 return null;
             }
             var url = ApiBase + "/api/LuuThongKe/GetLuuThongKeByIdUser/" + userlogin.Id.ToString() + "/" + date.ToString("yyyy-MM-dd");
-            string authInfo = "Bearer " + userlogin.token;
             try
             {
                 JsonSerializer _serializer = new JsonSerializer();
@@ -1523,8 +1502,6 @@ namespace WpfApplication1.GetDataApi
 
         public static SKBitmap GetImageStream(String url)
         {
-            SKBitmap image;
-
             try
             {
                 var imagepath = url;
@@ -1550,24 +1527,21 @@ namespace WpfApplication1.GetDataApi
 
                     }
                     ms.Position = 0;
-                    SKBitmap kq = new SKBitmap();
-                    kq = SKBitmap.Decode(ms);
+                    SKBitmap kq = SKBitmap.Decode(ms);
 
                     ms.Dispose();
                     stream.Dispose();
                     response.Close();
-                    image = kq;
-                    return image;
+                    return kq;
                 }
-                SKBitmap kq1 = new SKBitmap();
+                SKBitmap cached;
 
                 using (var f = File.Open(filePath, FileMode.Open))
                 {
-                    kq1 = SKBitmap.Decode(f);
+                    cached = SKBitmap.Decode(f);
                     f.Dispose();
                 }
-                image = kq1;
-                return image;
+                return cached;
             }
             catch (Exception ex)
             {

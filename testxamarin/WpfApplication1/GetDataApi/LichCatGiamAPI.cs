@@ -51,13 +51,11 @@ namespace WpfApplication1.GetDataApi
                     // "0%".
                     if (max > m)
                     {
-                        double px = 100;
                         // For example, a capacity of 100 and a MaxP of 60000 give (100 - 60) * 100
                         // / 100, shown as "40.0%".
-                        double p1 = (double)(project.CongXuatInverter - (this.MaxP / 1000));
-                        double p2 = px * p1;
-                        double p3 = p2 / (double)project.CongXuatInverter;
-                        return p3.ToString("N1") + "%";
+                        double giam = (double)(project.CongXuatInverter - (this.MaxP / 1000));
+                        double phantram = 100 * giam / (double)project.CongXuatInverter;
+                        return phantram.ToString("N1") + "%";
                     }
                     else
                         return "0%";
@@ -93,11 +91,9 @@ namespace WpfApplication1.GetDataApi
                     // whatever typeGiam is.
                     if ((double)project.CongXuatInverter > this.MaxP / 1000)
                     {
-                        double px = 100;
-                        double p1 = (double)(project.CongXuatInverter - (this.MaxP / 1000));
-                        double p2 = px * p1;
-                        double p3 = p2 / (double)project.CongXuatInverter;
-                        return p3.ToString("N1") + "%";
+                        double giam = (double)(project.CongXuatInverter - (this.MaxP / 1000));
+                        double phantram = 100 * giam / (double)project.CongXuatInverter;
+                        return phantram.ToString("N1") + "%";
                     }
                     else
                         return "0%";
@@ -109,11 +105,9 @@ namespace WpfApplication1.GetDataApi
                     // null on either side gives "0%".
                     if (this.PhanTram > this.MaxP)
                     {
-                        double px =100;
-                        double p1 = (double)(this.PhanTram - this.MaxP);
-                        double p2 = px * p1;
-                        double p3 = p2 / (double)this.PhanTram;
-                        return p3.ToString("N1") + "%";
+                        double giam = (double)(this.PhanTram - this.MaxP);
+                        double phantram = 100 * giam / (double)this.PhanTram;
+                        return phantram.ToString("N1") + "%";
                     }
                     else
                         return "0%";
