@@ -178,8 +178,20 @@ namespace SolarEye.Tests
             Host.Output += shown.Enqueue;
             try
             {
-                Driver.OnMain(() => { ServiceContainer.Resolve<IPushDemoNotificationActionService>().TriggerAction("DA001"); return true; });
+                void Push() => Host.Invoke(() => ServiceContainer.Resolve<IPushDemoNotificationActionService>().TriggerAction("DA001"));
+                Push();
                 Driver.Until(() => shown.Any(l => l.StartsWith("alert: Solar | DA001")));
+
+                // The dashboard under the faults page still shows the alert.
+                Driver.Until(() => page.FindByName<BoxView>("bvLoi").BackgroundColor == Color.Red);
+                Driver.Click(page, "btLoi");
+                Driver.Until(() => Driver.Top(app) is LoiPage);
+                Assert.Contains(Reported(Push), l => l.StartsWith("alert: Solar | DA001"));
+
+                // The login page has no dashboard under it, so the action is ignored.
+                File.Delete(Driver.SavedLogin);
+                Driver.Start();
+                Assert.DoesNotContain(Reported(Push), l => l.StartsWith("alert:"));
             }
             finally { Host.Output -= shown.Enqueue; }
         }

@@ -1,9 +1,10 @@
 /*
  * Loads the XAML resources, subscribes to notification actions from a service resolved through
  * ServiceContainer, and shows a login page inside a NavigationPage. Each incoming action's
- * idproject is passed to LoadMainPage on whatever page is then on top of that stack.
+ * idproject is passed to LoadMainPage on the MyView in that stack, if it holds one.
  */
 using System.Collections.Generic;
+using System.Linq;
 
 using Xamarin.Forms;
 using PushDemo.Services;
@@ -55,12 +56,10 @@ namespace testxamarin
         {
             if (MainPage != null)
             {
-                // MainPage must be a NavigationPage and its top page must derive from MyView;
-                // otherwise these casts throw.
                 var n = (NavigationPage)MainPage;
                 if (n.CurrentPage != null)
                 {
-                    ((MyView)n.CurrentPage).LoadMainPage(action.idproject);
+                    n.Navigation.NavigationStack.OfType<MyView>().LastOrDefault()?.LoadMainPage(action.idproject);
                 }
             }
         }
